@@ -1,0 +1,271 @@
+namespace CPIXML.Model
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+    using AutoCAD.Extensions.DatabaseServices;
+    using CPIXML.Model.Common;
+    using CPIXML.Model.Export;
+    using Autodesk.AutoCAD.DatabaseServices;
+    using Autodesk.Aec.DatabaseServices;
+    using Autodesk.AutoCAD.Colors;
+    using Autodesk.Aec.PropertyData.DatabaseServices;
+    using Autodesk.Civil.ApplicationServices;
+
+    /// <summary>
+    /// CorridorsHandling class provide methods to export 3D Solids from corridors
+    /// </summary>
+    public class CorridorsHandling
+    {
+        // Define constants for Corridor Identity
+        public const string CorridorIdentityEN = "Corridor Identity";
+        /// <summary>
+        /// German names are listed next to the English ones so drawings made with either language
+        /// edition are recognised.
+        /// </summary>
+        public const string CorridorIdentityDE = "3D-Profilkörper-ID";
+
+        // Define constants for Corridor Model Information
+        public const string CorridorModelInfoEN = "Corridor Model Information";
+        public const string CorridorModelInfoDE = "3D-Profilkörper-Modellinformationen";
+
+        // Define constants for Corridor Shape Information
+        public const string CorridorShapeInfoEN = "Corridor Shape Information";
+        public const string CorridorShapeInfoDE = "Informationen zur Profilart des 3D-Profilkörpers";
+
+        // Define Constant for Segmented Solid
+        public const string SegmentedSolid = "CorridorSegmentedSolidProperties";
+
+        /// <summary>
+        /// Gets the corridorsolid ids.
+        /// </summary>
+        /// <param name="civilDoc">The civil document.</param>
+        /// <returns>List of all corridors</returns>
+        public static List<ExportableCorridor> GetCorridorsolidIds(CivilDocument civilDoc)
+        {
+            // Every Solid3d in the working database is collected here. Only those that carry a
+            // corridor property set are kept below.
+            var solidIds = AutoCAD.Extensions.DatabaseServices.DatabaseExtensions.GetAllObjectIdsOfType<Solid3d>(HostApplicationServices.WorkingDatabase);
+            var ListofCorridors = new List<ExportableCorridor>();
+            TransactionHelper.Wrap(
+                delegate (Transaction ta)
+                {
+                    foreach (AutoCAD.Extensions.DatabaseServices.ObjectId<Solid3d> solidId in solidIds)
+                    {
+                        Solid3d Solid = solidId.GetObject(OpenMode.ForRead);
+                        if (IsCorridorSolid(Solid, ta))
+                        {
+                            ExportableCorridor corridor = new ExportableCorridor(solidId);
+                            // Property names are matched in both the English and the German
+                            // spelling. Names that match none of the branches are ignored.
+                            foreach (ObjectId psid in PropertyDataServices.GetPropertySets(Solid))
+                            {
+                                PropertySet ps = ta.GetObject(psid, OpenMode.ForRead, false, false) as PropertySet;
+                                PropertySetDefinition pd = ta.GetObject(ps.PropertySetDefinition, OpenMode.ForRead) as PropertySetDefinition;
+                                foreach (PropertyDefinition psd in pd.Definitions)
+                                {
+                                    int propId = ps.PropertyNameToId(psd.Name);
+                                    var propValue = ps.GetAt(propId);
+                                    // An empty catch means a value that fails to convert leaves
+                                    // its field unset, and reading carries on with the next
+                                    // property.
+                                    try
+                                    {
+                                        if (psd.Name == "CorridorName" || psd.Name == "3DProfilkörpername")
+                                        {
+                                            corridor.CorridorName = propValue.ToString();
+                                        }
+                                        else if (psd.Name == "RegionName" || psd.Name == "Bereichsname")
+                                        {
+                                            corridor.RegionName = propValue.ToString();
+                                        }
+                                        else if (psd.Name == "CodeName" || psd.Name == "Codename")
+                                        {
+                                            corridor.CodeName = propValue.ToString();
+                                        }
+                                        else if (psd.Name == "cpiStartStation")
+                                        {
+                                            // Station values are kept as text. They are later
+                                            // joined as "start-end" to name the segment container,
+                                            // for example "0+100-0+200".
+                                            corridor.SegmentStartStation = propValue.ToString();
+                                        }
+                                        else if (psd.Name == "cpiEndStation")
+                                        {
+                                            corridor.SegmentEndStation = propValue.ToString();
+                                        }
+                                        else if (psd.Name == "CorridorDesc" || psd.Name == "3DProfilkörperbeschr")
+                                        {
+                                            corridor.Description = propValue.ToString();
+                                        }
+                                        else if (psd.Name == "Seite" || psd.Name == "Side")
+                                        {
+                                            corridor.Side = propValue.ToString();
+                                        }
+                                    }
+                                    catch
+                                    {
+                                    }
+                                }
+                            }
+
+                            // Every corridor solid is added, even one whose property sets gave no
+                            // names.
+                            ListofCorridors.Add(corridor);
+                        }
+                    }
+                }, false, false, false);
+            return ListofCorridors;
+        }
+
+        /// <summary>
+        /// Exports the corridors.
+        /// </summary>
+        /// <param name="cpicontainerfile">The cpicontainerfile.</param>
+        /// <param name="model">The export model.</param>
+        public static void ExportCorridors(CpiContainerFile cpicontainerfile, ExportModel model)
+        {
+            // When there are no corridors, the file gets no corridor container at all.
+            if (model.Corridors.Count() > 0)
+            {
+                // The container id is the drawing name followed by "::Corridors".
+                CpiContainer cpicontainer = new CpiContainer(CpiId.GetId(), model.DrawingName + "::" + CpiObjectType.Corridors.ToString());
+                cpicontainer.Name = CpiObjectType.Corridors.ToString();
+
+                List<CpiContainer> CorridorContainer = new List<CpiContainer>();
+                TransactionHelper.Wrap(
+                    delegate (Transaction ta)
+                    {
+                        ta.GetObject(HostApplicationServices.WorkingDatabase.BlockTableId, OpenMode.ForRead);
+
+                        foreach (ExportableCorridor Solid in model.Corridors)
+                        {
+                            string cpiId = model.DrawingName + "::" + Solid.CorridorName;
+                            Solid3d solid = (Solid3d)ta.GetObject(Solid.ObjectId.OId, OpenMode.ForRead);
+
+                            // Solids whose family member, matched by corridor name and region, is
+                            // set not to export are skipped.
+                            if (model.Families_Corridor.Where(f => f.Name == Solid.CorridorName)
+                                .First()
+                                .Members.Where(f => f.ToolTip == Solid.CorridorName && f.Name == Solid.RegionName)
+                                .First()
+                                .Export == false)
+                            {
+                                continue;
+                            }
+
+                            // Create cpiobject
+                            string cpiobjectId = cpiId + "_" + Solid.ObjectId.OId.Handle.Value.ToString();
+                            CpiObject cpiobject = new CpiObject(CpiId.GetId(), cpiobjectId);
+                            cpiobject.CpiObjectName = Solid.CodeName + " " + Solid.Side;
+                            Solid.Area = solid.Area;
+                            cpiobject.objectType = CpiObjectType.Corridors;
+                            SetProperties(cpiobject);
+                            cpiobject.SetDBDBIMKeyProperty(Solid.ObjectId, cpiobject);
+                            // The property data of the matching Civil 3D corridor is copied onto
+                            // the object. The loop stops at the first corridor with that name.
+                            foreach (ObjectId cId in CivilApplication.ActiveDocument.CorridorCollection)
+                            {
+                                Autodesk.Civil.DatabaseServices.Corridor corridor = ta.GetObject(cId, OpenMode.ForWrite) as Autodesk.Civil.DatabaseServices.Corridor;
+                                if (corridor.Name == Solid.CorridorName)
+                                {
+                                    CivilHelper.SetExtendedDataProperties(corridor, cpiobject.Properties, ta);
+                                    break;
+                                }
+                            }
+
+                            // The code name is passed along with the layer, colour and block.
+                            cpiobject.SetLayerInfo(solid.LayerId, solid.BlockId, ta, solid.Color, Solid.CodeName);
+
+                            // Create subcontainer for each corridor
+                            if (!CorridorContainer.Where(n => n.Name == Solid.CorridorName).Any())
+                            {
+                                CpiContainer cccc = new CpiContainer(CpiId.GetId(), cpiId);
+                                cccc.Name = Solid.CorridorName;
+                                CorridorContainer.Add(cccc);
+                            }
+
+                            // Create subcontainer for region web feature
+                            if (!CorridorContainer.Where(n => n.Name == Solid.CorridorName).FirstOrDefault().SubContainers.Where(s => s.Name == Solid.RegionName).Any() && string.IsNullOrEmpty(Solid.SegmentEndStation) && string.IsNullOrEmpty(Solid.SegmentEndStation))
+                            {
+                                CpiContainer cccc = new CpiContainer(CpiId.GetId(), cpiId + "_" + Solid.RegionName);
+                                cccc.Name = Solid.RegionName;
+                                CorridorContainer.Where(n => n.Name == Solid.CorridorName).FirstOrDefault().SubContainers.Add(cccc);
+                            }
+                            else if (!CorridorContainer.Where(n => n.Name == Solid.CorridorName).FirstOrDefault().SubContainers.Where(s => s.Name == Solid.SegmentStartStation + "-" + Solid.SegmentEndStation).Any())
+                            {
+                                CpiContainer cccc = new CpiContainer(CpiId.GetId(), cpiId + "_" + Solid.SegmentStartStation + "-" + Solid.SegmentEndStation);
+                                cccc.Name = Solid.SegmentStartStation + "-" + Solid.SegmentEndStation;
+                                CorridorContainer.Where(n => n.Name == Solid.CorridorName).FirstOrDefault().SubContainers.Add(cccc);
+                            }
+
+                            // The solid's own property data is added after the corridor's, so both
+                            // sets end up in the object's property list.
+                            CivilHelper.SetExtendedDataProperties(solid, cpiobject.Properties, ta);
+
+                            List<Autodesk.AutoCAD.Geometry.Point3dCollection> list = new List<Autodesk.AutoCAD.Geometry.Point3dCollection>();
+                            // Face vertices are taken from the solid, and then moved by the
+                            // model's transformation.
+                            list = SolidHelper.GetFacesWithVertices(solid);
+                            cpiobject.VertixofEachFace = list;
+                            cpiobject.CpiObjectTransformation(model);
+                            // Add CpiObject
+                            if (string.IsNullOrEmpty(Solid.SegmentEndStation) && string.IsNullOrEmpty(Solid.SegmentEndStation))
+                            {
+                                CorridorContainer.Where(c => c.Name == Solid.CorridorName).FirstOrDefault().SubContainers.Where(s => s.Name == Solid.RegionName).FirstOrDefault().Objects.Add(cpiobject);
+                            }
+                            else
+                            {
+                                CorridorContainer.Where(c => c.Name == Solid.CorridorName).FirstOrDefault().SubContainers.Where(s => s.Name == Solid.SegmentStartStation + "-" + Solid.SegmentEndStation).FirstOrDefault().Objects.Add(cpiobject);
+                            }
+                        }
+                    }, false, false, false);
+                // The file gets the container only when at least one corridor subcontainer was
+                // built. If every solid was skipped, nothing is added.
+                cpicontainer.SubContainers = CorridorContainer;
+
+                // Add CpiContainer
+                if (cpicontainer.SubContainers.Count > 0)
+                {
+                    cpicontainerfile.Add(cpicontainer);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Sets the properties.
+        /// </summary>
+        /// <param name="cpiobject">The cpiobject.</param>
+        private static void SetProperties(CpiObject cpiobject)
+        {
+            // sets native properties for later use on REST api.
+            cpiobject.Properties.Add(new C3DSolidProperties { Name = "cpiComponentType", Value = "default" });
+            cpiobject.Properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_ComponentType", Value = "corridor" });
+        }
+
+        /// <summary>
+        /// Is it a coridorsolid
+        /// </summary>
+        /// <param name="sol">The solid</param>
+        /// <param name="ta">Transaction</param>
+        /// <returns>true or false</returns>
+        public static bool IsCorridorSolid(Solid3d sol, Transaction ta)
+        {
+            bool result = false;
+
+            foreach (ObjectId psid in PropertyDataServices.GetPropertySets(sol))
+            {
+                PropertySet ps = (PropertySet)ta.GetObject(psid, OpenMode.ForRead, false, false);
+                PropertySetDefinition pd = ta.GetObject(ps.PropertySetDefinition, OpenMode.ForRead) as PropertySetDefinition;
+
+                if (pd.Name == CorridorModelInfoEN || pd.Name == CorridorModelInfoDE || pd.Name == CorridorShapeInfoEN || pd.Name == CorridorShapeInfoDE || pd.Name == CorridorIdentityEN || pd.Name == CorridorIdentityDE || pd.Name == SegmentedSolid)
+                {
+                    result = true;
+                    break;
+                }
+            }
+
+            return result;
+        }
+    }
+}

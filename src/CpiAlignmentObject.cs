@@ -1,0 +1,57 @@
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
+using Autodesk.Civil.DatabaseServices;
+using CPIXML.Model.Common;
+using CPIXML.Model.Export;
+using System.Collections.Generic;
+
+namespace CPIXML.Model
+{
+    /// <summary>
+    /// Exports a Civil 3D alignment as linework taken from its 2D polyline representation.
+    /// </summary>
+    class CpiAlignmentObject : CpiBaseLineObject
+    {
+        public CpiAlignmentObject(DBObject lineToExport) : base(lineToExport) { }
+
+        public override List<C3DSolidProperties> GetProperties(int PointCount)
+        {
+            Alignment A = (Alignment)LineToExport;
+
+            List<C3DSolidProperties> properties = new List<C3DSolidProperties>() {
+            new C3DSolidProperties() { Name = "cpiComponentType", Value = "line" },
+            new C3DSolidProperties() { Name = "cpixml_c3d_ComponentType", Value = "alignment" },
+            new C3DSolidProperties() { Name = "cpiPointCount", ValueLong = PointCount },
+            new C3DSolidProperties() { Name = "cpixml_c3d_alignment_name", Value = A.Name },
+            new C3DSolidProperties() { Name = "cpixml_c3d_alignment_description", Value = A.Description },
+            new C3DSolidProperties() { Name = "cpixml_c3d_alignment_layer", Value = A.Layer },
+            new C3DSolidProperties() { Name = "cpixml_c3d_alignment_linetype", Value = A.Linetype },
+            new C3DSolidProperties() { Name = "cpixml_c3d_alignment_length_3D", ValueDouble = A.Length, Unit = "m" }};
+
+            return properties;
+        }
+
+        public override Point3dCollection GetVertices(Transaction trans, ExportModel model)
+        {
+            Alignment A = (Alignment)LineToExport;
+
+            Point3dCollection pts = new Point3dCollection();
+            // An alignment with no entities has no polyline to build, so it returns an empty
+            // collection before GetPolyline is called.
+            if (A.Entities.Count == 0) return pts;
+
+            ObjectId polyId = A.GetPolyline();
+            Polyline obj = trans.GetObject(polyId, OpenMode.ForRead) as Polyline;
+
+            for (int i = 0; i < obj.NumberOfVertices; i++)
+            {
+                // Each vertex keeps its X and Y, and every point takes the polyline's single
+                // Elevation as Z, so the exported alignment is flat.
+                Point3d p3d = new Point3d(obj.GetPoint3dAt(i).X, obj.GetPoint3dAt(i).Y, obj.Elevation);
+                pts.Add(p3d);
+            }
+            return pts;
+        }
+
+    }
+}

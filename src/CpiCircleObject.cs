@@ -1,0 +1,86 @@
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
+using Autodesk.Civil.DatabaseServices;
+using CPIXML.Model.Common;
+using CPIXML.Model.Export;
+using System;
+using System.Collections.Generic;
+
+namespace CPIXML.Model
+{
+    /// <summary>
+    /// Exports a circle as points sampled every AlignmentArcInterval along its circumference.
+    /// </summary>
+    class CpiCircleObject : CpiBaseLineObject
+    {
+
+        public CpiCircleObject(DBObject lineToExport) : base(lineToExport) { }
+       
+        public override Point3dCollection GetVertices(Transaction trans, ExportModel model)
+        {
+            Point3dCollection vertices = new Point3dCollection();
+            Circle A = (Circle)LineToExport;
+            if (A == null) return vertices;
+
+            try
+            {
+
+                double interval = model.AlignmentArcInterval;
+                double XDist = model.AlignmentArcInterval;
+
+                // On a circle StartPoint and EndPoint coincide, so Distance is a chord length back
+                // to the start point.
+                Point3d StartPoint = A.StartPoint;
+                Point3d EndPoint = A.EndPoint;
+
+                Point3d NewPoint = A.GetPointAtDist(XDist);
+
+                vertices.Add(StartPoint);
+                double Distance = NewPoint.DistanceTo(EndPoint);
+
+
+                // Unlike the arc, EndPoint is never appended, and the do-loop always adds at least
+                // one sample.
+                do
+                {
+                    NewPoint = A.GetPointAtDist(XDist);
+                    vertices.Add(NewPoint);
+                    // The distance is rounded to one decimal before the comparison, so a remaining
+                    // gap just under the interval can still round up and run one more step.
+                    Distance = Math.Round(NewPoint.DistanceTo(EndPoint),1);
+                    XDist = XDist + interval;
+
+                } while (Distance >= interval);
+            }
+            catch
+            {
+
+            }
+
+            return vertices;
+
+        }
+
+        public override List<C3DSolidProperties> GetProperties(int PointCount)
+        {
+
+            List<C3DSolidProperties> properties = new List<C3DSolidProperties>();
+            Circle A = (Circle)LineToExport;
+            properties.Add(new C3DSolidProperties() { Name = "cpiComponentType", Value = "line" });
+            properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_ComponentType", Value = "circle" });
+            properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_circle_pointcount", ValueLong = PointCount });
+            properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_circle_layer", Value = LineToExport.Layer });
+            properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_circle_linetype", Value = LineToExport.Linetype });
+            properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_circle_radius", ValueDouble = A.Radius, Unit = "m" });
+            properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_circle_circumference", ValueDouble = A.Circumference, Unit = "m" });
+            properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_circle_startpoint",
+                Value = "(" + A.StartPoint.X.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + A.StartPoint.Y.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + A.StartPoint.Z.ToString(System.Globalization.CultureInfo.InvariantCulture) + ")" });
+            properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_circle_endpoint",
+                Value = "(" + A.EndPoint.X.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + A.EndPoint.Y.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + A.EndPoint.Z.ToString(System.Globalization.CultureInfo.InvariantCulture) + ")" });
+            properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_circle_center",
+                Value = "(" + A.Center.X.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + A.Center.Y.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + A.Center.Z.ToString(System.Globalization.CultureInfo.InvariantCulture) + ")" });
+            return properties;
+        }
+
+    }
+}

@@ -1,0 +1,61 @@
+using Autodesk.AutoCAD.Geometry;
+using CPIXML.Model.Common;
+using CPIXML.Model.Export;
+using OSGeo.MapGuide;
+using System.Collections.Generic;
+
+namespace CPIXML.Model
+{
+    /// <summary>
+    /// Base for the per-geometry exporters; GetGeometryInformation picks the subclass from the
+    /// geometry type.
+    /// </summary>
+    public abstract class GISInformation
+    {
+        /// <summary>
+        /// Static, so it is shared by every instance: each constructor call or
+        /// GetGeometryInformation call replaces it, and GetIsclosed reads the most recent geometry
+        /// rather than the one this instance was built with.
+        /// </summary>
+        protected static MgGeometry GeometryToExport { get; set; }
+
+        public GISInformation(MgGeometry geometryToExport)
+        {
+            GeometryToExport = geometryToExport;
+        }
+
+        /// <summary>
+        /// Returns null for any other type, including the multi types, so callers that dereference
+        /// the result throw for those.
+        /// </summary>
+        public static GISInformation GetGeometryInformation(MgGeometry geometryToExport)
+        {
+            GeometryToExport = geometryToExport;
+            switch (GeometryToExport.GeometryType)
+            {
+                case (int)MgGeometryType.Point:
+                    return new CpiGisPoint(GeometryToExport);
+                case (int)MgGeometryType.LineString:
+                    return new CpiGisLineString(GeometryToExport);
+                case (int)MgGeometryType.Polygon:
+                    return new CpiGisPolygon(GeometryToExport);
+                // Curve strings reuse the line-string exporter.
+                case (int)MgGeometryType.CurveString:
+                    return new CpiGisLineString(GeometryToExport);
+                case (int)MgGeometryType.CurvePolygon:
+                    return new CpiCurvePolygon(GeometryToExport);
+                default:
+                    return  null;
+            }
+        }
+
+        public bool GetIsclosed() { return GeometryToExport.IsClosed(); }
+
+        //The following functions are implemented by the derived class of each geometry type, which is created in GetGeometryInformation.
+        //This class is abstract and cannot be instantiated directly.
+        public abstract List<List<Point3dCollection>>  GetVertices(CpiObject cpiobject, ExportModel model, CpiFamily family);
+        public abstract void SetCpiProperties(CpiObject cpiObject, List<string> properties, MgFeatureReader featureReader, ExportModel model);
+
+        public abstract GisType GetTypeOfObject();
+    }
+}

@@ -1,0 +1,284 @@
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.Civil.DatabaseServices;
+using CPIXML.Model.Common;
+using CPIXML.Model.Export;
+using AutoCAD.Extensions.DatabaseServices;
+using static AutoCAD.Extensions.DatabaseServices.DatabaseExtensions;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using HostApplicationServices = Autodesk.AutoCAD.DatabaseServices.HostApplicationServices;
+
+namespace CPIXML.Model
+{
+    public class LinesHandling
+    {
+        /// <summary>
+        /// Collects every line, 3D and 2D polyline, lightweight polyline, arc, circle, feature line
+        /// and ellipse in the working database. Each one is returned as an ExportableLine holding
+        /// its id, layer, colour, type and display name.
+        /// </summary>
+        public static List<ExportableLine> GetLinesIds(Autodesk.Civil.ApplicationServices.CivilDocument civilDoc)
+        {
+            var ListofExportableLines = new List<ExportableLine>();
+            // Objects are opened only inside this transaction. The returned parts keep ids and
+            // copied values, never open entities.
+            TransactionHelper.Wrap(ta =>
+            {
+                Database _doc = HostApplicationServices.WorkingDatabase;
+
+                //Lines
+                List<ObjectId<Line>> Lineobjectlist = _doc.GetAllObjectIdsOfType<Line>();
+                foreach (var item in Lineobjectlist)
+                {
+                    ExportableLine part = new ExportableLine(item.OId);
+                    // Passing false for openErased means an erased object is not opened, so the
+                    // cast would not run on it.
+                    var a = (Line)ta.GetObject(item.OId, OpenMode.ForRead, false);
+                    part.LayerName = a.Layer;
+                    part.LayerId = a.LayerId;
+                    part.BlockId = a.LayerId;
+                    part.Type = LineType.Line;
+                    part.Color = a.Color;
+                    part.Name = "Line";
+                    ListofExportableLines.Add(part);
+
+                }
+
+
+                //Polyline3D
+                List<ObjectId<Polyline3d>> Polyline3dobjectlist = _doc.GetAllObjectIdsOfType<Polyline3d>();
+                foreach (var item in Polyline3dobjectlist)
+                {
+                    ExportableLine part = new ExportableLine(item.OId);
+                    var a = (Polyline3d)ta.GetObject(item.OId, OpenMode.ForRead, false);
+                    part.LayerName = a.Layer;
+                    part.LayerId = a.LayerId;
+                    part.BlockId = a.LayerId;
+                    part.Type = LineType.Polyline3d;
+                    part.Color = a.Color;
+                    part.Name = "Polyline3d";
+                    ListofExportableLines.Add(part);
+                }
+
+                //Polyline2D
+                List<ObjectId<Polyline2d>> Polylone2dobjectlist = _doc.GetAllObjectIdsOfType<Polyline2d>();
+                foreach (var item in Polylone2dobjectlist)
+                {
+                    ExportableLine part = new ExportableLine(item.OId);
+                    var a = (Polyline2d)ta.GetObject(item.OId, OpenMode.ForRead, false);
+                    part.LayerName = a.Layer;
+                    part.LayerId = a.LayerId;
+                    part.BlockId = a.LayerId;
+                    part.Type = LineType.Polyline2d;
+                    part.Color = a.Color;
+                    part.Name = "Polyline2d";
+                    ListofExportableLines.Add(part);
+
+                }
+
+                //Polyline
+                List<ObjectId<Polyline>> Polylineobjectlist = _doc.GetAllObjectIdsOfType<Polyline>();
+                foreach (var item in Polylineobjectlist)
+                {
+                    ExportableLine part = new ExportableLine(item.OId);
+                    var a = (Polyline)ta.GetObject(item.OId, OpenMode.ForRead, false);
+                    part.LayerName = a.Layer;
+                    part.LayerId = a.LayerId;
+                    part.BlockId = a.LayerId;
+                    part.Type = LineType.Polyline;
+                    part.Color = a.Color;
+                    part.Name = "Polyline";
+                    ListofExportableLines.Add(part);
+                }
+
+                //Arc
+                List<ObjectId<Arc>> Arcobjectlist = _doc.GetAllObjectIdsOfType<Arc>();
+                foreach (var item in Arcobjectlist)
+                {
+                    ExportableLine part = new ExportableLine(item.OId);
+                    var a = (Arc)ta.GetObject(item.OId, OpenMode.ForRead, false);
+                    part.LayerName = a.Layer;
+                    part.LayerId = a.LayerId;
+                    part.BlockId = a.LayerId;
+                    part.Type = LineType.Arc;
+                    part.Color = a.Color;
+                    part.Name = "Arc";
+                    ListofExportableLines.Add(part);
+                }
+
+                //Circle
+                List<ObjectId<Circle>> Circleobjectlist = _doc.GetAllObjectIdsOfType<Circle>();
+                foreach (var item in Circleobjectlist)
+                {
+                    ExportableLine part = new ExportableLine(item.OId);
+                    var a = (Circle)ta.GetObject(item.OId, OpenMode.ForRead, false);
+                    part.LayerName = a.Layer;
+                    part.LayerId = a.LayerId;
+                    part.BlockId = a.LayerId;
+                    part.Type = LineType.Circle;
+                    part.Color = a.Color;
+                    part.Name = "Circle";
+                    ListofExportableLines.Add(part);
+                }
+
+                // Features line
+                List<ObjectId<FeatureLine>> FeatureLineobjectlist = _doc.GetAllObjectIdsOfType<FeatureLine>();
+                foreach (var item in FeatureLineobjectlist)
+                {
+                    ExportableLine part = new ExportableLine(item.OId);
+                    var a = (FeatureLine)ta.GetObject(item.OId, OpenMode.ForRead, false);
+                    part.LayerName = a.Layer;
+                    part.LayerId = a.LayerId;
+                    part.BlockId = a.LayerId;
+                    part.Type = LineType.FeatureLine;
+                    part.Color = a.Color;
+                    // Feature lines carry their own Name. Every other type gets a fixed type name
+                    // instead.
+                    part.Name = a.Name;
+                    ListofExportableLines.Add(part);
+                }
+                // Ellipse
+                List<ObjectId<Ellipse>> Ellipseobjectlist = _doc.GetAllObjectIdsOfType<Ellipse>();
+                foreach (var item in Ellipseobjectlist)
+                {
+                    ExportableLine part = new ExportableLine(item.OId);
+                    var a = (Ellipse)ta.GetObject(item.OId, OpenMode.ForRead, false);
+                    part.LayerName = a.Layer;
+                    part.LayerId = a.LayerId;
+                    part.BlockId = a.LayerId;
+                    part.Type = LineType.Ellipse;
+                    part.Color = a.Color;
+                    part.Name = "Ellipse";
+                    ListofExportableLines.Add(part);
+                }
+
+            });
+
+            return ListofExportableLines;
+        }
+        public static void ExportLines(CpiContainerFile cpicontainerfile, ExportModel model)
+        {
+            if (model.Lines.Count() < 0)
+            {
+                return;
+            }
+
+            // All groups and objects are read within one transaction, and any error outside the
+            // inner loops ends the whole export without adding the root.
+            TransactionHelper.Wrap(ta =>
+            {
+                try
+                {
+                    CpiContainer root = new CpiContainer(CpiId.GetId(), model.DrawingName + "::" + CpiObjectType.Lines.ToString());
+                    root.Name = CpiObjectType.Lines.ToString();
+
+                    List<CpiContainer> statioRangeExportContainer = new List<CpiContainer>();
+                    // Groups are keyed on the exact layer name string, so names that differ only
+                    // in case form separate groups.
+                    var lineGroups = (from l in model.Lines
+                                     group l by l.LayerName into exportableline
+                                     select new
+                                     {
+                                         key = exportableline.Key,
+                                         line = exportableline.ToList()
+                                     }).ToList();
+                    foreach (var lineGroup in lineGroups)
+                    {
+                        try
+                        {
+                            //check if family export is off
+                            if (model.Families_Line.Where(f => f.Name == lineGroup.key).First().Export == false)
+                            {
+                                // A layer whose family has Export set to false gets no container
+                                // at all. If no family has this name, First throws and the catch
+                                // below skips the whole group.
+                                continue;
+                            }
+
+                            // The container id is the root id plus the layer name. For example,
+                            // root "Site::Lines" and layer "Kerb" give "Site::Lines_Kerb".
+                            CpiContainer container = new CpiContainer(CpiId.GetId(), root.CivilId + "_" + lineGroup.key);
+                            container.Name = lineGroup.key;
+
+                            // The container is added before its lines are read. A layer whose
+                            // lines all yield no vertices still produces an empty subcontainer.
+                            statioRangeExportContainer.Add(container);
+                            //now go through all lines
+                            foreach (var lineinfo in lineGroup.line)
+                            {
+                                try
+                                {
+                                    // The exporter is chosen from the opened entity, so the
+                                    // entity's runtime type decides how vertices, closure and
+                                    // properties are read.
+                                    var line = ta.GetObject(lineinfo.ObjectId, OpenMode.ForRead, false);
+                                    //now go through all verticies
+                                    Autodesk.AutoCAD.Geometry.Point3dCollection vertices = CpiBaseLineObject.GetLineExporter(line).GetVertices(ta, model);
+                                    //now export to container
+                                    if (vertices.Count == 0)
+                                    {
+                                        // Objects with no vertices produce nothing in the
+                                        // container.
+                                        continue;
+                                    }
+                                    else
+                                    {
+                                        // The object name comes from the entity handle's numeric
+                                        // value, which keeps it distinct within one drawing. For
+                                        // example, drawing "Site" and handle value 673 give
+                                        // "Site::_Line_673".
+                                        var tmpName = model.DrawingName + "::_Line_" + line.ObjectId.Handle.Value.ToString();
+                                        CpiObject tmpLineObject = new CpiObject(CpiId.GetId(), tmpName);
+                                        tmpLineObject.IsClosed = CpiBaseLineObject.GetLineExporter(line).GetIsClosed();
+                                        tmpLineObject.CpiObjectName = lineinfo.Name;
+                                        tmpLineObject.objectType = CpiObjectType.Lines;
+                                        //alist is kind of silly because it is only one pointcollection
+                                        tmpLineObject.VertixofEachFace.Add(vertices);
+                                        // Every object passes through the model's transformation
+                                        // before its layer info and properties are set.
+                                        tmpLineObject.CpiObjectTransformation(model);
+                                        tmpLineObject.SetLayerInfo(lineinfo.LayerId, lineinfo.BlockId, ta, lineinfo.Color);
+                                        // This assignment replaces Properties, so it must run
+                                        // before the extended data is added on the next line.
+                                        // Otherwise that data would be lost.
+                                        tmpLineObject.Properties = CpiBaseLineObject.GetLineExporter(line).GetProperties(vertices.Count);
+                                        // Extended data is added into the same Properties
+                                        // collection that was just built from the vertex count.
+                                        Common.CivilHelper.SetExtendedDataProperties(ta.GetObject(lineinfo.ObjectId.OId, OpenMode.ForRead, false), tmpLineObject.Properties, ta);
+                                        tmpLineObject.SetDBDBIMKeyProperty(lineinfo.ObjectId, tmpLineObject);
+                                        // An object is added only after every step above succeeds.
+                                        // If any step throws, the catch drops that object alone
+                                        // and the loop moves on.
+                                        container.Objects.Add(tmpLineObject);
+
+                                    }
+
+
+                                }
+                                catch(Exception ex) { }
+                            }
+                        }
+                        catch (Exception ex ) { }
+                    }
+
+
+                    // SubContainers is assigned only when at least one layer produced a container.
+                    if (statioRangeExportContainer.Count() > 0)
+                    {
+                        root.SubContainers = statioRangeExportContainer;
+                    }
+
+                    // The root reaches the file only when it has at least one subcontainer. A
+                    // drawing where every layer is disabled therefore adds nothing.
+                    if (root.SubContainers.Count > 0)
+                    {
+                        cpicontainerfile.Add(root);
+
+                    }
+                }
+                catch(Exception ex) { }
+            });
+        }
+    }
+}

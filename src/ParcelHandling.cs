@@ -1,0 +1,139 @@
+using Autodesk.Civil.ApplicationServices;
+using Autodesk.Civil.DatabaseServices;
+using CPIXML.Model.Common;
+using CPIXML.Model.Export;
+using AutoCAD.Extensions.DatabaseServices;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
+using Autodesk.Aec.ApplicationServices;
+
+namespace CPIXML.Model
+{
+
+    /// <summary>
+	/// Parcel Handling
+	/// </summary>
+    public partial class ParcelHandling
+    {
+        
+        /// <summary>
+        /// Iterate through all Civil3d Parcel Objects in active Drawing and fill List "ExportableParcel"
+        /// </summary>
+        /// <param name="civilDoc">Civil3d Document</param>
+        /// <returns>List of Exportable Parcels</returns>
+        public static List<ExportableParcel> GetParcelds(CivilDocument civilDoc)
+        {
+            List<ExportableParcel> Parcels = new List<ExportableParcel>();
+
+            TransactionHelper.Wrap(ta =>
+            {
+                ObjectIdCollection objectIds = HostApplicationServices.WorkingDatabase.GetAllObjectIdsOfType(Autodesk.AutoCAD.Runtime.RXObject.GetClass(typeof(Parcel)));
+
+                foreach (ObjectId id in objectIds)
+                {
+                    Parcel parcel = id.GetObject(OpenMode.ForRead) as Parcel;
+
+                    if (parcel != null)
+                    {
+                        // Parcels without a base curve are left out, since the export needs that
+                        // curve for the boundary geometry.
+                        if (parcel.BaseCurve != null)
+                        {
+                            ExportableParcel parcel_tmp = new ExportableParcel(parcel.ObjectId);
+                            parcel_tmp.Name = parcel.Name;
+                            parcel_tmp.Style = parcel.StyleName;
+                            parcel_tmp.Description = parcel.Description;
+                            parcel_tmp.Area = parcel.Area;
+                            parcel_tmp.LayerName = parcel.Layer;
+                            // Site name and description are read inside the same transaction as
+                            // the parcel.
+                            parcel_tmp.SiteName = GetSiteName(parcel, ta);
+                            parcel_tmp.SiteDescription = GetSiteDescription(parcel, ta);
+
+                            Parcels.Add(parcel_tmp);
+                        }
+                    }
+                }
+            }, false, false, false);
+
+            return Parcels;
+        }
+
+        /// <summary>
+        /// Exports parcels from the model into a container file.
+        /// </summary>
+        /// <param name="cpicontainerfile">The container file to export the parcels to.</param>
+        /// <param name="model">The model containing the parcels to be exported.</param>
+        public static void ExportParcels(CpiContainerFile cpicontainerfile, ExportModel model)
+        {
+            if (!(model.Parcels.Count() >= 0))
+            {
+                return;
+            }
+
+            TransactionHelper.Wrap(ta =>
+            {
+                string containername = $"{model.DrawingName}::{CpiObjectType.Parcels.ToString()}";
+
+                CpiContainer parcelscontainer = new CpiContainer(CpiId.GetId(), containername);
+                parcelscontainer.Name = CpiObjectType.Parcels.ToString();
+
+                List<CpiContainer> subcontainers = new List<CpiContainer>();
+
+                foreach (var parcel in model.Parcels)
+                {
+                    // The subcontainer is added to the list before the boundary type is checked,
+                    // so a parcel that is skipped below still leaves an empty subcontainer behind.
+                    CpiContainer subcontainer = new CpiContainer(CpiId.GetId(), containername + "_" + parcel.Name);
+                    subcontainer.Name = parcel.Name;
+                    subcontainers.Add(subcontainer);
+                    // The object id joins the subcontainer id, the parcel name and the drawing
+                    // handle, so two parcels sharing a name still get distinct ids.
+                    string Id = subcontainer.CivilId + "_" + parcel.Name + "_" + parcel.ObjectId.OId.Handle.Value.ToString();
+                    CpiObject c3dobject = new CpiObject(CpiId.GetId(), Id);
+                    c3dobject.CpiObjectName = parcel.Name;
+                    c3dobject.objectType = CpiObjectType.Parcels;
+
+                    // The boundary is opened as a Curve and the parcel is wrapped by its concrete
+                    // type; any boundary type not listed in GetBoundaryType yields null and the
+                    // parcel is skipped.
+                    CpiParcelObject CpiParcelObject = CpiParcelObject.GetBoundaryType(parcel.ObjectId.OId.GetObject(OpenMode.ForRead) as Curve, parcel);
+
+                    if (CpiParcelObject == null)
+                    {
+                        continue;
+                    }
+
+                    Point3dCollection VertexCollection = CpiParcelObject.GetVertices();
+                    List<Point3dCollection> PolylineCollection = new List<Point3dCollection>();
+                    // A parcel is exported as a single face holding its whole boundary outline.
+                    PolylineCollection.Add(VertexCollection);
+                    c3dobject.VertixofEachFace = new List<Point3dCollection>(PolylineCollection);
+                    c3dobject.CpiObjectTransformation(model);
+                    // The point count passed here is the number of exported vertices, not the
+                    // number of boundary segments.
+                    c3dobject.Properties = CpiParcelObject.GetProperties(VertexCollection.Count);
+                    c3dobject.SetLayerInfo(parcel.ObjectId.OId.Handle.Value.ToString(), null, ta);
+                    c3dobject.SetDBDBIMKeyProperty(parcel.ObjectId.OId, c3dobject);
+                    subcontainer.Objects.Add(c3dobject);
+                }
+                // SubContainers is only replaced when at least one parcel produced a subcontainer;
+                // otherwise the container keeps whatever list it was constructed with.
+                if (subcontainers.Count > 0)
+                {
+                    parcelscontainer.SubContainers = subcontainers;
+                }
+                // The parcels container is only added to the file when it holds at least one
+                // subcontainer.
+                if (parcelscontainer.SubContainers.Count > 0)
+                {
+                    cpicontainerfile.Add(parcelscontainer);
+                }
+            }, false, false, false);
+        }
+
+    }
+}
