@@ -19,10 +19,8 @@ using Autodesk.Civil.ApplicationServices;
 using AutoCAD.Extensions;
 using AutoCAD.Extensions.DatabaseServices;
 using CPIXML.Model.Common;
+using CPIXML.Model.Export;
 using Application = Autodesk.AutoCAD.ApplicationServices.Application;
-
-// This has to come last to get the right Point3dCollection if present
-using static CPIXML.Model.Common.Common;
 using PolylineVertex3d = Autodesk.AutoCAD.DatabaseServices.PolylineVertex3d;
 
 namespace CPIXML.Model

@@ -24,7 +24,7 @@ namespace CPIXML.Model
         {
             FeatureLine f = (FeatureLine)LineToExport;
             ObjectId baseLine = f.BaseCurve;
-            CpiBaseLineObject obj = GetLineExporter(baseLine);
+            CpiBaseLineObject obj = GetLineExporter(trans.GetObject(baseLine, OpenMode.ForRead));
             return obj.GetVertices(trans, model);
         }
 

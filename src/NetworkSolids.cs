@@ -299,6 +299,41 @@ namespace CPIXML.Model
         }
 
         /// <summary>
+        /// Adds a copy of the structure's solid to model space with the "StructureProperties" set
+        /// filled from the structure.
+        /// </summary>
+        public static void AddStructureSolidsInDrawing(Structure structure, Network network, Solid3d StructureSolidBody, Transaction ta)
+        {
+            Solid3d solid = AddSolidToModelSpace(StructureSolidBody, ta);
+            ApplyPropertySetDefination(solid, StructurePropertyName, ta);
+            AddPropertiesToStructuresolid(structure, network, solid, ta);
+        }
+
+        /// <summary>
+        /// Adds a copy of the pipe's solid to model space with the "PipeProperties" set filled
+        /// from the pipe.
+        /// </summary>
+        public static void AddPipeSolidsInDrawing(Pipe pipe, Network network, Solid3d PipeSolidBody, Transaction ta)
+        {
+            Solid3d solid = AddSolidToModelSpace(PipeSolidBody, ta);
+            ApplyPropertySetDefination(solid, PipePropertyName, ta);
+            AddPropertiesToPipesolid(pipe, network, solid, ta);
+        }
+
+        /// <summary>
+        /// Appends a copy of the solid to the model space of the working drawing and returns it.
+        /// </summary>
+        internal static Solid3d AddSolidToModelSpace(Solid3d SolidBody, Transaction ta)
+        {
+            var blockTable = (BlockTable)ta.GetObject(HostApplicationServices.WorkingDatabase.BlockTableId, OpenMode.ForRead);
+            var modelSpace = (BlockTableRecord)ta.GetObject(blockTable[BlockTableRecord.ModelSpace], OpenMode.ForWrite);
+            var solid = (Solid3d)SolidBody.Clone();
+            modelSpace.AppendEntity(solid);
+            ta.AddNewlyCreatedDBObject(solid, true);
+            return solid;
+        }
+
+        /// <summary>
         /// Mehtod To Apply Pipe Property Set Defination .
         /// </summary>
         /// <param name="ta"></param>

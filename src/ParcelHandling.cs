@@ -97,10 +97,11 @@ namespace CPIXML.Model
                     c3dobject.CpiObjectName = parcel.Name;
                     c3dobject.objectType = CpiObjectType.Parcels;
 
-                    // The boundary is opened as a Curve and the parcel is wrapped by its concrete
-                    // type; any boundary type not listed in GetBoundaryType yields null and the
-                    // parcel is skipped.
-                    CpiParcelObject CpiParcelObject = CpiParcelObject.GetBoundaryType(parcel.ObjectId.OId.GetObject(OpenMode.ForRead) as Curve, parcel);
+                    // The parcel's boundary (its base curve) is wrapped by its concrete type; any
+                    // boundary type not listed in GetBoundaryType yields null and the parcel is
+                    // skipped.
+                    Parcel civilParcel = (Parcel)ta.GetObject(parcel.ObjectId.OId, OpenMode.ForRead);
+                    CpiParcelObject CpiParcelObject = CpiParcelObject.GetBoundaryType(civilParcel.BaseCurve, parcel);
 
                     if (CpiParcelObject == null)
                     {
@@ -113,10 +114,11 @@ namespace CPIXML.Model
                     PolylineCollection.Add(VertexCollection);
                     c3dobject.VertixofEachFace = new List<Point3dCollection>(PolylineCollection);
                     c3dobject.CpiObjectTransformation(model);
+                    parcel.Length = CpiParcelObject.GetLength();
                     // The point count passed here is the number of exported vertices, not the
                     // number of boundary segments.
                     c3dobject.Properties = CpiParcelObject.GetProperties(VertexCollection.Count);
-                    c3dobject.SetLayerInfo(parcel.ObjectId.OId.Handle.Value.ToString(), null, ta);
+                    c3dobject.SetLayerInfo(civilParcel.LayerId, civilParcel.BlockId, ta, civilParcel.Color);
                     c3dobject.SetDBDBIMKeyProperty(parcel.ObjectId.OId, c3dobject);
                     subcontainer.Objects.Add(c3dobject);
                 }

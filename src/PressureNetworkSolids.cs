@@ -529,6 +529,31 @@ namespace CPIXML.Model
 
         #endregion Pressure Appurtenance
 
+        /// <summary>
+        /// Each adds a copy of the part's solid to model space with the part's property set
+        /// filled from the part.
+        /// </summary>
+        public static void AddAppurtenanceSolidsInDrawing(PressureAppurtenance Appurtenance, PressurePipeNetwork network, Solid3d SolidBody, Transaction ta)
+        {
+            Solid3d solid = NetworkSolids.AddSolidToModelSpace(SolidBody, ta);
+            ApplyPropertySetDefination(solid, AppurtenancePropertyName, ta);
+            AddPropertiesToAppurtenancesolid(Appurtenance, network, solid, ta);
+        }
+
+        public static void AddFittingSolidsInDrawing(PressureFitting fitting, PressurePipeNetwork network, Solid3d SolidBody, Transaction ta)
+        {
+            Solid3d solid = NetworkSolids.AddSolidToModelSpace(SolidBody, ta);
+            ApplyPropertySetDefination(solid, FittingPropertyName, ta);
+            AddPropertiesTofittingsolid(fitting, network, solid, ta);
+        }
+
+        public static void AddPipeSolidsInDrawing(PressurePipe pipe, PressurePipeNetwork network, Solid3d SolidBody, Transaction ta)
+        {
+            Solid3d solid = NetworkSolids.AddSolidToModelSpace(SolidBody, ta);
+            ApplyPropertySetDefination(solid, PressurePipePropertyName, ta);
+            AddPropertiesToPipesolid(pipe, network, solid, ta);
+        }
+
         // ------------- USE FULL UTIL FUNCTIONS BELOW ------------ //
 
         /// <summary>

@@ -485,7 +485,7 @@ namespace CPIXML.Model.Common
                         PropList.Add(new property
                         {
                             name = "cpiExtID",
-                            datatype = xsType.Item7,
+                            datatype = xsType.String,
                             Text = values.ToArray(),
                             refID = obj.CpiObjectID.ToString(),
                         });
@@ -507,7 +507,7 @@ namespace CPIXML.Model.Common
                     {
                         var values = new List<string>();
                         values.Add(insaideobject.Value);
-                        prop.datatype = xsType.Item7;
+                        prop.datatype = xsType.String;
                         prop.Text = values.ToArray();
                         prop.refID = obj.CpiObjectID.ToString();
                         PropList.Add(prop);
@@ -520,7 +520,7 @@ namespace CPIXML.Model.Common
                         values.Add(insaideobject.ValueDouble.ToString(CultureInfo.InvariantCulture));
                         prop.Text = values.ToArray();
                         prop.unit = insaideobject.Unit;
-                        prop.datatype = xsType.Item5;
+                        prop.datatype = xsType.Decimal;
                         prop.refID = obj.CpiObjectID.ToString();
                         PropList.Add(prop);
                     }
@@ -529,7 +529,7 @@ namespace CPIXML.Model.Common
                         var values = new List<string>();
                         values.Add(insaideobject.ValueLong.ToString(CultureInfo.InvariantCulture));
                         prop.Text = values.ToArray();
-                        prop.datatype = xsType.Item6;
+                        prop.datatype = xsType.Integer;
                         prop.refID = obj.CpiObjectID.ToString();
                         PropList.Add(prop);
                     }

@@ -81,6 +81,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal Database OwnerDatabase { get; set; }
         internal Handle OwnHandle { get; set; }
         public ObjectId ObjectId => OwnerDatabase == null ? ObjectId.Null : new ObjectId(this);
+        public Handle Handle => OwnHandle;
         public ObjectId OwnerId { get; internal set; }
         public Database Database => OwnerDatabase;
         public bool IsErased { get; private set; }
@@ -91,6 +92,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public void Erase() { IsErased = true; }
         public void Dispose() { }
+
+        /// <summary>
+        /// Objects owned by this one that live in its drawing too (polyline vertices, attribute
+        /// references); they join the drawing with their owner.
+        /// </summary>
+        internal virtual IEnumerable<DBObject> SubObjects() => Enumerable.Empty<DBObject>();
 
         /// <summary>A copy of the object that belongs to no drawing yet.</summary>
         public override object Clone()
@@ -124,14 +131,17 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         /// <summary>Breaks the entity into simpler entities; entities with no simpler form add nothing.</summary>
         public virtual void Explode(DBObjectCollection entitySet) { }
+
+        /// <summary>Moves the entity's geometry by the offset (block references place copies of their block this way).</summary>
+        internal virtual void MoveBy(Vector3d offset) { }
     }
 
     /// <summary>A curve: the classes below it compute these members from their own geometry.</summary>
     public abstract class Curve : Entity
     {
-        public virtual Point3d StartPoint => GetPointAtDist(0);
-        public virtual Point3d EndPoint => GetPointAtDist(Length);
-        public virtual bool Closed => StartPoint == EndPoint;
+        public virtual Point3d StartPoint { get => GetPointAtDist(0); set => throw new Runtime.Exception(ErrorStatus.NotApplicable); }
+        public virtual Point3d EndPoint { get => GetPointAtDist(Length); set => throw new Runtime.Exception(ErrorStatus.NotApplicable); }
+        public virtual bool Closed { get => StartPoint == EndPoint; set => throw new Runtime.Exception(ErrorStatus.NotApplicable); }
         public abstract double Length { get; }
         public virtual double Area => 0;
 
@@ -257,6 +267,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 value.OwnerDatabase = this;
                 value.OwnHandle = new Handle(nextHandle++);
                 objects.Add(value);
+                foreach (var sub in value.SubObjects())
+                {
+                    AddObject(sub);
+                    sub.OwnerId = value.ObjectId;
+                }
             }
             return value.ObjectId;
         }

@@ -53,6 +53,8 @@ namespace Autodesk.AutoCAD.Geometry
         public Vector3d CrossProduct(Vector3d v) => new Vector3d(Y * v.Z - Z * v.Y, Z * v.X - X * v.Z, X * v.Y - Y * v.X);
         public static Vector3d operator *(Vector3d v, double f) => new Vector3d(v.X * f, v.Y * f, v.Z * f);
         public static Vector3d operator +(Vector3d a, Vector3d b) => new Vector3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
+        public static Vector3d operator -(Vector3d a, Vector3d b) => new Vector3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
+        public static Vector3d operator -(Vector3d v) => new Vector3d(-v.X, -v.Y, -v.Z);
 
         /// <summary>
         /// The angle of this vector, projected on the plane, measured counter-clockwise about the
@@ -93,5 +95,45 @@ namespace Autodesk.AutoCAD.Geometry
         public int Add(Point3d value) { points.Add(value); return points.Count - 1; }
         public bool Contains(Point3d value) => points.Contains(value);
         public IEnumerator GetEnumerator() => points.GetEnumerator();
+    }
+
+    /// <summary>
+    /// A circular arc in space: its angles are measured counter-clockwise about Normal from
+    /// ReferenceVector.
+    /// </summary>
+    public class CircularArc3d
+    {
+        public CircularArc3d(Point3d center, Vector3d normal, Vector3d referenceVector, double radius, double startAngle, double endAngle)
+        {
+            Center = center;
+            Normal = normal.GetNormal();
+            ReferenceVector = referenceVector.GetNormal();
+            Radius = radius;
+            StartAngle = startAngle;
+            EndAngle = endAngle;
+        }
+
+        public Point3d Center { get; }
+        public Vector3d Normal { get; }
+        public Vector3d ReferenceVector { get; }
+        public double Radius { get; }
+        public double StartAngle { get; }
+        public double EndAngle { get; }
+        public Point3d StartPoint => PointAt(StartAngle);
+        public Point3d EndPoint => PointAt(EndAngle);
+
+        private Point3d PointAt(double angle) =>
+            Center + ReferenceVector * (Radius * Math.Cos(angle)) + Normal.CrossProduct(ReferenceVector) * (Radius * Math.Sin(angle));
+    }
+
+    public class DoubleCollection : IEnumerable
+    {
+        private readonly List<double> values = new List<double>();
+        public DoubleCollection() { }
+        public DoubleCollection(double[] values) { this.values.AddRange(values); }
+        public int Count => values.Count;
+        public double this[int index] => values[index];
+        public int Add(double value) { values.Add(value); return values.Count - 1; }
+        public IEnumerator GetEnumerator() => values.GetEnumerator();
     }
 }
