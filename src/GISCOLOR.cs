@@ -91,24 +91,14 @@ public class GISCOLOR
     }
 
     /// <summary>
-    /// A MapGuide colour, hex ARGB ("FF00FF00" is opaque green; six digits are opaque RGB), as a
-    /// WPF colour; anything else gives the fallback.
+    /// A MapGuide colour, hex ARGB ("FF00FF00" is opaque green), as a WPF colour; anything else
+    /// gives the fallback.
     /// </summary>
     private static Color ToColor(string argb, Color fallback)
     {
-        string hex = argb?.Trim();
-        if (hex != null && hex.StartsWith("0x", StringComparison.OrdinalIgnoreCase))
-        {
-            hex = hex.Substring(2);
-        }
-        if (hex == null || (hex.Length != 8 && hex.Length != 6)
-            || !uint.TryParse(hex, NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out uint value))
+        if (!uint.TryParse(argb, NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out uint value))
         {
             return fallback;
-        }
-        if (hex.Length == 6)
-        {
-            value |= 0xFF000000;
         }
         return Color.FromArgb((byte)(value >> 24), (byte)(value >> 16), (byte)(value >> 8), (byte)value);
     }

@@ -298,10 +298,10 @@ namespace CPIXML.Model
                                             // The member index i is added to the hash input, so
                                             // members of one feature get distinct names.
                                             CpiObject cpiObject = new CpiObject(CpiId.GetId(), Math.Abs($"{data.LayerName}.{id}.{i}".GetHashCode()).ToString());
-                                            // Properties are read from the whole feature while
-                                            // vertices come from the member, so all members carry
-                                            // the same attributes.
-                                            GISInformation.GetGeometryInformation(geometry).SetCpiProperties(cpiObject, PropertyNames, reader, model);
+                                            // Attributes are read from the feature while vertices
+                                            // come from the member, so all members carry the same
+                                            // attributes.
+                                            GISInformation.GetGeometryInformation(subGeometry).SetCpiProperties(cpiObject, PropertyNames, reader, model);
                                             List<Point3dCollection> CpiVertices = GISInformation.GetGeometryInformation(subGeometry).GetVertices(cpiObject, model, Family).First();
                                             cpiObject.IsClosed = GISInformation.GetGeometryInformation(subGeometry).GetIsclosed();
 
@@ -326,7 +326,7 @@ namespace CPIXML.Model
                                             MgGeometry subGeometry = multipolygon.GetPolygon((int)i);
 
                                             CpiObject cpiObject = new CpiObject(CpiId.GetId(), Math.Abs($"{data.LayerName}.{id}.{i}".GetHashCode()).ToString());
-                                            GISInformation.GetGeometryInformation(geometry).SetCpiProperties(cpiObject, PropertyNames, reader, model);
+                                            GISInformation.GetGeometryInformation(subGeometry).SetCpiProperties(cpiObject, PropertyNames, reader, model);
                                             List<Point3dCollection> CpiVertices = GISInformation.GetGeometryInformation(subGeometry).GetVertices(cpiObject, model, Family).First();
                                             cpiObject.IsClosed = GISInformation.GetGeometryInformation(subGeometry).GetIsclosed();
 
