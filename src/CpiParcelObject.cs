@@ -53,7 +53,7 @@ namespace CPIXML.Model
                 new C3DSolidProperties(){Name="cpixml_c3d_parcel_description",Value=ParcelToExport.Description},
                 new C3DSolidProperties(){Name="cpixml_c3d_parcel_site",Value=ParcelToExport.SiteName},
                 new C3DSolidProperties(){Name="cpixml_c3d_parcel_area_2D",ValueDouble=ParcelToExport.Area,Unit="m2"},
-                new C3DSolidProperties(){Name="cpixml_c3d_parcel_perimeter_2D",ValueDouble=ParcelToExport.Length,Unit="m2"},
+                new C3DSolidProperties(){Name="cpixml_c3d_parcel_perimeter_2D",ValueDouble=ParcelToExport.Length,Unit="m"},
                 new C3DSolidProperties(){Name="cpixml_c3d_parcel_style",Value=ParcelToExport.Style},
                 new C3DSolidProperties(){Name="cpixml_c3d_parcel_layer",Value=ParcelToExport.LayerName}
             };

@@ -113,27 +113,6 @@ namespace Autodesk.Civil.DatabaseServices
             }
             return triangles;
         }
-
-        /// <summary>The elevation of the triangles at a plan point, or null off them.</summary>
-        internal static double? ElevationAt(List<Point3d[]> triangles, Point3d p)
-        {
-            foreach (var t in triangles)
-            {
-                double x1 = t[1].X - t[0].X, y1 = t[1].Y - t[0].Y, x2 = t[2].X - t[0].X, y2 = t[2].Y - t[0].Y;
-                var det = x1 * y2 - x2 * y1;
-                if (det == 0)
-                {
-                    continue;
-                }
-                double px = p.X - t[0].X, py = p.Y - t[0].Y;
-                double u = (px * y2 - x2 * py) / det, v = (x1 * py - px * y1) / det;
-                if (u >= -1e-9 && v >= -1e-9 && u + v <= 1 + 1e-9)
-                {
-                    return t[0].Z + u * (t[1].Z - t[0].Z) + v * (t[2].Z - t[0].Z);
-                }
-            }
-            return null;
-        }
     }
 
     /// <summary>One named value of a part's catalogue data.</summary>
@@ -231,7 +210,7 @@ namespace Autodesk.Civil.DatabaseServices
             var covers = new List<double>();
             foreach (var point in parameters.Select(s => start + (end - start) * s))
             {
-                var elevation = ElevationAt(triangles, point);
+                var elevation = Tin.ElevationAt(triangles, point);
                 if (elevation.HasValue)
                 {
                     covers.Add(elevation.Value - (point.Z + OuterDiameter / 2));
