@@ -254,7 +254,7 @@ namespace CPIXML.Model
             else
             {
                 cpiobject.Properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_pipe_innerwidth", ValueDouble = pipe.InnerDiameterOrWidth, Unit = "m" });
-                cpiobject.Properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_pipe_innerheight", ValueDouble = pipe.OuterDiameterOrWidth, Unit = "m" });
+                cpiobject.Properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_pipe_innerheight", ValueDouble = pipe.InnerHeight, Unit = "m" });
             }
             cpiobject.Properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_pipe_wallthickness", ValueDouble = pipe.WallThickness, Unit = "m" });
         }

@@ -352,12 +352,10 @@ namespace CPIXML.Model
                 Value = part.StyleName
             });
 
-            // This key receives the part's own name, the same value as the "_name" property above,
-            // not the network's name.
             cpiobject.Properties.Add(new C3DSolidProperties()
             {
                 Name = "cpixml_c3d_" + PressurePartTypename + "_networkname",
-                Value = part.Name
+                Value = part.NetworkName
             });
             cpiobject.Properties.Add(new C3DSolidProperties()
             {

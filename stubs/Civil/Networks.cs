@@ -99,6 +99,9 @@ namespace Autodesk.Civil.DatabaseServices
         public override Point3d EndPoint => end;
         public SweptShapeType CrossSectionalShape { get; set; } = SweptShapeType.Circular;
         public double InnerDiameterOrWidth { get; set; }
+
+        /// <summary>The inner height of a non-circular section, as the caller sets it.</summary>
+        public double InnerHeight { get; set; }
         public double OuterDiameterOrWidth => InnerDiameterOrWidth + 2 * WallThickness;
         public ObjectId StartStructureId { get; private set; }
         public ObjectId EndStructureId { get; private set; }
