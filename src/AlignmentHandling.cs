@@ -108,43 +108,24 @@ namespace CPIXML.Model
                         SetPropertiesAlignment(AlignmentNameContainer, al);
 
 
-                        // Explode writes into a new collection. Only pieces on the alignment's own
-                        // layer are exploded a second time, and those results decide how many
-                        // entity objects are written.
-                        var oc = new Autodesk.AutoCAD.DatabaseServices.DBObjectCollection();
-                        al.Explode(oc);
-                        var oc2 = new Autodesk.AutoCAD.DatabaseServices.DBObjectCollection();
-                        foreach (var item in oc)
+                        // The whole alignment is sampled once and written as one entity object.
+                        Autodesk.AutoCAD.Geometry.Point3dCollection pts = new Autodesk.AutoCAD.Geometry.Point3dCollection();
+                        // A failure while sampling leaves the empty collection in place, and
+                        // the empty check below then skips the object.
+                        try
                         {
-                            var enti = (Autodesk.AutoCAD.DatabaseServices.Entity)item;
-                            if (enti.Layer == al.Layer) {
-                                enti.Explode(oc2);
-                            }
+                            pts =
+                                new AlignmentHelper(alignment.ObjectId, model.AlignmentArcInterval).Vertices;
                         }
-                        // Numbering starts at 1 and only advances for written objects, so suffixes
-                        // stay consecutive when a piece is skipped.
-                        int count = 1;
-                        foreach (var rebar in oc2)
+                        catch 
                         {
+                        }
 
-                            Autodesk.AutoCAD.Geometry.Point3dCollection pts = new Autodesk.AutoCAD.Geometry.Point3dCollection();
-                            // A failure while sampling leaves the empty collection in place, and
-                            // the empty check below then skips this entry.
-                            try
-                            {
-                                pts =
-                                    new AlignmentHelper(alignment.ObjectId, model.AlignmentArcInterval).Vertices;
-                            }
-                            catch 
-                            {
-                            }
-
-                            if (pts == null) continue;
-                            if (pts.Count == 0) continue;
-
-                            // Each object name extends the container key, e.g.
+                        if (pts != null && pts.Count > 0)
+                        {
+                            // The object name extends the container key, e.g.
                             // "Road.dwg::A1_12345_entity_1".
-                            string name = autodeskSolidName + "_entity_" + count.ToString();
+                            string name = autodeskSolidName + "_entity_1";
                             var cpiObj = new CpiObject(CpiId.GetId(), name);
                             cpiObj.objectType = CpiObjectType.Alignments;
                             cpiObj.IsClosed = false;
@@ -158,8 +139,6 @@ namespace CPIXML.Model
                             cpiObj.SetLayerInfo(al.LayerId, al.BlockId, ta, al.Color);
 
                             AlignmentNameContainer.Objects.Add(cpiObj);
-
-                            count++;
                         }
                         listofAlignments.Add(AlignmentNameContainer);
 

@@ -192,7 +192,7 @@ namespace CPIXML.Model
                                 cccc.Name = Solid.RegionName;
                                 CorridorContainer.Where(n => n.Name == Solid.CorridorName).FirstOrDefault().SubContainers.Add(cccc);
                             }
-                            else if (!CorridorContainer.Where(n => n.Name == Solid.CorridorName).FirstOrDefault().SubContainers.Where(s => s.Name == Solid.SegmentStartStation + "-" + Solid.SegmentEndStation).Any())
+                            else if (!string.IsNullOrEmpty(Solid.SegmentEndStation) && !CorridorContainer.Where(n => n.Name == Solid.CorridorName).FirstOrDefault().SubContainers.Where(s => s.Name == Solid.SegmentStartStation + "-" + Solid.SegmentEndStation).Any())
                             {
                                 CpiContainer cccc = new CpiContainer(CpiId.GetId(), cpiId + "_" + Solid.SegmentStartStation + "-" + Solid.SegmentEndStation);
                                 cccc.Name = Solid.SegmentStartStation + "-" + Solid.SegmentEndStation;

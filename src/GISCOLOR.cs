@@ -22,8 +22,8 @@ public class GISCOLOR
     /// Reads the colours from the layer's definition: Fill from the first area style's fill
     /// (AreaSymbolization2D/Fill ForegroundColor), Line from the first line style
     /// (LineSymbolization2D Color), Point from the first point style's mark fill
-    /// (PointSymbolization2D/Mark/Fill ForegroundColor). A part the definition lacks, or cannot
-    /// be read, keeps the default colour.
+    /// (PointSymbolization2D/Mark/Fill ForegroundColor), which is also the Fill of a layer without
+    /// an area fill. A part the definition lacks, or cannot be read, keeps the default colour.
     /// </summary>
     public GISCOLOR(MgLayerBase layer)
     {
@@ -46,6 +46,12 @@ public class GISCOLOR
         if (mark?.Fill != null)
         {
             Point = ToColor(mark.Fill.ForegroundColor, Point);
+            // Points take their material from Fill, so a layer without an area fill gives them
+            // the mark's fill colour there too.
+            if (fill == null)
+            {
+                Fill = Point;
+            }
         }
     }
 

@@ -318,8 +318,6 @@ namespace CPIXML.Model
                                     }
                                     else if (geometry.GeometryType == 6)
                                     {
-                                        // Unlike the other branches, this one does not call
-                                        // CpiObjectTransformation on its objects.
                                         var multipolygon = (MgMultiPolygon)geometry;
                                         for (var i = 0; i < multipolygon.GetCount(); i++)
                                         {
@@ -332,6 +330,7 @@ namespace CPIXML.Model
 
                                             cpiObject.CpiObjectName = data.LayerName + cpiObject.CpiObjectID;
                                             cpiObject.VertixofEachFace = CpiVertices;
+                                            cpiObject.CpiObjectTransformation(model);
                                             // Add Lineinformation
                                             cpiObject.C3DLayerInfo = new C3DLayerInfo { Name = layer.Name + "_Fill", Red = color.Fill.R.ToString(), Green = color.Fill.G.ToString(), Blue = color.Fill.B.ToString() };
                                             subCpicontainers.Where(c => c.Name == data.LayerName).First().Objects.Add(cpiObject);

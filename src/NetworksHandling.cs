@@ -244,8 +244,8 @@ namespace CPIXML.Model
             cpiobject.Properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_pipe_length_middle_middle", ValueDouble = pipe.Length3DCenterToCenter, Unit = "m" });
             cpiobject.Properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_pipe_length_structure_structure", ValueDouble = pipe.Length3DToInsideEdge, Unit = "m" });
             cpiobject.Properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_pipe_crosssectionalshape", Value = pipe.CrossSectionalShape.ToString() });
-            // Only a circular section reports inner and outer diameter. Other shapes report width
-            // and height, and the height is taken from OuterDiameterOrWidth.
+            // Only a circular section reports inner and outer diameter. Other shapes report inner
+            // width and inner height.
             if (pipe.CrossSectionalShape == SweptShapeType.Circular)
             {
                 cpiobject.Properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_pipe_innerdiameter", ValueDouble = pipe.InnerDiameterOrWidth, Unit = "m" });

@@ -85,6 +85,17 @@ namespace CPIXML.Model
 
                 foreach (var parcel in model.Parcels)
                 {
+                    // Parcels whose family member, matched by site name and parcel name, is set
+                    // not to export are skipped.
+                    if (model.Families_Parcel.Where(f => f.Name == parcel.SiteName)
+                        .First()
+                        .Members.Where(f => f.Name == parcel.Name)
+                        .First()
+                        .Export == false)
+                    {
+                        continue;
+                    }
+
                     // The subcontainer is added to the list before the boundary type is checked,
                     // so a parcel that is skipped below still leaves an empty subcontainer behind.
                     CpiContainer subcontainer = new CpiContainer(CpiId.GetId(), containername + "_" + parcel.Name);
@@ -113,6 +124,7 @@ namespace CPIXML.Model
                     // A parcel is exported as a single face holding its whole boundary outline.
                     PolylineCollection.Add(VertexCollection);
                     c3dobject.VertixofEachFace = new List<Point3dCollection>(PolylineCollection);
+                    c3dobject.IsClosed = civilParcel.BaseCurve.Closed;
                     c3dobject.CpiObjectTransformation(model);
                     parcel.Length = CpiParcelObject.GetLength();
                     // The point count passed here is the number of exported vertices, not the

@@ -150,17 +150,15 @@ namespace CPIXML.Model
         {
             CpiContainer treecontainer = new CpiContainer(CpiId.GetId(), externalId + "_tree");
             treecontainer.Name = Point.Name;
-            treecontainer.SetDBDBIMKeyProperty(Point.ObjectId, treecontainer);
             treecontainer.IsComposite = true;
 
             /* get properties from civil object and apply to container */
-            var dbobj = ta.GetObject(Point.ObjectId, OpenMode.ForRead);
-            // A throwaway object is used only to gather the point's properties so they can be
-            // moved onto the container.
+            // A throwaway object is used only to gather the point's properties (property sets
+            // included) so they can be moved onto the container.
             var dummy = new CpiObject(1, "test");
             PointInformation.GetPointInfortamtion(Point).SetCpiPointProperties(dummy, ta);
-            CivilHelper.SetExtendedDataProperties(dbobj, dummy.Properties, ta);
             treecontainer.Properties = dummy.Properties;
+            treecontainer.SetDBDBIMKeyProperty(Point.ObjectId, treecontainer);
 
             // Only the first two face lists are used; any further ones are ignored.
             int i = 0; // for assigning layer to tree top and base

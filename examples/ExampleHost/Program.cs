@@ -15,6 +15,7 @@ using Autodesk.Civil.DatabaseServices;
 
 internal static class Program
 {
+    [STAThread]
     private static int Main(string[] args)
     {
         var path = Path.GetFullPath(args.Length > 0 ? args[0] : "Example Site.dwg");

@@ -262,6 +262,12 @@ namespace CPIXML.Model.Export
                     GisSizeVisibility = "Visible";
                 }
 
+                // As for blocks, the global GIS point type overwrites every GIS family's own choice.
+                foreach (CpiFamily cpiFamily in this.Families_GIS)
+                {
+                    cpiFamily.SelectedvalueGIS = this.GisPointType;
+                }
+
                 // GisSizeVisibility is a plain auto-property that raises nothing, so its change is
                 // announced here by name. Without this line the bound size field does not update.
                 // The "Hidden" and "Visible" strings rely on WPF converting them to Visibility
@@ -313,6 +319,15 @@ namespace CPIXML.Model.Export
             set
             {
                 _gisPointSize = value;
+                // The constructor sets the size before the families exist; later changes reach
+                // every GIS family, whose size the exporters read.
+                if (this.Families_GIS != null)
+                {
+                    foreach (CpiFamily cpiFamily in this.Families_GIS)
+                    {
+                        cpiFamily.TextBoxValueGIS = value;
+                    }
+                }
                 NotifyPropertyChanged();
             }
         }
@@ -326,6 +341,15 @@ namespace CPIXML.Model.Export
             set
             {
                 _blockPointSize = value;
+                // The constructor sets the size before the families exist; later changes reach
+                // every block family, whose size the exporters read.
+                if (this.Families_Block != null)
+                {
+                    foreach (CpiFamily cpiFamily in this.Families_Block)
+                    {
+                        cpiFamily.TextBoxValueBlock = value;
+                    }
+                }
                 NotifyPropertyChanged();
             }
         }

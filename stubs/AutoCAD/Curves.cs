@@ -757,6 +757,20 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
         }
 
+        /// <summary>The area the vertices enclose (closed by a straight line), measured in their plane.</summary>
+        public override double Area
+        {
+            get
+            {
+                var sum = new Vector3d(0, 0, 0);
+                for (int i = 0; i < vertices.Count; i++)
+                {
+                    sum += (vertices[i].Position - Point3d.Origin).CrossProduct(vertices[(i + 1) % vertices.Count].Position - Point3d.Origin);
+                }
+                return sum.Length / 2;
+            }
+        }
+
         public override Point3d GetPointAtDist(double value)
         {
             CheckDistance(value, Length);

@@ -116,8 +116,18 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private string layer = "0";
         public string Layer { get => layer; set => layer = value; }
 
+        /// <summary>The drawing whose layers a copy (an exploded piece) names: a copy keeps its original's layer.</summary>
+        private Database layerDatabase;
+
         /// <summary>The layer of the drawing whose name is this entity's Layer.</summary>
-        public ObjectId LayerId => OwnerDatabase == null ? ObjectId.Null : OwnerDatabase.GetLayerId(Layer);
+        public ObjectId LayerId => (OwnerDatabase ?? layerDatabase) == null ? ObjectId.Null : (OwnerDatabase ?? layerDatabase).GetLayerId(Layer);
+
+        public override object Clone()
+        {
+            var copy = (Entity)base.Clone();
+            copy.layerDatabase = OwnerDatabase ?? layerDatabase;
+            return copy;
+        }
 
         /// <summary>The block table record (model space) that owns the entity.</summary>
         public ObjectId BlockId => OwnerId;
