@@ -36,7 +36,7 @@ namespace CPIXML.Model
                         Type = ExportableBlockType.None,
                     });
                 }
-            });
+            }, false, false, false);
             return blocks;
         }
 
@@ -119,7 +119,7 @@ namespace CPIXML.Model
                 {
                     cpicontainerfile.Add(rootcontainer);
                 }
-            });
+            }, false, false, false);
         }
 
         /// <summary>

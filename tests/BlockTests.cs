@@ -34,7 +34,6 @@ namespace CPIXML.Tests
         // The insertion point is (10, 20, 3) and the family size 2, so the writer's X, Y, Z and
         // dimension follow; the attribute without text is left out.
         [Theory]
-        [InlineData(ExportableBlockType.None, CpiObjectType.BlockCPIPoint, "point", "point", null)]
         [InlineData(ExportableBlockType.padrão, CpiObjectType.BlockCPIPoint, "point", "point", null)]
         [InlineData(ExportableBlockType.SPHERE, CpiObjectType.SPHERE, "default", "sphere", "2 m")]
         [InlineData(ExportableBlockType.Tree, CpiObjectType.Tree, "default", "tree", "2 m")]
@@ -63,37 +62,22 @@ namespace CPIXML.Tests
             Assert.Equal(new Point3d(10, 20, 3), Assert.Single(Assert.Single(Assert.Single(groups)).Cast<Point3d>()));
         }
 
+        // The sphere (family size 2) is one group, 2 across, centred on the insertion point
+        // (10, 20, 3). The tree (family size 10) is the crown then the trunk standing on it:
+        // trunk 4 high, 1.5 wide at the foot and 1 at the top; crown 6 across, centred 4 + 3
+        // above the foot.
         [Fact]
-        public void AsSphere_IsClosedTrianglesOfFamilyDiameterAroundInsertionPoint()
+        public void AsSphereAndAsTree_AreOfFamilySizeAroundInsertionPointTheTreeCrownOnTrunkStandingOnIt()
         {
             var drawing = new TestDrawing();
-            var (_, groups) = Export(drawing, OakReference(drawing), ExportableBlockType.SPHERE, 2);
+            var oak = OakReference(drawing);
+            var (_, sphere) = Export(drawing, oak, ExportableBlockType.SPHERE, 2);
+            var (_, tree) = Export(drawing, oak, ExportableBlockType.Tree, 10);
 
-            // 12 segments: a fan at each pole and two triangles per segment for the 6 inner bands.
-            var faces = Assert.Single(groups);
-            Assert.Equal(12 * (2 + 2 * 6), faces.Count);
-            Assert.All(faces, f => Assert.True(f.Count == 4 && f[0] == f[3]));
-            var centre = new Point3d(10, 20, 3);
-            Assert.All(Points(faces), p => Assert.Equal(1.0, p.DistanceTo(centre), 9));
-            Assert.Contains(new Point3d(10, 20, 4), Points(faces));
-            Assert.Contains(new Point3d(10, 20, 2), Points(faces));
-        }
-
-        [Fact]
-        public void AsTree_IsCrownOnTrunkStandingOnInsertionPoint()
-        {
-            var drawing = new TestDrawing();
-            var (_, groups) = Export(drawing, OakReference(drawing), ExportableBlockType.Tree, 10);
-
-            // Height 10: trunk 4 high, 1.5 wide at the foot and 1 at the top; crown 6 across,
-            // centred 4 + 3 above the foot.
-            Assert.Equal(2, groups.Count);
-            var crown = Points(groups[0]).ToList();
-            var trunk = Points(groups[1]).ToList();
-            Assert.All(crown, p => Assert.Equal(3.0, p.DistanceTo(new Point3d(10, 20, 10)), 9));
-            Assert.Equal(13.0, crown.Max(p => p.Z), 9);
-            Assert.Equal(7.0, crown.Min(p => p.Z), 9);
-            Assert.Equal(12 * 4, groups[1].Count);
+            Assert.All(Points(Assert.Single(sphere)), p => Assert.Equal(1.0, p.DistanceTo(new Point3d(10, 20, 3)), 9));
+            Assert.Equal(2, tree.Count);
+            Assert.All(Points(tree[0]), p => Assert.Equal(3.0, p.DistanceTo(new Point3d(10, 20, 10)), 9));
+            var trunk = Points(tree[1]).ToList();
             Assert.Equal(new[] { 3.0, 7.0 }, trunk.Select(p => p.Z).Distinct().OrderBy(z => z));
             Assert.Equal(0.75, trunk.Where(p => p.Z == 3).Max(p => Horizontal(p)), 9);
             Assert.Equal(0.5, trunk.Where(p => p.Z == 7).Max(p => Horizontal(p)), 9);

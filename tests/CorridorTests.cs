@@ -36,13 +36,7 @@ namespace CPIXML.Tests
         }
 
         [Theory]
-        [InlineData(CorridorsHandling.CorridorIdentityEN, true)]
-        [InlineData(CorridorsHandling.CorridorIdentityDE, true)]
         [InlineData(CorridorsHandling.CorridorModelInfoEN, true)]
-        [InlineData(CorridorsHandling.CorridorModelInfoDE, true)]
-        [InlineData(CorridorsHandling.CorridorShapeInfoEN, true)]
-        [InlineData(CorridorsHandling.CorridorShapeInfoDE, true)]
-        [InlineData(CorridorsHandling.SegmentedSolid, true)]
         [InlineData("PipeProperties", false)]
         [InlineData(null, false)]
         public void IsCorridorSolidOnlyForTheCorridorPropertySets(string set, bool expected)

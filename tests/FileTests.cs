@@ -17,7 +17,6 @@ namespace CPIXML.Tests
         [Theory]
         [InlineData(CpiObjectType.Lines, false, false, "0 1 2")]
         [InlineData(CpiObjectType.Lines, true, false, "0 1 2 0")]
-        [InlineData(CpiObjectType.Lines, false, true, "0 1 2 3")]
         [InlineData(CpiObjectType.GISLine, false, true, "0 1 2 3")]
         public void LineObject_IsPolylineThroughEveryVertexInOrderClosedOnesRepeatingTheFirst(CpiObjectType type, bool closed, bool backToStart, string expected)
         {

@@ -26,19 +26,12 @@ namespace CPIXML.Tests
         }
 
         [Fact]
-        public void ParcelBoundaryIsItsVerticesFlatAtZeroAndItsLengthThePerimeter()
+        public void ParcelBoundaryIsItsVerticesFlatAtZeroAndItsLengthThePerimeterAndItsPropertiesCarryNameSiteAreaAndPerimeter()
         {
-            var (vertices, length, _) = ExportLot();
+            var (vertices, length, properties) = ExportLot();
 
             Assert.Equal(new[] { "(0,0,0)", "(20,0,0)", "(20,10,0)", "(0,10,0)" }, vertices);
             Assert.Equal(60, length, 9);
-        }
-
-        [Fact]
-        public void ParcelPropertiesCarryNameSiteAreaAndPerimeter()
-        {
-            var (_, _, properties) = ExportLot();
-
             Assert.Equal(new[]
             {
                 "cpiComponentType=line", "cpixml_c3d_ComponentType=parcel", "cpixml_c3d_parcel_pointcount=4",

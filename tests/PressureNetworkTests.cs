@@ -88,7 +88,7 @@ namespace CPIXML.Tests
         }
 
         [Fact]
-        public void PipePropertiesGiveItsEndsSizesStationsAndCover()
+        public void PipePropertiesGiveItsNetworkNameEndsSizesStationsAndCover()
         {
             var drawing = new TestDrawing();
             var pipe = Water(drawing).Pipe;
@@ -98,6 +98,7 @@ namespace CPIXML.Tests
             double Value(string name) => properties["cpixml_c3d_PressurePipe_" + name].ValueDouble;
             Assert.Equal("PressurePipe", properties["cpixml_c3d_ComponentType"].Value);
             Assert.Equal("PressurePipe 1", properties["cpixml_c3d_PressurePipe_name"].Value);
+            Assert.Equal("Water", properties["cpixml_c3d_PressurePipe_networkname"].Value);
             Assert.Equal("Main pipe", properties["cpixml_c3d_PressurePipe_description"].Value);
             Assert.Equal("Pressure", properties["cpixml_c3d_PressurePipe_stylename"].Value);
             Assert.Equal("PVC", properties["cpixml_c3d_PressurePipe_material"].Value);
@@ -141,17 +142,6 @@ namespace CPIXML.Tests
                 }
                 return 0;
             });
-        }
-
-        [Fact]
-        public void PartNetworkNamePropertyHoldsTheNetworksName()
-        {
-            var drawing = new TestDrawing();
-            var pipe = Water(drawing).Pipe;
-
-            var properties = drawing.Read(tr => CpiProperties(CpiObjectType.PressurePipe, pipe));
-
-            Assert.Equal("Water", properties["cpixml_c3d_PressurePipe_networkname"].Value);
         }
 
         [Fact]

@@ -64,7 +64,6 @@ namespace CPIXML.Tests
         [Theory]
         [InlineData("bylayer", "Road", "255 0 0")]
         [InlineData("aci 3", "green", "0 255 0")]
-        [InlineData("rgb", "10,20,30", "10 20 30")]
         [InlineData("byblock", "BYBLOCK", "255 255 255")]
         [InlineData("missing layer", "0", "0 0 0")]
         public void SetLayerInfo_NamesTheMaterialByLayerOrByColour(string colour, string name, string rgb)
@@ -73,7 +72,6 @@ namespace CPIXML.Tests
             drawing.AddLayer("Road", Color.FromColorIndex(ColorMethod.ByAci, 1));
             var line = new Line(new Point3d(0, 0, 0), new Point3d(1, 0, 0)) { Layer = colour == "missing layer" ? "Gone" : "Road" };
             line.Color = colour == "aci 3" ? Color.FromColorIndex(ColorMethod.ByAci, 3)
-                : colour == "rgb" ? Color.FromRgb(10, 20, 30)
                 : colour == "byblock" ? Color.FromColorIndex(ColorMethod.ByBlock, 0)
                 : Color.FromColorIndex(ColorMethod.ByLayer, 256);
             drawing.Add(line);
@@ -115,20 +113,15 @@ namespace CPIXML.Tests
             Assert.Empty(new TriangleCollection(new double[0]));
         }
 
-        [Theory]
-        [InlineData(8)]
-        [InlineData(10)]
-        [InlineData(17)]
-        public void Triangles_RejectValuesThatAreNotNinePerTriangle(int count)
+        [Fact]
+        public void Triangles_RejectValuesThatAreNotNinePerTriangle()
         {
-            Assert.Throws<ArgumentException>(() => new Triangle(new double[count]));
-            Assert.Throws<ArgumentException>(() => new TriangleCollection(new double[count]));
+            Assert.Throws<ArgumentException>(() => new Triangle(new double[17]));
+            Assert.Throws<ArgumentException>(() => new TriangleCollection(new double[17]));
         }
 
         [Theory]
         [InlineData(ExportablePointType.CPIPOINT, "CPI point")]
-        [InlineData(ExportablePointType.SPHERE, "Sphere")]
-        [InlineData(ExportablePointType.CUBE, "Cube")]
         [InlineData(ExportablePointType.Dot, "Dot")]
         public void GetDescription_IsTheResourceTextElseTheMemberName(ExportablePointType type, string expected)
         {

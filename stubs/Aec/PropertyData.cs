@@ -3,7 +3,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Collections.Specialized;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using Autodesk.AutoCAD.DatabaseServices;
@@ -49,14 +48,8 @@ namespace Autodesk.Aec.PropertyData
 {
     public enum DataType
     {
-        Integer,
-        Real,
-        Text,
-        TrueFalse,
-        AutoIncrement,
-        AlphaIncrement,
-        List,
-        Graphic
+        Real = 1,
+        Text = 2
     }
 }
 
@@ -80,7 +73,6 @@ namespace Autodesk.Aec.PropertyData.DatabaseServices
     public class PropertyDefinitionCollection : IEnumerable<PropertyDefinition>
     {
         private readonly List<PropertyDefinition> items = new List<PropertyDefinition>();
-        public int Count => items.Count;
         public PropertyDefinition this[int index] => items[index];
         public int Add(PropertyDefinition value) { items.Add(value); return items.Count - 1; }
         internal int IndexOf(string name) => items.FindIndex(d => d.Name == name);
@@ -92,16 +84,6 @@ namespace Autodesk.Aec.PropertyData.DatabaseServices
     public class PropertySetDefinition : DictionaryRecord
     {
         public PropertyDefinitionCollection Definitions { get; } = new PropertyDefinitionCollection();
-        public bool AppliesToAll { get; set; } = true;
-
-        /// <summary>The class names the definition applies to (kept, not checked).</summary>
-        internal StringCollection AppliesToFilter { get; private set; } = new StringCollection();
-
-        public void SetAppliesToFilter(StringCollection appliesToFilter, bool appliesToAll)
-        {
-            AppliesToFilter = appliesToFilter;
-            AppliesToAll = appliesToAll;
-        }
 
         public void SetToStandard(Database database) { }
         public void SubSetDatabaseDefaults(Database database) { }

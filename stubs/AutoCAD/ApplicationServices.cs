@@ -1,7 +1,6 @@
 // Stand-in for the host: the AutoCAD application, its documents, command line and main window
 // (Autodesk.AutoCAD.ApplicationServices[.Core], .EditorInput, .Windows), written from the calls in src/.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
@@ -31,12 +30,9 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
     public class DocumentCollection
     {
-        private readonly List<Document> documents = new List<Document>();
         private Document active;
 
         internal DocumentCollection() { }
-
-        public int Count => documents.Count;
 
         /// <summary>The active document; setting it also makes its database the working database.</summary>
         public Document MdiActiveDocument
@@ -53,9 +49,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public Document Add(string templateFileName)
         {
             var database = new Database(true, true) { Filename = templateFileName };
-            var document = new Document(templateFileName, database);
-            documents.Add(document);
-            return document;
+            return new Document(templateFileName, database);
         }
     }
 }

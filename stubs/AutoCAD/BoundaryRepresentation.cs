@@ -8,7 +8,7 @@ using Autodesk.AutoCAD.Geometry;
 
 namespace Autodesk.AutoCAD.BoundaryRepresentation
 {
-    public enum Element2dShape { Default = 0, AllPolygons = 1, AllQuadrilaterals = 2, AllTriangles = 3 }
+    public enum Element2dShape { AllTriangles = 3 }
 
     /// <summary>The boundary representation of an entity.</summary>
     public class Brep : IDisposable
@@ -24,8 +24,6 @@ namespace Autodesk.AutoCAD.BoundaryRepresentation
     /// </summary>
     public class Mesh2dControl : IDisposable
     {
-        public uint MaxSubdivisions { get; set; }
-        public double MaxNodeSpacing { get; set; }
         public Element2dShape ElementShape { get; set; }
         public void Dispose() { }
     }

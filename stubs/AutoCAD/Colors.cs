@@ -3,7 +3,7 @@ using System;
 
 namespace Autodesk.AutoCAD.Colors
 {
-    public enum ColorMethod { ByBlock = 193, ByLayer = 192, ByColor = 194, ByAci = 195, None = 200 }
+    public enum ColorMethod { ByBlock = 193, ByLayer = 192, ByColor = 194, ByAci = 195 }
 
     /// <summary>A colour given by layer, by block, by AutoCAD colour index (ACI) or by RGB value.</summary>
     public sealed class Color
@@ -38,9 +38,6 @@ namespace Autodesk.AutoCAD.Colors
         public bool IsByAci => ColorMethod == ColorMethod.ByAci;
         public bool IsByColor => ColorMethod == ColorMethod.ByColor;
         public System.Drawing.Color ColorValue => rgb;
-        public byte Red => rgb.R;
-        public byte Green => rgb.G;
-        public byte Blue => rgb.B;
 
         /// <summary>The name AutoCAD shows: BYLAYER, BYBLOCK, a standard colour name, an index or "r,g,b".</summary>
         public string ColorNameForDisplay

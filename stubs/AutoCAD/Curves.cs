@@ -12,9 +12,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
 {
     public enum SegmentType { Line = 0, Arc = 1, Coincident = 2, Point = 3, Empty = 4 }
 
-    public enum Poly2dType { SimplePoly = 0, FitCurvePoly = 1, QuadSplinePoly = 2, CubicSplinePoly = 3 }
+    public enum Poly2dType { SimplePoly = 0 }
 
-    public enum Poly3dType { SimplePoly = 0, QuadSplinePoly = 1, CubicSplinePoly = 2 }
+    public enum Poly3dType { SimplePoly = 0 }
 
     /// <summary>Angle and extent helpers shared by the curves.</summary>
     internal static class CurveMath
@@ -259,8 +259,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return CurveMath.PointAlongChain(new[] { StartPoint, EndPoint }, value);
         }
 
-        public override double GetDistAtPoint(Point3d point) => CurveMath.DistAlongChain(new[] { StartPoint, EndPoint }, point);
-
         internal override IEnumerable<Point3d> ExtentPoints() => new[] { StartPoint, EndPoint };
 
         internal override void MoveBy(Vector3d offset)
@@ -317,18 +315,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return At(StartAngle + value / Radius);
         }
 
-        public override double GetDistAtPoint(Point3d point)
-        {
-            var (x, y) = Plane.ArbitraryAxes(Normal);
-            var v = point - Center;
-            var rel = CurveMath.Normalize(Math.Atan2(v.DotProduct(y), v.DotProduct(x)) - StartAngle);
-            if (rel > TotalAngle)
-            {
-                rel = rel - TotalAngle < CurveMath.TwoPi - rel ? TotalAngle : 0;
-            }
-            return rel * Radius;
-        }
-
         internal override IEnumerable<Point3d> ExtentPoints()
         {
             var (x, y) = Plane.ArbitraryAxes(Normal);
@@ -368,13 +354,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             CheckDistance(value, Length);
             return At(value / Radius);
-        }
-
-        public override double GetDistAtPoint(Point3d point)
-        {
-            var (x, y) = Plane.ArbitraryAxes(Normal);
-            var v = point - Center;
-            return CurveMath.Normalize(Math.Atan2(v.DotProduct(y), v.DotProduct(x))) * Radius;
         }
 
         internal override IEnumerable<Point3d> ExtentPoints()
@@ -446,30 +425,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return At(ParamAtDist(value));
         }
 
-        public override double GetDistAtPoint(Point3d point)
-        {
-            // Nearest sample, then a local refinement of the parameter.
-            double bestParam = startParam, best = double.MaxValue;
-            const int samples = 4 * Steps;
-            for (int i = 0; i <= samples; i++)
-            {
-                var p = startParam + sweep * i / samples;
-                var gap = At(p).DistanceTo(point);
-                if (gap < best)
-                {
-                    best = gap;
-                    bestParam = p;
-                }
-            }
-            double lo = Math.Max(startParam, bestParam - sweep / samples), hi = Math.Min(startParam + sweep, bestParam + sweep / samples);
-            for (int i = 0; i < 60; i++)
-            {
-                double m1 = lo + (hi - lo) / 3, m2 = hi - (hi - lo) / 3;
-                if (At(m1).DistanceTo(point) < At(m2).DistanceTo(point)) hi = m2; else lo = m1;
-            }
-            return DistAtParam((lo + hi) / 2);
-        }
-
         internal override IEnumerable<Point3d> ExtentPoints() => CurveMath.ConicExtremes(Center, MajorAxis, MinorAxis, startParam, sweep);
 
         internal override void MoveBy(Vector3d offset) { Center += offset; }
@@ -491,12 +446,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 sum += GaussWeights[k] * Speed(mid + half * GaussNodes[k]);
             }
             return sum * half;
-        }
-
-        private double DistAtParam(double param)
-        {
-            var i = Math.Max(0, Math.Min(Steps - 1, (int)((param - startParam) / sweep * Steps)));
-            return cumulative[i] + Integrate(ParamOfStep(i), param);
         }
 
         private double ParamAtDist(double dist)
@@ -524,8 +473,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             public Point2d Point;
             public double Bulge;
-            public double StartWidth;
-            public double EndWidth;
         }
 
         private List<PolylineVertex> vertices = new List<PolylineVertex>();
@@ -535,11 +482,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public int NumberOfVertices => vertices.Count;
         public double Elevation { get; set; }
-        public Vector3d Normal => Vector3d.ZAxis;
         public override bool Closed { get => closed; set => closed = value; }
 
         public void AddVertexAt(int index, Point2d pt, double bulge, double startWidth, double endWidth) =>
-            vertices.Insert(index, new PolylineVertex { Point = pt, Bulge = bulge, StartWidth = startWidth, EndWidth = endWidth });
+            vertices.Insert(index, new PolylineVertex { Point = pt, Bulge = bulge });
 
         public Point2d GetPoint2dAt(int value) => vertices[value].Point;
         public Point3d GetPoint3dAt(int value) => new Point3d(vertices[value].Point.X, vertices[value].Point.Y, Elevation);
@@ -578,14 +524,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public override double Length => SegmentChain.Length(Segments());
         public override double Area => SegmentChain.Area(Segments().ToList());
         public override Point3d GetPointAtDist(double value) => SegmentChain.PointAtDist(Segments().ToList(), value);
-        public override double GetDistAtPoint(Point3d point) => SegmentChain.DistAtPoint(Segments().ToList(), point);
 
         internal override IEnumerable<Point3d> ExtentPoints() =>
             vertices.Count == 1 ? new[] { GetPoint3dAt(0) } : Segments().SelectMany(s => s.ExtentPoints());
 
         internal override void MoveBy(Vector3d offset)
         {
-            vertices = vertices.Select(v => new PolylineVertex { Point = new Point2d(v.Point.X + offset.X, v.Point.Y + offset.Y), Bulge = v.Bulge, StartWidth = v.StartWidth, EndWidth = v.EndWidth }).ToList();
+            vertices = vertices.Select(v => new PolylineVertex { Point = new Point2d(v.Point.X + offset.X, v.Point.Y + offset.Y), Bulge = v.Bulge }).ToList();
             Elevation += offset.Z;
         }
 
@@ -607,20 +552,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
     /// <summary>A vertex of a Polyline2d; Position carries the polyline's elevation as Z.</summary>
     public class Vertex2d : Entity
     {
-        public Vertex2d(Point3d position, double bulge, double startWidth, double endWidth, double tangent)
+        public Vertex2d(Point3d position, double bulge)
         {
             Position = position;
             Bulge = bulge;
-            StartWidth = startWidth;
-            EndWidth = endWidth;
-            Tangent = tangent;
         }
 
         public Point3d Position { get; set; }
         public double Bulge { get; set; }
-        public double StartWidth { get; set; }
-        public double EndWidth { get; set; }
-        public double Tangent { get; set; }
 
         internal override IEnumerable<Point3d> ExtentPoints() => new[] { Position };
         internal override void MoveBy(Vector3d offset) { Position += offset; }
@@ -638,7 +577,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public Polyline2d(Poly2dType type, Point3dCollection vertices, double elevation, bool closed, double startWidth, double endWidth, DoubleCollection bulges)
         {
-            PolyType = type;
             this.elevation = elevation;
             this.closed = closed;
             this.vertices = new List<Vertex2d>();
@@ -646,11 +584,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
             {
                 var p = vertices[i];
                 var bulge = bulges != null && i < bulges.Count ? bulges[i] : 0;
-                this.vertices.Add(new Vertex2d(new Point3d(p.X, p.Y, elevation), bulge, startWidth, endWidth, 0));
+                this.vertices.Add(new Vertex2d(new Point3d(p.X, p.Y, elevation), bulge));
             }
         }
 
-        public Poly2dType PolyType { get; }
         public override bool Closed { get => closed; set => closed = value; }
 
         public double Elevation
@@ -671,7 +608,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public override double Length => SegmentChain.Length(Segments());
         public override double Area => SegmentChain.Area(Segments().ToList());
         public override Point3d GetPointAtDist(double value) => SegmentChain.PointAtDist(Segments().ToList(), value);
-        public override double GetDistAtPoint(Point3d point) => SegmentChain.DistAtPoint(Segments().ToList(), point);
 
         public IEnumerator GetEnumerator() => vertices.Select(v => (object)v.ObjectId).GetEnumerator();
 
@@ -729,7 +665,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public Polyline3d(Poly3dType type, Point3dCollection vertices, bool closed)
         {
-            PolyType = type;
             this.closed = closed;
             this.vertices = new List<PolylineVertex3d>();
             foreach (Point3d p in vertices)
@@ -738,7 +673,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
         }
 
-        public Poly3dType PolyType { get; }
         public override bool Closed { get => closed; set => closed = value; }
         public override Point3d StartPoint => vertices.Count == 0 ? Point3d.Origin : vertices[0].Position;
         public override Point3d EndPoint => vertices.Count == 0 ? Point3d.Origin : vertices[closed ? 0 : vertices.Count - 1].Position;
@@ -776,8 +710,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             CheckDistance(value, Length);
             return CurveMath.PointAlongChain(Chain(), value);
         }
-
-        public override double GetDistAtPoint(Point3d point) => CurveMath.DistAlongChain(Chain(), point);
 
         public IEnumerator GetEnumerator() => vertices.Select(v => (object)v.ObjectId).GetEnumerator();
 

@@ -11,7 +11,7 @@ using Autodesk.AutoCAD.Runtime;
 
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public enum OpenMode { ForRead = 0, ForWrite = 1, ForNotify = 2 }
+    public enum OpenMode { ForRead = 0, ForWrite = 1 }
 
     public enum FindFileHint { Default = 0 }
 
@@ -59,9 +59,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectIdCollection() { }
         public ObjectIdCollection(IEnumerable<ObjectId> values) { ids.AddRange(values); }
         public int Count => ids.Count;
-        public ObjectId this[int index] => ids[index];
         public int Add(ObjectId value) { ids.Add(value); return ids.Count - 1; }
-        public bool Contains(ObjectId value) => ids.Contains(value);
         public List<ObjectId>.Enumerator GetEnumerator() => ids.GetEnumerator();
         IEnumerator<ObjectId> IEnumerable<ObjectId>.GetEnumerator() => ids.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => ids.GetEnumerator();
@@ -70,8 +68,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class DBObjectCollection : IEnumerable
     {
         private readonly List<DBObject> items = new List<DBObject>();
-        public int Count => items.Count;
-        public DBObject this[int index] => items[index];
         public int Add(DBObject value) { items.Add(value); return items.Count - 1; }
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
@@ -85,7 +81,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId OwnerId { get; internal set; }
         public Database Database => OwnerDatabase;
         public bool IsErased { get; private set; }
-        public bool IsNewObject => OwnerDatabase == null;
 
         /// <summary>The COM (ActiveX) object of this object; the stand-in hands out the object itself.</summary>
         public virtual object AcadObject => this;
@@ -157,9 +152,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         /// <summary>The point at a distance along the curve; throws past either end.</summary>
         public abstract Point3d GetPointAtDist(double value);
-
-        /// <summary>The distance along the curve of the curve point nearest the given point.</summary>
-        public abstract double GetDistAtPoint(Point3d point);
 
         internal static void CheckDistance(double value, double length)
         {
@@ -301,7 +293,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private readonly Stack<Transaction> open = new Stack<Transaction>();
         internal TransactionManager(Database database) { this.database = database; }
         public Transaction TopTransaction => open.Count == 0 ? null : open.Peek();
-        public int NumberOfActiveTransactions => open.Count;
 
         public Transaction StartTransaction()
         {
@@ -320,8 +311,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
     }
 
     /// <summary>
-    /// Opens objects of its database. Objects are changed in place, so Commit and Abort only end
-    /// the transaction.
+    /// Opens objects of its database. Objects are changed in place, so Commit only ends the
+    /// transaction.
     /// </summary>
     public class Transaction : IDisposable
     {
@@ -354,7 +345,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         public void Commit() { manager.End(this); }
-        public void Abort() { manager.End(this); }
         public void Dispose() { manager.End(this); }
     }
 
@@ -380,12 +370,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
 namespace Autodesk.AutoCAD.Runtime
 {
-    public enum ErrorStatus { OK = 0, InvalidInput, NullObjectId, WasErased, KeyNotFound, FileNotFound, NoActiveTransactions, NotApplicable }
+    public enum ErrorStatus { InvalidInput = 1, NullObjectId, WasErased, KeyNotFound, FileNotFound, NoActiveTransactions, NotApplicable }
 
     public class Exception : System.Exception
     {
-        public Exception(ErrorStatus errorStatus) : base(errorStatus.ToString()) { ErrorStatus = errorStatus; }
-        public ErrorStatus ErrorStatus { get; }
+        public Exception(ErrorStatus errorStatus) : base(errorStatus.ToString()) { }
     }
 
     public class RXObject
@@ -400,8 +389,6 @@ namespace Autodesk.AutoCAD.Runtime
     {
         internal RXClass(Type type) { ManagedType = type; }
         public Type ManagedType { get; }
-        public string Name => ManagedType.Name;
-        public bool IsDerivedFrom(RXClass other) => other.ManagedType.IsAssignableFrom(ManagedType);
     }
 
     /// <summary>Marks a method that the host runs as a command of the given name.</summary>

@@ -9,9 +9,9 @@ using Autodesk.AutoCAD.Geometry;
 namespace Autodesk.AutoCAD.DatabaseServices
 {
     [Flags]
-    public enum HatchLoopTypes { Default = 0, External = 1, Polyline = 2, Derived = 4, Textbox = 8, Outermost = 16 }
+    public enum HatchLoopTypes { External = 1, Outermost = 16 }
 
-    public enum HatchPatternType { UserDefined = 0, PreDefined = 1, CustomDefined = 2 }
+    public enum HatchPatternType { PreDefined = 1 }
 
     /// <summary>
     /// A hatch bounded by loops of curves of the drawing. Its area is that of the first loop and of
@@ -24,12 +24,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool Associative { get; set; }
         public double Elevation { get; set; }
         public string PatternName { get; private set; } = "";
-        public HatchPatternType PatternType { get; private set; }
-        public int NumberOfLoops => loops.Count;
 
         public void SetHatchPattern(HatchPatternType patternType, string patternName)
         {
-            PatternType = patternType;
             PatternName = patternName;
         }
 
@@ -111,12 +108,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public struct Solid3dMassProperties
     {
-        internal Solid3dMassProperties(double volume, Point3d centroid) { Volume = volume; Centroid = centroid; }
+        internal Solid3dMassProperties(double volume) { Volume = volume; }
         public double Volume { get; }
-        public Point3d Centroid { get; }
     }
 
-    /// <summary>A 3D solid held as a closed triangle mesh; area, volume and centroid are computed from the triangles.</summary>
+    /// <summary>A 3D solid held as a closed triangle mesh; area and volume are computed from the triangles.</summary>
     public class Solid3d : Entity
     {
         private List<Point3d[]> triangles = new List<Point3d[]>();
@@ -152,24 +148,19 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public double Area => triangles.Sum(t => (t[1] - t[0]).CrossProduct(t[2] - t[0]).Length / 2);
 
         /// <summary>
-        /// Volume and centroid by the divergence theorem: the signed tetrahedra from the origin to
-        /// each triangle. The volume does not depend on which way the triangles face.
+        /// Volume by the divergence theorem: the signed tetrahedra from the origin to each
+        /// triangle. The volume does not depend on which way the triangles face.
         /// </summary>
         public Solid3dMassProperties MassProperties
         {
             get
             {
-                double volume = 0, cx = 0, cy = 0, cz = 0;
+                double volume = 0;
                 foreach (var t in triangles)
                 {
-                    var v = (t[0] - Point3d.Origin).DotProduct((t[1] - Point3d.Origin).CrossProduct(t[2] - Point3d.Origin)) / 6;
-                    volume += v;
-                    cx += v * (t[0].X + t[1].X + t[2].X) / 4;
-                    cy += v * (t[0].Y + t[1].Y + t[2].Y) / 4;
-                    cz += v * (t[0].Z + t[1].Z + t[2].Z) / 4;
+                    volume += (t[0] - Point3d.Origin).DotProduct((t[1] - Point3d.Origin).CrossProduct(t[2] - Point3d.Origin)) / 6;
                 }
-                var centroid = volume == 0 ? Point3d.Origin : new Point3d(cx / volume, cy / volume, cz / volume);
-                return new Solid3dMassProperties(Math.Abs(volume), centroid);
+                return new Solid3dMassProperties(Math.Abs(volume));
             }
         }
 
@@ -205,8 +196,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal List<AttributeReference> Items = new List<AttributeReference>();
 
         internal AttributeCollection(BlockReference owner) { this.owner = owner; }
-
-        public int Count => Items.Count;
 
         /// <summary>Adds the attribute to the block reference, and to its drawing when the reference is in one.</summary>
         public ObjectId AppendAttribute(AttributeReference attributeToAdd)

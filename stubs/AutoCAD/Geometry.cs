@@ -44,7 +44,6 @@ namespace Autodesk.AutoCAD.Geometry
         public double X { get; }
         public double Y { get; }
         public double Z { get; }
-        public static Vector3d XAxis => new Vector3d(1, 0, 0);
         public static Vector3d YAxis => new Vector3d(0, 1, 0);
         public static Vector3d ZAxis => new Vector3d(0, 0, 1);
         public double Length => Math.Sqrt(X * X + Y * Y + Z * Z);
@@ -53,8 +52,6 @@ namespace Autodesk.AutoCAD.Geometry
         public Vector3d CrossProduct(Vector3d v) => new Vector3d(Y * v.Z - Z * v.Y, Z * v.X - X * v.Z, X * v.Y - Y * v.X);
         public static Vector3d operator *(Vector3d v, double f) => new Vector3d(v.X * f, v.Y * f, v.Z * f);
         public static Vector3d operator +(Vector3d a, Vector3d b) => new Vector3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
-        public static Vector3d operator -(Vector3d a, Vector3d b) => new Vector3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
-        public static Vector3d operator -(Vector3d v) => new Vector3d(-v.X, -v.Y, -v.Z);
 
         /// <summary>
         /// The angle of this vector, projected on the plane, measured counter-clockwise about the
@@ -70,8 +67,7 @@ namespace Autodesk.AutoCAD.Geometry
 
     public class Plane
     {
-        public Plane(Point3d origin, Vector3d normal) { PointOnPlane = origin; Normal = normal.GetNormal(); }
-        public Point3d PointOnPlane { get; }
+        public Plane(Point3d origin, Vector3d normal) { Normal = normal.GetNormal(); }
         public Vector3d Normal { get; }
 
         /// <summary>AutoCAD's arbitrary axis algorithm: the X and Y directions of a plane with this normal.</summary>
@@ -119,21 +115,13 @@ namespace Autodesk.AutoCAD.Geometry
         public double Radius { get; }
         public double StartAngle { get; }
         public double EndAngle { get; }
-        public Point3d StartPoint => PointAt(StartAngle);
-        public Point3d EndPoint => PointAt(EndAngle);
-
-        private Point3d PointAt(double angle) =>
-            Center + ReferenceVector * (Radius * Math.Cos(angle)) + Normal.CrossProduct(ReferenceVector) * (Radius * Math.Sin(angle));
     }
 
     public class DoubleCollection : IEnumerable
     {
         private readonly List<double> values = new List<double>();
-        public DoubleCollection() { }
-        public DoubleCollection(double[] values) { this.values.AddRange(values); }
         public int Count => values.Count;
         public double this[int index] => values[index];
-        public int Add(double value) { values.Add(value); return values.Count - 1; }
         public IEnumerator GetEnumerator() => values.GetEnumerator();
     }
 }

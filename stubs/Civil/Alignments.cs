@@ -20,7 +20,7 @@ namespace Autodesk.Civil.ApplicationServices
 
 namespace Autodesk.Civil.DatabaseServices
 {
-    public enum AlignmentType { Centerline = 1, Offset = 2, CurbReturn = 3, Utility = 4, Rail = 5 }
+    public enum AlignmentType { Centerline = 1 }
 
     public enum AlignmentEntityType { Line = 1, Arc = 2 }
 
@@ -28,10 +28,6 @@ namespace Autodesk.Civil.DatabaseServices
     public struct PolylineOptions
     {
         public ObjectId PlineId { get; set; }
-
-        /// <summary>The stand-in adds no curves: the alignment follows the polyline's own segments.</summary>
-        public bool AddCurvesBetweenTangents { get; set; }
-
         public bool EraseExistingEntities { get; set; }
     }
 
@@ -48,7 +44,6 @@ namespace Autodesk.Civil.DatabaseServices
         public AlignmentType AlignmentType { get; set; } = AlignmentType.Centerline;
         public ObjectId SiteId { get; private set; }
         public double StartingStation => 0;
-        public double EndingStation => StartingStation + Length;
         public override double Length => SegmentChain.Length(segments);
 
         /// <summary>The alignment's lines and arcs, in order along it.</summary>
@@ -112,7 +107,7 @@ namespace Autodesk.Civil.DatabaseServices
         public override Point3d GetPointAtDist(double value) => SegmentChain.PointAtDist(segments, value);
 
         /// <summary>The distance from the start of the alignment point nearest the given point.</summary>
-        public override double GetDistAtPoint(Point3d point) => SegmentChain.DistAtPoint(segments, point);
+        public double GetDistAtPoint(Point3d point) => SegmentChain.DistAtPoint(segments, point);
 
         /// <summary>Adds to model space a polyline along the alignment, on its layer; returns its id.</summary>
         public ObjectId GetPolyline()
@@ -131,42 +126,7 @@ namespace Autodesk.Civil.DatabaseServices
             return AddToModelSpace(OwnerDatabase, polyline);
         }
 
-        /// <summary>
-        /// Breaks the alignment into one line or arc per entity, on its layer. Each piece explodes
-        /// again into a plain Line or Arc.
-        /// </summary>
-        public override void Explode(DBObjectCollection entitySet)
-        {
-            foreach (var segment in segments)
-            {
-                var piece = segment.IsArc ? (Autodesk.AutoCAD.DatabaseServices.Entity)new AlignmentArcPiece(segment) : new AlignmentLinePiece(segment);
-                piece.Layer = Layer;
-                entitySet.Add(piece);
-            }
-        }
-
         internal override IEnumerable<Point3d> ExtentPoints() => segments.SelectMany(s => s.ExtentPoints());
-
-        /// <summary>An exploded straight piece; exploding it gives a plain Line.</summary>
-        private sealed class AlignmentLinePiece : Line
-        {
-            public AlignmentLinePiece(BulgeSegment segment) : base(segment.Start, segment.End) { }
-
-            public override void Explode(DBObjectCollection entitySet) =>
-                entitySet.Add(new Line(StartPoint, EndPoint) { Layer = Layer });
-        }
-
-        /// <summary>An exploded arc piece (counter-clockwise, as AutoCAD arcs run); exploding it gives a plain Arc.</summary>
-        private sealed class AlignmentArcPiece : Arc
-        {
-            public AlignmentArcPiece(BulgeSegment segment)
-                : base(segment.Center, segment.Radius,
-                       segment.Sweep > 0 ? segment.StartAngle : segment.StartAngle + segment.Sweep,
-                       segment.Sweep > 0 ? segment.StartAngle + segment.Sweep : segment.StartAngle) { }
-
-            public override void Explode(DBObjectCollection entitySet) =>
-                entitySet.Add(new Arc(Center, Radius, StartAngle, EndAngle) { Layer = Layer });
-        }
     }
 
     /// <summary>One element of an alignment.</summary>
@@ -181,15 +141,12 @@ namespace Autodesk.Civil.DatabaseServices
         public Point2d StartPoint { get; private set; }
         public Point2d EndPoint { get; private set; }
         public double StartStation { get; private set; }
-        public double EndStation => StartStation + Length;
-        public double Length { get; private set; }
 
         internal void Set(BulgeSegment segment, double startStation)
         {
             StartPoint = new Point2d(segment.Start.X, segment.Start.Y);
             EndPoint = new Point2d(segment.End.X, segment.End.Y);
             StartStation = startStation;
-            Length = segment.Length;
         }
     }
 
@@ -212,7 +169,6 @@ namespace Autodesk.Civil.DatabaseServices
         internal AlignmentEntityCollection(List<AlignmentEntity> items) { this.items = items; }
 
         public int Count => items.Count;
-        public AlignmentEntity this[int index] => items[index];
 
         public IEnumerator<AlignmentEntity> GetEnumerator() => items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

@@ -30,8 +30,6 @@ namespace Autodesk.Civil.DatabaseServices
 
         internal CorridorCollection(Database database) { this.database = database; }
 
-        public int Count => Ids().Count();
-
         /// <summary>Adds an empty corridor of that name to model space.</summary>
         public ObjectId Add(string corridorName)
         {

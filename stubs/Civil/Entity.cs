@@ -20,7 +20,6 @@ namespace Autodesk.Civil.DatabaseServices
 
         public override double Length => throw new Exception(ErrorStatus.NotApplicable);
         public override Point3d GetPointAtDist(double value) => throw new Exception(ErrorStatus.NotApplicable);
-        public override double GetDistAtPoint(Point3d point) => throw new Exception(ErrorStatus.NotApplicable);
 
         /// <summary>Appends the entity to the model space of the drawing; returns its new id.</summary>
         internal static ObjectId AddToModelSpace(Database database, Autodesk.AutoCAD.DatabaseServices.Entity entity) =>

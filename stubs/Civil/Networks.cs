@@ -21,9 +21,9 @@ namespace Autodesk.Civil.ApplicationServices
 
 namespace Autodesk.Civil.DatabaseServices
 {
-    public enum BoundingShapeType { Undefined = 0, Cylinder = 1, Box = 2, Sphere = 3 }
+    public enum BoundingShapeType { Cylinder = 1, Box = 2, Sphere = 3 }
 
-    public enum SweptShapeType { Undefined = 0, CustomShape = 1, Circular = 2, Rectangular = 3, Elliptical = 4, EggShaped = 5, HorizontalElliptical = 6, Arched = 7 }
+    public enum SweptShapeType { Circular = 2 }
 
     public enum ConnectorPositionType { Start = 0, End = 1 }
 

@@ -36,8 +36,6 @@ namespace Autodesk.Civil.DatabaseServices
 
         internal CogoPointCollection(Database database) { this.database = database; }
 
-        public int Count => Points().Count();
-
         /// <summary>
         /// Adds a point with that location and raw description to model space. It takes the next
         /// free point number (one more than the highest in the drawing) either way.
@@ -140,8 +138,6 @@ namespace Autodesk.Civil.DatabaseServices
         private readonly List<UDP> items = new List<UDP>();
 
         internal UDPCollection() { }
-
-        public int Count => items.Count;
 
         public void Add(UDP udp) { items.Add(udp); }
 

@@ -199,7 +199,6 @@ namespace Autodesk.Civil.DatabaseServices
         internal TinSurfaceTriangleCollection(List<TinSurfaceTriangle> items) { this.items = items; }
 
         public int Count => items.Count;
-        public TinSurfaceTriangle this[int index] => items[index];
 
         public IEnumerator<TinSurfaceTriangle> GetEnumerator() => items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

@@ -1,6 +1,5 @@
 // Stand-in for the host: MapGuide byte readers and the AGF geometry reader/writer (OSGeo.MapGuide),
 // written from the calls in src/ and the GIS exporters.
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -16,18 +15,6 @@ namespace OSGeo.MapGuide
 
         internal MgByteReader(byte[] bytes) { this.bytes = bytes; }
 
-        /// <summary>The number of bytes left to read.</summary>
-        public long GetLength() => bytes.Length - position;
-
-        /// <summary>Copies up to length bytes into the buffer; returns how many it copied.</summary>
-        public int Read(byte[] buffer, int length)
-        {
-            var count = Math.Min(length, bytes.Length - position);
-            Array.Copy(bytes, position, buffer, 0, count);
-            position += count;
-            return count;
-        }
-
         /// <summary>The bytes left, as UTF-8 text.</summary>
         public override string ToString() => Encoding.UTF8.GetString(bytes, position, bytes.Length - position);
 
@@ -37,19 +24,6 @@ namespace OSGeo.MapGuide
             position = bytes.Length;
             return rest;
         }
-    }
-
-    public class MgByteSource
-    {
-        private readonly byte[] bytes;
-
-        public MgByteSource(byte[] buffer, int length)
-        {
-            bytes = new byte[length];
-            Array.Copy(buffer, bytes, length);
-        }
-
-        public MgByteReader GetReader() => new MgByteReader(bytes);
     }
 
     /// <summary>

@@ -16,16 +16,12 @@ namespace OSGeo.MapGuide
     public static class MgFeaturePropertyType
     {
         public const int DataProperty = 100;
-        public const int ObjectProperty = 101;
         public const int GeometricProperty = 102;
-        public const int AssociationProperty = 103;
-        public const int RasterProperty = 104;
     }
 
     /// <summary>The value types of feature properties.</summary>
     public static class MgPropertyType
     {
-        public const int Null = 0;
         public const int Boolean = 1;
         public const int Byte = 2;
         public const int DateTime = 3;
@@ -35,11 +31,7 @@ namespace OSGeo.MapGuide
         public const int Int32 = 7;
         public const int Int64 = 8;
         public const int String = 9;
-        public const int Blob = 10;
-        public const int Clob = 11;
-        public const int Feature = 12;
         public const int Geometry = 13;
-        public const int Raster = 14;
     }
 
     public static class MgServiceType
@@ -86,28 +78,21 @@ namespace OSGeo.MapGuide
 
     public class MgClassDefinition
     {
-        private string name = "";
         private readonly MgPropertyDefinitionCollection properties = new MgPropertyDefinitionCollection();
         private readonly MgPropertyDefinitionCollection identityProperties = new MgPropertyDefinitionCollection();
 
-        public string GetName() => name;
-        public void SetName(string value) { name = value; }
+        /// <summary>The stand-in does not keep the class name: nothing reads it.</summary>
+        public void SetName(string value) { }
         public MgPropertyDefinitionCollection GetProperties() => properties;
         public MgPropertyDefinitionCollection GetIdentityProperties() => identityProperties;
     }
 
     // ---- Feature values ----
 
+    /// <summary>Only the result type of MgFeatureReader.GetDateTime: no feature of the stand-in holds a date.</summary>
     public class MgDateTime
     {
-        private readonly DateTime value;
-
-        public MgDateTime(short year, short month, short day, short hour, short minute, short second, int microsecond)
-        {
-            value = new DateTime(year, month, day, hour, minute, second).AddTicks(microsecond * 10L);
-        }
-
-        public override string ToString() => value.ToString("yyyy-MM-ddTHH:mm:ss");
+        private MgDateTime() { }
     }
 
     /// <summary>A named value of a feature; its type is an MgPropertyType code.</summary>
@@ -138,11 +123,6 @@ namespace OSGeo.MapGuide
         public MgBooleanProperty(string name, bool value) : base(name, MgPropertyType.Boolean, value) { }
     }
 
-    public class MgByteProperty : MgProperty
-    {
-        public MgByteProperty(string name, byte value) : base(name, MgPropertyType.Byte, value) { }
-    }
-
     public class MgInt16Property : MgProperty
     {
         public MgInt16Property(string name, short value) : base(name, MgPropertyType.Int16, value) { }
@@ -153,24 +133,9 @@ namespace OSGeo.MapGuide
         public MgInt32Property(string name, int value) : base(name, MgPropertyType.Int32, value) { }
     }
 
-    public class MgInt64Property : MgProperty
-    {
-        public MgInt64Property(string name, long value) : base(name, MgPropertyType.Int64, value) { }
-    }
-
-    public class MgSingleProperty : MgProperty
-    {
-        public MgSingleProperty(string name, float value) : base(name, MgPropertyType.Single, value) { }
-    }
-
     public class MgDoubleProperty : MgProperty
     {
         public MgDoubleProperty(string name, double value) : base(name, MgPropertyType.Double, value) { }
-    }
-
-    public class MgDateTimeProperty : MgProperty
-    {
-        public MgDateTimeProperty(string name, MgDateTime value) : base(name, MgPropertyType.DateTime, value) { }
     }
 
     /// <summary>A geometry value: the AGF bytes the reader holds (read to the end).</summary>
@@ -218,15 +183,6 @@ namespace OSGeo.MapGuide
         private readonly Dictionary<string, byte[]> contents = new Dictionary<string, byte[]>();
 
         internal MgResourceService() { }
-
-        /// <summary>Stores the content (a null content keeps what is stored); the header is not kept.</summary>
-        public void SetResource(MgResourceIdentifier resource, MgByteReader content, MgByteReader header)
-        {
-            if (content != null)
-            {
-                contents[resource.ToString()] = content.ReadToEnd();
-            }
-        }
 
         public MgByteReader GetResourceContent(MgResourceIdentifier resource)
         {

@@ -13,13 +13,9 @@ namespace OSGeo.MapGuide
         public const int Point = 1;
         public const int LineString = 2;
         public const int Polygon = 3;
-        public const int MultiPoint = 4;
-        public const int MultiLineString = 5;
         public const int MultiPolygon = 6;
-        public const int MultiGeometry = 7;
         public const int CurveString = 10;
         public const int CurvePolygon = 11;
-        public const int MultiCurveString = 12;
         public const int MultiCurvePolygon = 13;
     }
 
@@ -27,8 +23,6 @@ namespace OSGeo.MapGuide
     public abstract class MgCollection<T> : IEnumerable<T>
     {
         internal readonly List<T> Items = new List<T>();
-        public int GetCount() => Items.Count;
-        public T GetItem(int index) => Items[index];
         public void Add(T value) { Items.Add(value); }
         public IEnumerator<T> GetEnumerator() => Items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
@@ -299,11 +293,8 @@ namespace OSGeo.MapGuide
         }
     }
 
-    public class MgCurveSegmentCollection : MgCollection<MgCurveSegment> { }
     public class MgLinearRingCollection : MgCollection<MgLinearRing> { }
-    public class MgCurveRingCollection : MgCollection<MgCurveRing> { }
     public class MgPolygonCollection : MgCollection<MgPolygon> { }
-    public class MgCurvePolygonCollection : MgCollection<MgCurvePolygon> { }
 
     public class MgGeometryFactory
     {
@@ -313,13 +304,7 @@ namespace OSGeo.MapGuide
         public MgLineString CreateLineString(MgCoordinateCollection coordinates) => new MgLineString(coordinates);
         public MgLinearRing CreateLinearRing(MgCoordinateCollection coordinates) => new MgLinearRing(coordinates);
         public MgPolygon CreatePolygon(MgLinearRing outerRing, MgLinearRingCollection innerRings) => new MgPolygon(outerRing, innerRings);
-        public MgLinearSegment CreateLinearSegment(MgCoordinateCollection coordinates) => new MgLinearSegment(coordinates);
-        public MgArcSegment CreateArcSegment(MgCoordinate startCoord, MgCoordinate endCoord, MgCoordinate controlCoord) => new MgArcSegment(startCoord, endCoord, controlCoord);
-        public MgCurveString CreateCurveString(MgCurveSegmentCollection curveSegments) => new MgCurveString(curveSegments);
-        public MgCurveRing CreateCurveRing(MgCurveSegmentCollection curveSegments) => new MgCurveRing(curveSegments);
-        public MgCurvePolygon CreateCurvePolygon(MgCurveRing outerRing, MgCurveRingCollection innerRings) => new MgCurvePolygon(outerRing, innerRings);
         public MgMultiPolygon CreateMultiPolygon(MgPolygonCollection polygons) => new MgMultiPolygon(polygons);
-        public MgMultiCurvePolygon CreateMultiCurvePolygon(MgCurvePolygonCollection curvePolygons) => new MgMultiCurvePolygon(curvePolygons);
     }
 
     /// <summary>
