@@ -115,7 +115,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private Database layerDatabase;
 
         /// <summary>The layer of the drawing whose name is this entity's Layer.</summary>
-        public ObjectId LayerId => (OwnerDatabase ?? layerDatabase) == null ? ObjectId.Null : (OwnerDatabase ?? layerDatabase).GetLayerId(Layer);
+        public ObjectId LayerId => (OwnerDatabase ?? layerDatabase)?.GetLayerId(Layer) ?? ObjectId.Null;
 
         public override object Clone()
         {
