@@ -110,15 +110,16 @@ namespace CPIXML.Model
 
                         // The whole alignment is sampled once and written as one entity object.
                         Autodesk.AutoCAD.Geometry.Point3dCollection pts = new Autodesk.AutoCAD.Geometry.Point3dCollection();
-                        // A failure while sampling leaves the empty collection in place, and
-                        // the empty check below then skips the object.
+                        // A failure while sampling is reported and leaves the empty collection in
+                        // place, and the empty check below then skips the object.
                         try
                         {
                             pts =
                                 new AlignmentHelper(alignment.ObjectId, model.AlignmentArcInterval).Vertices;
                         }
-                        catch 
+                        catch (System.Exception ex)
                         {
+                            Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage("\nCPIXML: alignment " + al.Name + " not sampled: " + ex.Message + "\n");
                         }
 
                         if (pts != null && pts.Count > 0)

@@ -111,8 +111,8 @@ namespace CPIXML.Model
         public override double GetLength()
         {
             Polyline3d polyline3d = (Polyline3d)BoundaryToExport;
-            // The temporary polyline is never added to the database and only lives for this
-            // calculation.
+            // The temporary polyline is never added to the database and is disposed once its
+            // length is read.
             Polyline polyline = new Polyline();
             int i = 0;
             foreach (ObjectId vertexId in polyline3d)
@@ -125,7 +125,9 @@ namespace CPIXML.Model
             // The polyline is closed so the last-to-first segment counts; for a unit square this
             // gives 4 rather than 3.
             polyline.Closed = true;
-            return polyline.Length;
+            double length = polyline.Length;
+            polyline.Dispose();
+            return length;
         }
 
     }

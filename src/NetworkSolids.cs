@@ -60,8 +60,7 @@ namespace CPIXML.Model
             ObjectIdCollection TestIdcol = PropertyDataServices.GetPropertySets(PipeSolidBody);
             foreach (ObjectId item in TestIdcol)
             {
-                // The property sets are opened ForRead, yet SetAt writes to them.
-                var propertySet = ta.GetObject(item, OpenMode.ForRead, false, false) as PropertySet;
+                var propertySet = ta.GetObject(item, OpenMode.ForWrite, false, false) as PropertySet;
                 var propertyDefs = ta.GetObject(propertySet.PropertySetDefinition, OpenMode.ForRead) as PropertySetDefinition;
                 // Only the pipe set is filled. Any other property sets on the solid are left
                 // untouched.
@@ -191,7 +190,7 @@ namespace CPIXML.Model
             ObjectIdCollection TestIdcol = PropertyDataServices.GetPropertySets(StructureSolidBody);
             foreach (ObjectId item in TestIdcol)
             {
-                var propertySet = ta.GetObject(item, OpenMode.ForRead, false, false) as PropertySet;
+                var propertySet = ta.GetObject(item, OpenMode.ForWrite, false, false) as PropertySet;
                 var propertyDefs = ta.GetObject(propertySet.PropertySetDefinition, OpenMode.ForRead) as PropertySetDefinition;
                 if (propertyDefs.Name != StructurePropertyName)
                 {

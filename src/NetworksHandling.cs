@@ -122,6 +122,7 @@ namespace CPIXML.Model
                                 CivilHelper.SetExtendedDataProperties(structure, structureObject.Properties, ta);
                                 structureObject.SetDBDBIMKeyProperty(structure.ObjectId, structureObject);
                                 structureObject.SetLayerInfo(structure.LayerId, structure.BlockId, ta, structure.Color);
+                                structureSolidBody.Dispose();
                             }
                             cpiContainer2.SubContainers.Add(cpiContainer3);
                         }
@@ -150,6 +151,7 @@ namespace CPIXML.Model
                                 CivilHelper.SetExtendedDataProperties(pipe, pipeObject.Properties, ta);
                                 pipeObject.SetDBDBIMKeyProperty(pipe.ObjectId, pipeObject);
                                 pipeObject.SetLayerInfo(pipe.LayerId, pipe.BlockId, ta, pipe.Color);
+                                pipeSolidBody.Dispose();
                             }
                             cpiContainer2.SubContainers.Add(cpiContainer3);
                         }

@@ -96,11 +96,10 @@ namespace CPIXML.Model
                         continue;
                     }
 
-                    // The subcontainer is added to the list before the boundary type is checked,
-                    // so a parcel that is skipped below still leaves an empty subcontainer behind.
+                    // The subcontainer joins the list only with its object, so a parcel that is
+                    // skipped below leaves no empty subcontainer behind.
                     CpiContainer subcontainer = new CpiContainer(CpiId.GetId(), containername + "_" + parcel.Name);
                     subcontainer.Name = parcel.Name;
-                    subcontainers.Add(subcontainer);
                     // The object id joins the subcontainer id, the parcel name and the drawing
                     // handle, so two parcels sharing a name still get distinct ids.
                     string Id = subcontainer.CivilId + "_" + parcel.Name + "_" + parcel.ObjectId.OId.Handle.Value.ToString();
@@ -133,6 +132,7 @@ namespace CPIXML.Model
                     c3dobject.SetLayerInfo(civilParcel.LayerId, civilParcel.BlockId, ta, civilParcel.Color);
                     c3dobject.SetDBDBIMKeyProperty(parcel.ObjectId.OId, c3dobject);
                     subcontainer.Objects.Add(c3dobject);
+                    subcontainers.Add(subcontainer);
                 }
                 // SubContainers is only replaced when at least one parcel produced a subcontainer;
                 // otherwise the container keeps whatever list it was constructed with.

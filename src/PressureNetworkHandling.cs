@@ -161,6 +161,7 @@ namespace CPIXML.Model
                                             AppurtenanceCPIObject.SetDBDBIMKeyProperty(PAser.ObjectId, AppurtenanceCPIObject);
                                             AppurtenanceCPIObject.SetLayerInfo(PAser.LayerId, PAser.BlockId, ta, PAser.Color);
                                         }
+                                        sol.Dispose();
                                     }
                                     catch { }
                                 }
@@ -210,6 +211,7 @@ namespace CPIXML.Model
                                         FittingCPIObject.SetDBDBIMKeyProperty(PFit.ObjectId, FittingCPIObject);
                                         FittingCPIObject.SetLayerInfo(PFit.LayerId, PFit.BlockId, ta, PFit.Color);
                                     }
+                                    sol.Dispose();
 
                                 }
 
@@ -258,6 +260,7 @@ namespace CPIXML.Model
                                         PipeCPIObject.SetDBDBIMKeyProperty(PPipe.ObjectId, PipeCPIObject);
                                         PipeCPIObject.SetLayerInfo(PPipe.LayerId, PPipe.BlockId, ta, PPipe.Color);
                                     }
+                                    sol.Dispose();
 
                                 }
                                 pipenetworkcontainer.SubContainers.Add(pipefamilycontainer);

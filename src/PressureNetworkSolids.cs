@@ -121,7 +121,7 @@ namespace CPIXML.Model
 
             foreach (ObjectId id in ids)
             {
-                PropertySet PropertySolid = ta.GetObject(id, OpenMode.ForRead) as PropertySet;
+                PropertySet PropertySolid = ta.GetObject(id, OpenMode.ForWrite) as PropertySet;
                 PropertySetDefinition definition = ta.GetObject(PropertySolid.PropertySetDefinition, OpenMode.ForRead) as PropertySetDefinition;
 
                 // Other property sets on the same solid are left untouched. Matching is by exact
@@ -312,7 +312,7 @@ namespace CPIXML.Model
 
             foreach (ObjectId id in ids)
             {
-                PropertySet PropertySolid = ta.GetObject(id, OpenMode.ForRead) as PropertySet;
+                PropertySet PropertySolid = ta.GetObject(id, OpenMode.ForWrite) as PropertySet;
                 PropertySetDefinition definition = ta.GetObject(PropertySolid.PropertySetDefinition, OpenMode.ForRead) as PropertySetDefinition;
 
                 // The set is recognised only by the fitting definition name, so a pipe set on the
@@ -460,7 +460,7 @@ namespace CPIXML.Model
 
             foreach (ObjectId id in ids)
             {
-                PropertySet PropertySolid = ta.GetObject(id, OpenMode.ForRead) as PropertySet;
+                PropertySet PropertySolid = ta.GetObject(id, OpenMode.ForWrite) as PropertySet;
                 PropertySetDefinition definition = ta.GetObject(PropertySolid.PropertySetDefinition, OpenMode.ForRead) as PropertySetDefinition;
 
                 if (definition.Name == AppurtenancePropertyName)

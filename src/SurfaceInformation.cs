@@ -88,6 +88,7 @@ namespace CPIXML.Model
         {
             TinSurface surface = SurfaceToExport as TinSurface;
             List<Point3dCollection> innerlist = new List<Point3dCollection>();
+            PointCount = 0;
             try
             {
                 Point3dCollection ptlist = new Point3dCollection();
@@ -126,7 +127,7 @@ namespace CPIXML.Model
                     }
                 }
                 // Not reached when the triangle list is empty or an exception is thrown. In those
-                // cases PointCount keeps its previous value.
+                // cases PointCount stays 0.
                 PointCount = ptlist.Count;
             }
             catch
@@ -208,6 +209,7 @@ namespace CPIXML.Model
         {
             TinVolumeSurface surface = SurfaceToExport as TinVolumeSurface;
             List<Point3dCollection> innerlist = new List<Point3dCollection>();
+            PointCount = 0;
 
             Point3dCollection ptlist = new Point3dCollection();
             try

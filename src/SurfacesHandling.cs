@@ -53,8 +53,8 @@ namespace CPIXML.Model
                         foreach (Export.ExportableSurface oSurface in model.Surfaces)
                         {
                             // First() throws if no family has this surface's name. The surrounding
-                            // catch then ends the whole container pass, so every surface in the
-                            // model needs a matching family entry.
+                            // catch then ends the whole container pass and reports it, so every
+                            // surface in the model needs a matching family entry.
                             if ((model.Families_Surface.Where(f => f.Name == oSurface.SurfaceName).First().Export != false))
                             {
                                 List<Autodesk.AutoCAD.Geometry.Point3dCollection> pnts = SurfaceInformation.GetSurfaceExporter(oSurface.ObjectId.OId).GetFacesWithVertices();
@@ -95,6 +95,7 @@ namespace CPIXML.Model
                     }
                     catch (System.Exception ex)
                     {
+                        Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage("\nCPIXML: surfaces not exported: " + ex.Message + "\n");
                     }
                 });
 
@@ -126,8 +127,9 @@ namespace CPIXML.Model
                     }
                     );
                 }
-                catch
+                catch (System.Exception ex)
                 {
+                    Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage("\nCPIXML: surface solids not created: " + ex.Message + "\n");
                 }
             }
         }

@@ -28,12 +28,12 @@ namespace CPIXML.Model.Common
                 PropertySetDefinition curPropSetDef = ta.GetObject(propertySet.PropertySetDefinition, OpenMode.ForRead) as PropertySetDefinition;
                 foreach (PropertyDefinition curPropDef in curPropSetDef.Definitions)
                 {
-                    int propertyId = propertySet.PropertyNameToId(curPropDef.Name);
-                    object value = propertySet.GetAt(propertyId);
                     //sometime get property throws exception due to update on new acad release and property removed from objects
 
                     try
                     {
+                        int propertyId = propertySet.PropertyNameToId(curPropDef.Name);
+                        object value = propertySet.GetAt(propertyId);
                         //Properties should strongly typed
                         if (value is double)
                         {

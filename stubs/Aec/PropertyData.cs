@@ -129,22 +129,26 @@ namespace Autodesk.Aec.PropertyData.DatabaseServices
         }
     }
 
-    /// <summary>The values of one property set definition, attached to one object.</summary>
+    /// <summary>
+    /// The values of one property set definition, attached to one object. It holds the properties
+    /// that the definition listed when it was attached, not ones added to the definition later.
+    /// </summary>
     public class PropertySet : Autodesk.AutoCAD.DatabaseServices.DBObject
     {
         private readonly PropertySetDefinition definition;
+        private readonly int held;
         private readonly Dictionary<int, object> values = new Dictionary<int, object>();
 
-        internal PropertySet(PropertySetDefinition definition) { this.definition = definition; }
+        internal PropertySet(PropertySetDefinition definition) { this.definition = definition; held = definition.Definitions.Count(); }
 
         public ObjectId PropertySetDefinition => definition.ObjectId;
         public string PropertySetDefinitionName => definition.Name;
 
-        /// <summary>The id of a property is its index in the definition; unknown names throw.</summary>
+        /// <summary>The id of a property is its index in the definition; names the set does not hold throw.</summary>
         public int PropertyNameToId(string name)
         {
             var index = definition.Definitions.IndexOf(name);
-            if (index < 0)
+            if (index < 0 || index >= held)
             {
                 throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.KeyNotFound);
             }
@@ -158,9 +162,13 @@ namespace Autodesk.Aec.PropertyData.DatabaseServices
             return values.TryGetValue(id, out var value) ? value : property.DefaultData;
         }
 
-        /// <summary>Stores the value as given, keeping its runtime type.</summary>
+        /// <summary>Stores the value as given, keeping its runtime type; the set must be open ForWrite.</summary>
         public void SetAt(int id, object value)
         {
+            if (!IsWriteEnabled)
+            {
+                throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.NotOpenForWrite);
+            }
             _ = definition.Definitions[id]; // throws for an unknown id
             values[id] = value;
         }

@@ -81,6 +81,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId OwnerId { get; internal set; }
         public Database Database => OwnerDatabase;
         public bool IsErased { get; private set; }
+        /// <summary>Whether a transaction that has not ended yet opened the object ForWrite.</summary>
+        internal bool IsWriteEnabled { get; set; }
 
         /// <summary>The COM (ActiveX) object of this object; the stand-in hands out the object itself.</summary>
         public virtual object AcadObject => this;
@@ -318,6 +320,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         private readonly Database database;
         private readonly TransactionManager manager;
+        private readonly List<DBObject> openedForWrite = new List<DBObject>();
         internal Transaction(Database database, TransactionManager manager) { this.database = database; this.manager = manager; }
 
         public DBObject GetObject(ObjectId id, OpenMode mode) => GetObject(id, mode, false, false);
@@ -332,6 +335,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
             {
                 throw new Runtime.Exception(ErrorStatus.WasErased);
             }
+            if (mode == OpenMode.ForWrite)
+            {
+                id.Target.IsWriteEnabled = true;
+                openedForWrite.Add(id.Target);
+            }
             return id.Target;
         }
 
@@ -344,8 +352,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
         }
 
-        public void Commit() { manager.End(this); }
-        public void Dispose() { manager.End(this); }
+        public void Commit() { Dispose(); }
+
+        /// <summary>Ends the transaction; the objects it opened ForWrite are closed for writing.</summary>
+        public void Dispose()
+        {
+            openedForWrite.ForEach(o => o.IsWriteEnabled = false);
+            manager.End(this);
+        }
     }
 
     public class HostApplicationServices
@@ -370,7 +384,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
 namespace Autodesk.AutoCAD.Runtime
 {
-    public enum ErrorStatus { InvalidInput = 1, NullObjectId, WasErased, KeyNotFound, FileNotFound, NoActiveTransactions, NotApplicable }
+    public enum ErrorStatus { InvalidInput = 1, NullObjectId, WasErased, KeyNotFound, FileNotFound, NoActiveTransactions, NotApplicable, NotOpenForWrite }
 
     public class Exception : System.Exception
     {
