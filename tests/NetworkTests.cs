@@ -173,6 +173,13 @@ namespace CPIXML.Tests
             Assert.Equal(0.3, properties["cpixml_c3d_pipe_innerdiameter"].ValueDouble, 9);
             Assert.Equal(0.4, properties["cpixml_c3d_pipe_outerdiameter"].ValueDouble, 9);
             Assert.Equal(0.05, properties["cpixml_c3d_pipe_wallthickness"].ValueDouble, 9);
+
+            // A pipe that is not circular gives its inner width and inner height.
+            pipe.CrossSectionalShape = SweptShapeType.Rectangular;
+            pipe.InnerHeight = 0.2;
+            var box = new CpiObject(2, "box");
+            NetworksHandling.SetPropertiespipe(box, network, pipe);
+            Assert.Equal(0.2, box.Properties.Single(p => p.Name == "cpixml_c3d_pipe_innerheight").ValueDouble, 9);
         }
     }
 }

@@ -23,7 +23,7 @@ namespace Autodesk.Civil.DatabaseServices
 {
     public enum BoundingShapeType { Cylinder = 1, Box = 2, Sphere = 3 }
 
-    public enum SweptShapeType { Circular = 2 }
+    public enum SweptShapeType { Circular = 2, Rectangular }
 
     public enum ConnectorPositionType { Start = 0, End = 1 }
 
