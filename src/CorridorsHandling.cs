@@ -64,13 +64,13 @@ namespace CPIXML.Model
                                 PropertySetDefinition pd = ta.GetObject(ps.PropertySetDefinition, OpenMode.ForRead) as PropertySetDefinition;
                                 foreach (PropertyDefinition psd in pd.Definitions)
                                 {
-                                    int propId = ps.PropertyNameToId(psd.Name);
-                                    var propValue = ps.GetAt(propId);
-                                    // An empty catch means a value that fails to convert leaves
-                                    // its field unset, and reading carries on with the next
-                                    // property.
+                                    // An empty catch means a value that the set no longer holds
+                                    // or that fails to convert leaves its field unset, and
+                                    // reading carries on with the next property.
                                     try
                                     {
+                                        int propId = ps.PropertyNameToId(psd.Name);
+                                        var propValue = ps.GetAt(propId);
                                         if (psd.Name == "CorridorName" || psd.Name == "3DProfilkörpername")
                                         {
                                             corridor.CorridorName = propValue.ToString();

@@ -22,6 +22,8 @@ namespace CPIXML.Tests
             var id = drawing.Add(solid);
             PropertySets.Attach(drawing, id, set, (corridor, "Main Road"), (region, "Region 1"), (code, "Pave"),
                 (description, "Two lanes"), (side, "Left"), ("cpiStartStation", "0+100"), ("cpiEndStation", "0+200"));
+            // A property added to the definition later, which the set does not hold, is passed over.
+            drawing.Read(tr => ((PropertySetDefinition)tr.GetObject(new DictionaryPropertySetDefinitions(drawing.Database).GetAt(set), OpenMode.ForWrite)).Definitions.Add(new PropertyDefinition { Name = "Added" }));
 
             var found = Assert.Single(CorridorsHandling.GetCorridorsolidIds(null));
 
