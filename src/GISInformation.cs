@@ -13,11 +13,9 @@ namespace CPIXML.Model
     public abstract class GISInformation
     {
         /// <summary>
-        /// Static, so it is shared by every instance: each constructor call or
-        /// GetGeometryInformation call replaces it, and GetIsclosed reads the most recent geometry
-        /// rather than the one this instance was built with.
+        /// The geometry this instance was built with, which GetIsclosed reads.
         /// </summary>
-        protected static MgGeometry GeometryToExport { get; set; }
+        protected MgGeometry GeometryToExport { get; set; }
 
         public GISInformation(MgGeometry geometryToExport)
         {
@@ -30,20 +28,19 @@ namespace CPIXML.Model
         /// </summary>
         public static GISInformation GetGeometryInformation(MgGeometry geometryToExport)
         {
-            GeometryToExport = geometryToExport;
-            switch (GeometryToExport.GeometryType)
+            switch (geometryToExport.GeometryType)
             {
                 case (int)MgGeometryType.Point:
-                    return new CpiGisPoint(GeometryToExport);
+                    return new CpiGisPoint(geometryToExport);
                 case (int)MgGeometryType.LineString:
-                    return new CpiGisLineString(GeometryToExport);
+                    return new CpiGisLineString(geometryToExport);
                 case (int)MgGeometryType.Polygon:
-                    return new CpiGisPolygon(GeometryToExport);
+                    return new CpiGisPolygon(geometryToExport);
                 // Curve strings reuse the line-string exporter.
                 case (int)MgGeometryType.CurveString:
-                    return new CpiGisLineString(GeometryToExport);
+                    return new CpiGisLineString(geometryToExport);
                 case (int)MgGeometryType.CurvePolygon:
-                    return new CpiCurvePolygon(GeometryToExport);
+                    return new CpiCurvePolygon(geometryToExport);
                 default:
                     return  null;
             }

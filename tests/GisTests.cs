@@ -70,6 +70,16 @@ namespace CPIXML.Tests
             Assert.Equal(new[] { "cpiComponentType=line", "cpixml_c3d_ComponentType=gispolygon", "FeatId=1", "Owner=City" }, ExportText.Of(obj.Properties));
         }
 
+        [Fact]
+        public void Exporter_KeepsItsOwnGeometryWhenAnotherIsMade()
+        {
+            var square = GISInformation.GetGeometryInformation(Polygon(new[] { 0.0, 0, 1, 0, 1, 1, 0, 1, 0, 0 }));
+            var line = GISInformation.GetGeometryInformation(Line(0, 0, 1, 1));
+
+            Assert.True(square.GetIsclosed());
+            Assert.False(line.GetIsclosed());
+        }
+
         /// <summary>
         /// As GISHandling.ExportGISData handles the layer's first selected feature: its geometry
         /// read from AGF, the exporter's first vertex group, the layer's attributes by the reader.
