@@ -1,7 +1,9 @@
+using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Xml.Serialization;
 using Autodesk.AutoCAD.Geometry;
@@ -146,6 +148,40 @@ namespace CPIXML.Tests
             Assert.Equal(objects.Select(o => o.CPIMaterialID), container.object3D.Select(o => o.matID));
             Assert.True(Assert.Single(container.container1).composite);
         }
+
+        [Fact]
+        public void IdMapping_TakesTheObjectsOfANestedContainerAndOfItsSubcontainers()
+        {
+            var blocks = new CpiContainer(1, "Blocks");
+            var oak = new CpiContainer(2, "Blocks_Oak");
+            var tree = new CpiContainer(3, "Blocks_Oak_tree");
+            oak.Objects.Add(new CpiObject(4, "Blocks_Oak_line"));
+            tree.Objects.Add(new CpiObject(5, "Blocks_Oak_treetop"));
+            oak.SubContainers.Add(tree);
+            blocks.SubContainers.Add(oak);
+            var file = new CpiContainerFile();
+            file.Add(blocks);
+            var document = new objects();
+
+            var listed = (List<CpiObject>)Invoke(file, "CreateIDMapping", document);
+
+            Assert.Equal(new[] { 4, 5 }, listed.Select(o => o.CpiObjectID));
+            Assert.Contains(document.IDMapping.ID, i => i.k == 5 && i.v == "Blocks_Oak_treetop");
+        }
+
+        [Fact]
+        public void DataSection_FailsWhenAnObjectCannotBuildItsPoints()
+        {
+            var broken = new CpiObject(2, "Lines_2") { objectType = CpiObjectType.Lines, VertixofEachFace = null };
+
+            var error = Assert.Throws<TargetInvocationException>(() =>
+                Invoke(new CpiContainerFile(), "CreateObjectDataSection", new objects(), new List<CpiObject> { Line(CpiObjectType.Lines, false), broken }));
+            Assert.IsType<AggregateException>(error.InnerException);
+        }
+
+        /// <summary>The file's steps that ToCpiXmlFile runs after reading the model.</summary>
+        private static object Invoke(CpiContainerFile file, string step, params object[] arguments) =>
+            typeof(CpiContainerFile).GetMethod(step, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(file, arguments);
 
         private static CpiObject Line(CpiObjectType type, bool closed)
         {

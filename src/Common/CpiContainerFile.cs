@@ -75,6 +75,8 @@ namespace CPIXML.Model.Common
             }
             catch (Exception)
             {
+                // The error reaches the command, which then reports no written file.
+                throw;
             }
         }
 
@@ -151,8 +153,7 @@ namespace CPIXML.Model.Common
            
         }
         /// <summary>
-        /// A nested container that has objects contributes only those objects. Its subcontainers
-        /// are visited only when it has none.
+        /// A nested container contributes its objects, then those of its subcontainers.
         /// </summary>
         private void ReadContainer(List<CpiContainer> containers, List<IDMappingID> IDlist, List<CpiObject> Cpiobjects)
         {
@@ -166,7 +167,7 @@ namespace CPIXML.Model.Common
                 {
                     AddObjectsID(cp, IDlist, Cpiobjects);
                 }
-                else if (cp.HasSubContainers)
+                if (cp.HasSubContainers)
                 {
                     ReadContainer(cp.SubContainers, IDlist, Cpiobjects);
                 }
@@ -256,7 +257,7 @@ namespace CPIXML.Model.Common
             {
                 // Points are built on worker threads into a ConcurrentBag, so the order of data3D
                 // does not follow the object list. If any object throws, the loop stops and the
-                // entries already added are still written.
+                // error is passed on, so no file is written without that object's geometry.
                 Parallel.ForEach(CpiObjects, (obj) =>
                 {
                     obj.GetPoints();
@@ -268,6 +269,7 @@ namespace CPIXML.Model.Common
             catch
             {
                 //out of mem exception may occur
+                throw;
             }
             finally
             {
