@@ -149,9 +149,11 @@ namespace CPIXML.Model
                 ok = false;
             }
             // If any vertex failed to open, the points are read again by enumerating vertex
-            // objects directly; points already added by the first pass stay in the collection.
+            // objects directly; the points of the first pass are dropped first, so a vertex is
+            // not listed twice and a failed re-read leaves no vertices rather than a part.
             if (!ok)
             {
+                Points.Clear();
                 try{
                     foreach (PolylineVertex3d vtx in polyline)
                     {
@@ -251,6 +253,7 @@ namespace CPIXML.Model
                         Points.Add(arc.StartPoint);
                         Points.Add(arc.EndPoint);
                     }
+                    arc.Dispose();
                     
                     
                 }

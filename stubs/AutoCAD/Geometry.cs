@@ -90,6 +90,7 @@ namespace Autodesk.AutoCAD.Geometry
         public Point3d this[int index] { get => points[index]; set => points[index] = value; }
         public int Add(Point3d value) { points.Add(value); return points.Count - 1; }
         public bool Contains(Point3d value) => points.Contains(value);
+        public void Clear() => points.Clear();
         public IEnumerator GetEnumerator() => points.GetEnumerator();
     }
 
