@@ -28,8 +28,8 @@ namespace CPIXML.Model
                 double interval = model.AlignmentArcInterval;
                 double XDist = model.AlignmentArcInterval;
 
-                // On a circle StartPoint and EndPoint coincide, so Distance is a chord length back
-                // to the start point.
+                // On a circle StartPoint and EndPoint coincide. The loop measures Distance along
+                // the circumference, as what is left of it after each sample.
                 Point3d StartPoint = A.StartPoint;
                 Point3d EndPoint = A.EndPoint;
 
@@ -45,9 +45,9 @@ namespace CPIXML.Model
                 {
                     NewPoint = A.GetPointAtDist(XDist);
                     vertices.Add(NewPoint);
-                    // The distance is rounded to one decimal before the comparison, so a remaining
-                    // gap just under the interval can still round up and run one more step.
-                    Distance = Math.Round(NewPoint.DistanceTo(EndPoint),1);
+                    // The length left after this sample, not the chord back to the start, so a
+                    // circle narrower than the interval still gets a sample every interval.
+                    Distance = A.Circumference - XDist;
                     XDist = XDist + interval;
 
                 } while (Distance >= interval);

@@ -41,8 +41,9 @@ namespace CPIXML.Model
                 double Distance = NewPoint.DistanceTo(EndPoint);
 
 
-                // No EndPoint is appended after the loop. The last point is the final sample, not
-                // the ellipse's end.
+                // The loop stops with the last sample within an interval (straight) of the end. An
+                // elliptical arc then gets its EndPoint; a full ellipse ends at its start, which a
+                // closed object repeats.
                 do
                 {
                     NewPoint = A.GetPointAtDist(XDist);
@@ -54,6 +55,10 @@ namespace CPIXML.Model
                     XDist = XDist + interval;
 
                 } while (Distance >= interval);
+                if (!A.Closed)
+                {
+                    vertices.Add(EndPoint);
+                }
             }
             catch
             {
