@@ -37,7 +37,7 @@ namespace CPIXML.Model
                     var a = (Line)ta.GetObject(item.OId, OpenMode.ForRead, false);
                     part.LayerName = a.Layer;
                     part.LayerId = a.LayerId;
-                    part.BlockId = a.LayerId;
+                    part.BlockId = a.BlockId;
                     part.Type = LineType.Line;
                     part.Color = a.Color;
                     part.Name = "Line";
@@ -54,7 +54,7 @@ namespace CPIXML.Model
                     var a = (Polyline3d)ta.GetObject(item.OId, OpenMode.ForRead, false);
                     part.LayerName = a.Layer;
                     part.LayerId = a.LayerId;
-                    part.BlockId = a.LayerId;
+                    part.BlockId = a.BlockId;
                     part.Type = LineType.Polyline3d;
                     part.Color = a.Color;
                     part.Name = "Polyline3d";
@@ -69,7 +69,7 @@ namespace CPIXML.Model
                     var a = (Polyline2d)ta.GetObject(item.OId, OpenMode.ForRead, false);
                     part.LayerName = a.Layer;
                     part.LayerId = a.LayerId;
-                    part.BlockId = a.LayerId;
+                    part.BlockId = a.BlockId;
                     part.Type = LineType.Polyline2d;
                     part.Color = a.Color;
                     part.Name = "Polyline2d";
@@ -85,7 +85,7 @@ namespace CPIXML.Model
                     var a = (Polyline)ta.GetObject(item.OId, OpenMode.ForRead, false);
                     part.LayerName = a.Layer;
                     part.LayerId = a.LayerId;
-                    part.BlockId = a.LayerId;
+                    part.BlockId = a.BlockId;
                     part.Type = LineType.Polyline;
                     part.Color = a.Color;
                     part.Name = "Polyline";
@@ -100,7 +100,7 @@ namespace CPIXML.Model
                     var a = (Arc)ta.GetObject(item.OId, OpenMode.ForRead, false);
                     part.LayerName = a.Layer;
                     part.LayerId = a.LayerId;
-                    part.BlockId = a.LayerId;
+                    part.BlockId = a.BlockId;
                     part.Type = LineType.Arc;
                     part.Color = a.Color;
                     part.Name = "Arc";
@@ -115,7 +115,7 @@ namespace CPIXML.Model
                     var a = (Circle)ta.GetObject(item.OId, OpenMode.ForRead, false);
                     part.LayerName = a.Layer;
                     part.LayerId = a.LayerId;
-                    part.BlockId = a.LayerId;
+                    part.BlockId = a.BlockId;
                     part.Type = LineType.Circle;
                     part.Color = a.Color;
                     part.Name = "Circle";
@@ -130,7 +130,7 @@ namespace CPIXML.Model
                     var a = (FeatureLine)ta.GetObject(item.OId, OpenMode.ForRead, false);
                     part.LayerName = a.Layer;
                     part.LayerId = a.LayerId;
-                    part.BlockId = a.LayerId;
+                    part.BlockId = a.BlockId;
                     part.Type = LineType.FeatureLine;
                     part.Color = a.Color;
                     // Feature lines carry their own Name. Every other type gets a fixed type name
@@ -146,7 +146,7 @@ namespace CPIXML.Model
                     var a = (Ellipse)ta.GetObject(item.OId, OpenMode.ForRead, false);
                     part.LayerName = a.Layer;
                     part.LayerId = a.LayerId;
-                    part.BlockId = a.LayerId;
+                    part.BlockId = a.BlockId;
                     part.Type = LineType.Ellipse;
                     part.Color = a.Color;
                     part.Name = "Ellipse";
@@ -165,7 +165,7 @@ namespace CPIXML.Model
             }
 
             // All groups and objects are read within one transaction, and any error outside the
-            // inner loops ends the whole export without adding the root.
+            // inner loops is passed on to the command without adding the root.
             TransactionHelper.Wrap(ta =>
             {
                 try
@@ -277,7 +277,7 @@ namespace CPIXML.Model
 
                     }
                 }
-                catch(Exception ex) { }
+                catch(Exception ex) { throw; }
             });
         }
     }
