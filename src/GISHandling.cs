@@ -99,6 +99,7 @@ namespace CPIXML.Model
                             }
                         }
                     }
+                    reader.Close();
                 }
 
                 transaction.Commit();
@@ -160,6 +161,7 @@ namespace CPIXML.Model
                             break;
                         }
                     }
+                    reader.Close();
                 }
                 catch
                 {
@@ -387,6 +389,7 @@ namespace CPIXML.Model
                         {
 
                         }
+                        reader.Close();
 
                         // Assigned again after every layer with the same list, so the GIS
                         // container always holds the sub-containers gathered so far.
@@ -396,8 +399,8 @@ namespace CPIXML.Model
                         }
 
 
-                        // Runs once per exported layer, so with several layers the same
-                        // GisContainer may be added to the file more than once.
+                        // Runs once per exported layer; the file's container set keeps the same
+                        // GisContainer once however often it is added.
                         if (GisContainer.SubContainers.Count > 0)
                         {
                             cpicontainerfile.Add(GisContainer);

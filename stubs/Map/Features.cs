@@ -324,6 +324,8 @@ namespace OSGeo.MapGuide
         }
 
         public bool ReadNext() => ++index < features.Count;
+        /// <summary>Ends the reader; the stand-in holds no connection to release.</summary>
+        public void Close() { }
         public MgClassDefinition GetClassDefinition() => definition;
 
         private MgProperty Property(string name)
