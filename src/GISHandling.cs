@@ -408,9 +408,9 @@ namespace CPIXML.Model
 
 
                     }
-                    catch
+                    catch (Exception ex)
                     {
-
+                        Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage("\nCPIXML: GIS layer " + data.LayerName + " not exported: " + ex.Message + "\n");
                     }
 
 

@@ -71,8 +71,8 @@ namespace CPIXML.Model
             if(model.Hatches.Count() < 0) return;
             TransactionHelper.Wrap(ta =>
             {
-                // Any exception escaping this block is passed on to the command, so the export
-                // stops instead of writing a file without its hatches.
+                // Any exception escaping this block drops the whole hatch export, including
+                // layers already built, and is reported on the command line.
                 try
                 {
                 var cpiContainer = new CpiContainer(CpiId.GetId(), model.DrawingName + "::" + CpiObjectType.Hatches.ToString());
@@ -163,7 +163,7 @@ namespace CPIXML.Model
                 }
                 catch (Exception k)
                 {
-                    throw;
+                    Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage("\nCPIXML: hatches not exported: " + k.Message + "\n");
                 }
 
             });

@@ -165,7 +165,7 @@ namespace CPIXML.Model
             }
 
             // All groups and objects are read within one transaction, and any error outside the
-            // inner loops is passed on to the command without adding the root.
+            // inner loops ends the line export without adding the root, and is reported.
             TransactionHelper.Wrap(ta =>
             {
                 try
@@ -277,7 +277,7 @@ namespace CPIXML.Model
 
                     }
                 }
-                catch(Exception ex) { throw; }
+                catch(Exception ex) { Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage("\nCPIXML: lines not exported: " + ex.Message + "\n"); }
             });
         }
     }
