@@ -52,9 +52,11 @@ namespace CPIXML.Model
 
                 } while (Distance >= interval);
             }
-            catch
+            catch (Exception ex)
             {
-
+                // A circle shorter than the interval has no first sample; it gets no vertices and
+                // is not exported, which the command line says.
+                Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage("\nCPIXML: circle on layer " + A.Layer + " not exported: " + ex.Message + "\n");
             }
 
             return vertices;

@@ -41,9 +41,9 @@ namespace CPIXML.Model
                 double Distance = NewPoint.DistanceTo(EndPoint);
 
 
-                // The loop stops with the last sample within an interval (straight) of the end. An
-                // elliptical arc then gets its EndPoint; a full ellipse ends at its start, which a
-                // closed object repeats.
+                // The loop stops with the last sample within an interval (straight) of the end, or
+                // with the sample that oversteps the end throwing. An elliptical arc then gets its
+                // EndPoint; a full ellipse ends at its start, which a closed object repeats.
                 do
                 {
                     NewPoint = A.GetPointAtDist(XDist);
@@ -55,14 +55,14 @@ namespace CPIXML.Model
                     XDist = XDist + interval;
 
                 } while (Distance >= interval);
-                if (!A.Closed)
-                {
-                    vertices.Add(EndPoint);
-                }
             }
             catch
             {
 
+            }
+            if (!A.Closed && vertices.Count > 0)
+            {
+                vertices.Add(A.EndPoint);
             }
 
 
