@@ -119,7 +119,7 @@ namespace CPIXML.Model
                         }
                         catch (System.Exception ex)
                         {
-                            Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage("\nCPIXML: alignment " + al.Name + " not sampled: " + ex.Message + "\n");
+                            CivilHelper.ReportFailure("alignment " + al.Name + " not sampled", ex);
                         }
 
                         if (pts != null && pts.Count > 0)

@@ -56,7 +56,7 @@ namespace CPIXML.Model
             {
                 // A circle shorter than the interval has no first sample; it gets no vertices and
                 // is not exported, which the command line says.
-                Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage("\nCPIXML: circle on layer " + A.Layer + " not exported: " + ex.Message + "\n");
+                CivilHelper.ReportFailure("circle on layer " + A.Layer + " not exported", ex);
             }
 
             return vertices;

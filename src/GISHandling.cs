@@ -410,7 +410,7 @@ namespace CPIXML.Model
                     }
                     catch (Exception ex)
                     {
-                        Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage("\nCPIXML: GIS layer " + data.LayerName + " not exported: " + ex.Message + "\n");
+                        CivilHelper.ReportFailure("GIS layer " + data.LayerName + " not exported", ex);
                     }
 
 

@@ -163,7 +163,7 @@ namespace CPIXML.Model
                 }
                 catch (Exception k)
                 {
-                    Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage("\nCPIXML: hatches not exported: " + k.Message + "\n");
+                    CivilHelper.ReportFailure("hatches not exported", k);
                 }
 
             });

@@ -277,7 +277,7 @@ namespace CPIXML.Model
 
                     }
                 }
-                catch(Exception ex) { Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage("\nCPIXML: lines not exported: " + ex.Message + "\n"); }
+                catch(Exception ex) { CivilHelper.ReportFailure("lines not exported", ex); }
             });
         }
     }

@@ -95,7 +95,7 @@ namespace CPIXML.Model
                     }
                     catch (System.Exception ex)
                     {
-                        Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage("\nCPIXML: surfaces not exported: " + ex.Message + "\n");
+                        Common.CivilHelper.ReportFailure("surfaces not exported", ex);
                     }
                 });
 
@@ -129,7 +129,7 @@ namespace CPIXML.Model
                 }
                 catch (System.Exception ex)
                 {
-                    Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage("\nCPIXML: surface solids not created: " + ex.Message + "\n");
+                    Common.CivilHelper.ReportFailure("surface solids not created", ex);
                 }
             }
         }

@@ -61,6 +61,14 @@ namespace CPIXML.Model.Common
             }
         }
         /// <summary>
+        /// Writes on the command line that a part of the export failed, e.g. "CPIXML: lines not
+        /// exported: " and the error's message.
+        /// </summary>
+        public static void ReportFailure(string what, Exception error)
+        {
+            Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage("\nCPIXML: " + what + ": " + error.Message + "\n");
+        }
+        /// <summary>
         /// Returns the "BimKey" string from the object's "DBDBIM" extension dictionary. If reading
         /// it throws, an empty string is returned.
         /// </summary>
