@@ -185,14 +185,18 @@ namespace CPIXML.Model
                                 CorridorContainer.Add(cccc);
                             }
 
+                            // A solid with neither station belongs to its region, any other to
+                            // its station range.
+                            bool regionSolid = string.IsNullOrEmpty(Solid.SegmentStartStation) && string.IsNullOrEmpty(Solid.SegmentEndStation);
+
                             // Create subcontainer for region web feature
-                            if (!CorridorContainer.Where(n => n.Name == Solid.CorridorName).FirstOrDefault().SubContainers.Where(s => s.Name == Solid.RegionName).Any() && string.IsNullOrEmpty(Solid.SegmentStartStation) && string.IsNullOrEmpty(Solid.SegmentEndStation))
+                            if (!CorridorContainer.Where(n => n.Name == Solid.CorridorName).FirstOrDefault().SubContainers.Where(s => s.Name == Solid.RegionName).Any() && regionSolid)
                             {
                                 CpiContainer cccc = new CpiContainer(CpiId.GetId(), cpiId + "_" + Solid.RegionName);
                                 cccc.Name = Solid.RegionName;
                                 CorridorContainer.Where(n => n.Name == Solid.CorridorName).FirstOrDefault().SubContainers.Add(cccc);
                             }
-                            else if (!(string.IsNullOrEmpty(Solid.SegmentStartStation) && string.IsNullOrEmpty(Solid.SegmentEndStation)) && !CorridorContainer.Where(n => n.Name == Solid.CorridorName).FirstOrDefault().SubContainers.Where(s => s.Name == Solid.SegmentStartStation + "-" + Solid.SegmentEndStation).Any())
+                            else if (!regionSolid && !CorridorContainer.Where(n => n.Name == Solid.CorridorName).FirstOrDefault().SubContainers.Where(s => s.Name == Solid.SegmentStartStation + "-" + Solid.SegmentEndStation).Any())
                             {
                                 CpiContainer cccc = new CpiContainer(CpiId.GetId(), cpiId + "_" + Solid.SegmentStartStation + "-" + Solid.SegmentEndStation);
                                 cccc.Name = Solid.SegmentStartStation + "-" + Solid.SegmentEndStation;
@@ -210,7 +214,7 @@ namespace CPIXML.Model
                             cpiobject.VertixofEachFace = list;
                             cpiobject.CpiObjectTransformation(model);
                             // Add CpiObject
-                            if (string.IsNullOrEmpty(Solid.SegmentStartStation) && string.IsNullOrEmpty(Solid.SegmentEndStation))
+                            if (regionSolid)
                             {
                                 CorridorContainer.Where(c => c.Name == Solid.CorridorName).FirstOrDefault().SubContainers.Where(s => s.Name == Solid.RegionName).FirstOrDefault().Objects.Add(cpiobject);
                             }
