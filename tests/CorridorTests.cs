@@ -23,7 +23,7 @@ namespace CPIXML.Tests
             PropertySets.Attach(drawing, id, set, (corridor, "Main Road"), (region, "Region 1"), (code, "Pave"),
                 (description, "Two lanes"), (side, "Left"), ("cpiStartStation", "0+100"), ("cpiEndStation", "0+200"));
             // A property added to the definition later, which the set does not hold, is passed over.
-            drawing.Read(tr => ((PropertySetDefinition)tr.GetObject(new DictionaryPropertySetDefinitions(drawing.Database).GetAt(set), OpenMode.ForWrite)).Definitions.Add(new PropertyDefinition { Name = "Added" }));
+            PropertySets.AddToDefinition(drawing, set, "Added");
 
             var found = Assert.Single(CorridorsHandling.GetCorridorsolidIds(null));
 
@@ -84,6 +84,10 @@ namespace CPIXML.Tests
                 return 0;
             });
         }
+
+        /// <summary>Adds a property to the named definition, after sets of it were attached.</summary>
+        public static void AddToDefinition(TestDrawing drawing, string setName, string property) =>
+            drawing.Read(tr => ((PropertySetDefinition)tr.GetObject(new DictionaryPropertySetDefinitions(drawing.Database).GetAt(setName), OpenMode.ForWrite)).Definitions.Add(new PropertyDefinition { Name = property }));
 
         /// <summary>The value of the property in the object's set of the named definition.</summary>
         public static object Value(Transaction tr, DBObject target, string setName, string property)

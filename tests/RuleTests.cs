@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Autodesk.Aec.PropertyData.DatabaseServices;
 using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
@@ -53,14 +52,10 @@ namespace CPIXML.Tests
             PropertySets.Attach(drawing, id, "Survey", ("Depth", 1.25), ("Count", 4), ("Zero", 0), ("Label", "North"), ("Checked", true), ("Missing", null), ("Empty", ""));
             var obj = new CpiObject(7, "");
 
-            drawing.Read(tr =>
-            {
-                // A property added to the definition later is not in the attached set and is left out.
-                var definition = (PropertySetDefinition)tr.GetObject(new DictionaryPropertySetDefinitions(drawing.Database).GetAt("Survey"), OpenMode.ForWrite);
-                definition.Definitions.Add(new PropertyDefinition { Name = "Added" });
-                CivilHelper.SetExtendedDataProperties(tr.GetObject(id, OpenMode.ForRead), obj.Properties, tr);
-                return 0;
-            });
+            // A property added to the definition later is not in the attached set and is left out.
+            PropertySets.AddToDefinition(drawing, "Survey", "Added");
+
+            drawing.Read(tr => { CivilHelper.SetExtendedDataProperties(tr.GetObject(id, OpenMode.ForRead), obj.Properties, tr); return 0; });
 
             // An int 0 gets no value and is then not written.
             var written = CpiObject.GetCpiProperties(new List<CpiObject> { obj });
