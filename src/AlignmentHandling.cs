@@ -15,7 +15,7 @@ namespace CPIXML.Model
         /// Lists every alignment in the drawing with the display data needed to pick which ones to
         /// export. Alignments with no entities are left out.
         /// </summary>
-        public static List<ExportableAlignment> GetAlignmetIds(CivilDocument civilDoc)
+        public static List<ExportableAlignment> GetAlignmentIds(CivilDocument civilDoc)
         {
             List<ExportableAlignment> ListOfAlignments = new List<ExportableAlignment>();
 

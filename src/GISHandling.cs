@@ -308,7 +308,7 @@ namespace CPIXML.Model
                                             cpiObject.IsClosed = GISInformation.GetGeometryInformation(subGeometry).GetIsclosed();
 
                                             cpiObject.CpiObjectName = data.LayerName + cpiObject.CpiObjectID;
-                                            cpiObject.Civi3DObjectlID = Math.Abs($"{data.LayerName}.{id}.{i}".GetHashCode()).ToString();
+                                            cpiObject.Civil3DObjectID = Math.Abs($"{data.LayerName}.{id}.{i}".GetHashCode()).ToString();
                                             cpiObject.VertixofEachFace = CpiVertices;
                                             cpiObject.CpiObjectTransformation(model);
                                             // Add Lineinformation

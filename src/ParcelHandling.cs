@@ -24,7 +24,7 @@ namespace CPIXML.Model
         /// </summary>
         /// <param name="civilDoc">Civil3d Document</param>
         /// <returns>List of Exportable Parcels</returns>
-        public static List<ExportableParcel> GetParcelds(CivilDocument civilDoc)
+        public static List<ExportableParcel> GetParcelIds(CivilDocument civilDoc)
         {
             List<ExportableParcel> Parcels = new List<ExportableParcel>();
 

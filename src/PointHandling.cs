@@ -109,7 +109,7 @@ namespace CPIXML.Model
 
                         // Tree geometry comes back as two face lists, crown first and base second;
                         // every other type returns exactly one.
-                        var groups = PointInformation.GetPointInfortamtion(Point).GetFacesWithVertices(ta);
+                        var groups = PointInformation.GetPointInformation(Point).GetFacesWithVertices(ta);
 
                         // create hierachical Datastructure for Trees (container for children c3d objects)
                         if (groups.Count > 1) // Tree has top and base
@@ -122,8 +122,8 @@ namespace CPIXML.Model
                         {
                             c3dobject.VertixofEachFace = groups.First();
                             c3dobject.CpiObjectTransformation(model);
-                            PointInformation.GetPointInfortamtion(Point).SetCpiPointProperties(c3dobject, ta);
-                            PointInformation.GetPointInfortamtion(Point).SetLayerInfo(c3dobject, ta);
+                            PointInformation.GetPointInformation(Point).SetCpiPointProperties(c3dobject, ta);
+                            PointInformation.GetPointInformation(Point).SetLayerInfo(c3dobject, ta);
                             c3dobject.SetDBDBIMKeyProperty(Point.ObjectId, c3dobject);
                             codeNameContainer.Objects.Add(c3dobject);
                         }
@@ -156,7 +156,7 @@ namespace CPIXML.Model
             // A throwaway object is used only to gather the point's properties (property sets
             // included) so they can be moved onto the container.
             var dummy = new CpiObject(1, "test");
-            PointInformation.GetPointInfortamtion(Point).SetCpiPointProperties(dummy, ta);
+            PointInformation.GetPointInformation(Point).SetCpiPointProperties(dummy, ta);
             treecontainer.Properties = dummy.Properties;
             treecontainer.SetDBDBIMKeyProperty(Point.ObjectId, treecontainer);
 
@@ -199,7 +199,7 @@ namespace CPIXML.Model
         protected CogoPoint PointToExport { get; set; }
         /// <summary>
         /// This is static, so it is shared across all instances and holds the point from the most
-        /// recent GetPointInfortamtion call.
+        /// recent GetPointInformation call.
         /// </summary>
         protected static ExportablePoint ExportablePoint { get; set; }
 
@@ -219,7 +219,7 @@ namespace CPIXML.Model
         /// Returns null for any type without a case here, and every caller in this file uses the
         /// result without checking.
         /// </summary>
-        public static PointInformation GetPointInfortamtion(ExportablePoint exportablePoint)
+        public static PointInformation GetPointInformation(ExportablePoint exportablePoint)
         {
             ExportablePoint = exportablePoint;
 

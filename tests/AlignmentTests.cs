@@ -13,13 +13,13 @@ namespace CPIXML.Tests
     public class AlignmentTests
     {
         [Fact]
-        public void GetAlignmetIdsListsAlignmentsThatHaveEntities()
+        public void GetAlignmentIdsListsAlignmentsThatHaveEntities()
         {
             var drawing = new TestDrawing();
             var centreline = AddCentreline(drawing);
             AddAlignment(drawing, "Empty", Tuple.Create(5.0, 5.0, 0.0));
 
-            var listed = AlignmentHandling.GetAlignmetIds(CivilApplication.ActiveDocument).Single();
+            var listed = AlignmentHandling.GetAlignmentIds(CivilApplication.ActiveDocument).Single();
 
             Assert.Equal(centreline, listed.ObjectId.OId);
             Assert.Equal("CL|C-ALIGN|Centerline|main road", string.Join("|", listed.Name, listed.Layer, listed.Type, listed.Description));

@@ -13,12 +13,12 @@ namespace CPIXML.Tests
     public class ParcelTests
     {
         [Fact]
-        public void GetParceldsListsParcelsWithSiteNameAndDescription()
+        public void GetParcelIdsListsParcelsWithSiteNameAndDescription()
         {
             var drawing = new TestDrawing();
             var id = AddLot(drawing);
 
-            var listed = ParcelHandling.GetParcelds(CivilApplication.ActiveDocument).Single();
+            var listed = ParcelHandling.GetParcelIds(CivilApplication.ActiveDocument).Single();
 
             Assert.Equal(id, listed.ObjectId.OId);
             Assert.Equal("Lot 1|corner lot|Standard|Parcels|North|north estate|200",
@@ -66,7 +66,7 @@ namespace CPIXML.Tests
         {
             var drawing = new TestDrawing();
             AddLot(drawing);
-            var parcel = ParcelHandling.GetParcelds(CivilApplication.ActiveDocument).Single();
+            var parcel = ParcelHandling.GetParcelIds(CivilApplication.ActiveDocument).Single();
             return drawing.Read(tr =>
             {
                 var boundary = CpiParcelObject.GetBoundaryType(((Parcel)tr.GetObject(parcel.ObjectId.OId, OpenMode.ForRead)).BaseCurve, parcel);

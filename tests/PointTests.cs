@@ -173,9 +173,9 @@ namespace CPIXML.Tests
         private static (List<List<Point3dCollection>> Faces, List<C3DSolidProperties> Properties) Export(TestDrawing drawing, ExportablePoint point) =>
             drawing.Read(tr =>
             {
-                var faces = PointInformation.GetPointInfortamtion(point).GetFacesWithVertices(tr);
+                var faces = PointInformation.GetPointInformation(point).GetFacesWithVertices(tr);
                 var target = new CpiObject(1, "point");
-                PointInformation.GetPointInfortamtion(point).SetCpiPointProperties(target, tr);
+                PointInformation.GetPointInformation(point).SetCpiPointProperties(target, tr);
                 return (faces, target.Properties);
             });
     }

@@ -147,7 +147,7 @@ namespace CPIXML.Model.Common
         {
             foreach (CpiObject cpiobj in container.Objects)
             {              
-                IDlist.Add(new IDMappingID() { k = (ulong)cpiobj.CpiObjectID, v = cpiobj.Civi3DObjectlID });
+                IDlist.Add(new IDMappingID() { k = (ulong)cpiobj.CpiObjectID, v = cpiobj.Civil3DObjectID });
                 Cpiobjects.Add(cpiobj);
             }
            

@@ -19,7 +19,7 @@ namespace CPIXML.Model.Common
         public int CpiObjectID { get; set; }
 
         // civil 3d properties
-        public string Civi3DObjectlID { get; set; }
+        public string Civil3DObjectID { get; set; }
 
         public string CPIMaterialID { get; set; }
 
@@ -40,7 +40,7 @@ namespace CPIXML.Model.Common
         public CpiObject(int internalid, string externalId)
         {
             CpiObjectID = internalid;
-            Civi3DObjectlID = externalId.Replace(" ", "_");
+            Civil3DObjectID = externalId.Replace(" ", "_");
 
 
             VertixofEachFace = new List<Point3dCollection>();
@@ -478,10 +478,10 @@ namespace CPIXML.Model.Common
             {
                 try
                 {
-                    if (!string.IsNullOrEmpty(obj.Civi3DObjectlID))
+                    if (!string.IsNullOrEmpty(obj.Civil3DObjectID))
                     {
                         var values = new List<string>();
-                        values.Add(obj.Civi3DObjectlID);
+                        values.Add(obj.Civil3DObjectID);
                         PropList.Add(new property
                         {
                             name = "cpiExtID",

@@ -736,9 +736,9 @@ namespace CPIXML.Model.Export
 
 
             // Parcels are grouped by site, then ordered by parcel name within each site.
-            Parcels = ParcelHandling.GetParcelds(civilDoc).OrderBy(p => p.SiteName).ThenBy(p => p.Name);
+            Parcels = ParcelHandling.GetParcelIds(civilDoc).OrderBy(p => p.SiteName).ThenBy(p => p.Name);
             Hatches = HatchHandling.GetHatchIds(civilDoc).OrderBy(h => h.Layer);
-            Alignments = AlignmentHandling.GetAlignmetIds(civilDoc).OrderBy(h => h.Name);
+            Alignments = AlignmentHandling.GetAlignmentIds(civilDoc).OrderBy(h => h.Name);
             GisData = GISHandling.GetGisLayer().OrderBy(l => l.LayerName);
             Solids = SolidsHandling.GetSolidIds().OrderBy(t => t.LayerName);
             Blocks = Blockhandling.GetBlockIds().OrderBy(o => o.BlockName);

@@ -2,7 +2,7 @@ namespace OSGeo.MapGuide.Schema.LayerDefinition
 {
     using System.Xml.Serialization;
 
-    // XmlSerializer classes for the types SimpleSymbCollecDefinition.cs refers to, named as in
+    // XmlSerializer classes for the types LayerDefinitionTypes.cs refers to, named as in
     // MapGuide's SymbolDefinition-1.1.0.xsd and LayerDefinition-1.0.0.xsd and cut down to what
     // the plug-in uses: the symbol definition classes have no members, as nothing reads them; the
     // enums keep every schema value GISCOLOR's serializers may meet in a layer definition (a
