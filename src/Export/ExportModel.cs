@@ -738,7 +738,7 @@ namespace CPIXML.Model.Export
             // Parcels are grouped by site, then ordered by parcel name within each site.
             Parcels = ParcelHandling.GetParcelIds(civilDoc).OrderBy(p => p.SiteName).ThenBy(p => p.Name);
             Hatches = HatchHandling.GetHatchIds(civilDoc).OrderBy(h => h.Layer);
-            Alignments = AlignmentHandling.GetAlignmentIds(civilDoc).OrderBy(h => h.Name);
+            Alignments = AlignmentHandling.GetAlignmentIds(civilDoc).OrderBy(a => a.Name);
             GisData = GISHandling.GetGisLayer().OrderBy(l => l.LayerName);
             Solids = SolidsHandling.GetSolidIds().OrderBy(t => t.LayerName);
             Blocks = Blockhandling.GetBlockIds().OrderBy(o => o.BlockName);
@@ -794,7 +794,7 @@ namespace CPIXML.Model.Export
             // Name and FilterByLangText against Description. FilterByRepresentationObject is
             // tested against the description text of Selectedvalue, not its enum name. Every item
             // must be a CpiFamily, or the cast throws InvalidCastException.
-            var cPIp = (CpiFamily)o;
+            var family = (CpiFamily)o;
 
             if (string.IsNullOrEmpty(FilterByPointCode) && string.IsNullOrEmpty(FilterByLangText) && string.IsNullOrEmpty(FilterByRepresentationObject))
             {
@@ -804,46 +804,46 @@ namespace CPIXML.Model.Export
             else if ((!string.IsNullOrEmpty(FilterByPointCode)) && string.IsNullOrEmpty(FilterByLangText) && string.IsNullOrEmpty(FilterByRepresentationObject))
             {
                 // only name
-                return cPIp.Name.ToLower().Contains(FilterByPointCode.ToLower());
+                return family.Name.ToLower().Contains(FilterByPointCode.ToLower());
             }
             else if (string.IsNullOrEmpty(FilterByPointCode) && (!string.IsNullOrEmpty(FilterByLangText)) && string.IsNullOrEmpty(FilterByRepresentationObject))
             {
                 // only description
-                return cPIp.Description.ToLower().Contains(FilterByLangText.ToLower());
+                return family.Description.ToLower().Contains(FilterByLangText.ToLower());
             }
             else if (string.IsNullOrEmpty(FilterByPointCode) && string.IsNullOrEmpty(FilterByLangText) && (!string.IsNullOrEmpty(FilterByRepresentationObject)))
             {
                 // only representation object
-                return EnumExtensions.GetDescription(cPIp.Selectedvalue).ToString().ToLower().
+                return EnumExtensions.GetDescription(family.Selectedvalue).ToLower().
                      Contains(FilterByRepresentationObject.ToLower());
             }
             else if (string.IsNullOrEmpty(FilterByPointCode) && (!string.IsNullOrEmpty(FilterByLangText)) && (!string.IsNullOrEmpty(FilterByRepresentationObject)))
             {
                 //  description&representation object
-                return EnumExtensions.GetDescription(cPIp.Selectedvalue).ToString().ToLower().
+                return EnumExtensions.GetDescription(family.Selectedvalue).ToLower().
                        Contains(FilterByRepresentationObject.ToLower())
-                       && cPIp.Description.ToLower().Contains(FilterByLangText.ToLower());
+                       && family.Description.ToLower().Contains(FilterByLangText.ToLower());
             }
             else if ((!string.IsNullOrEmpty(FilterByPointCode)) && string.IsNullOrEmpty(FilterByLangText) && (!string.IsNullOrEmpty(FilterByRepresentationObject)))
             {
                 // representation object & name
-                return EnumExtensions.GetDescription(cPIp.Selectedvalue).ToString().ToLower().
+                return EnumExtensions.GetDescription(family.Selectedvalue).ToLower().
                         Contains(FilterByRepresentationObject.ToLower()) &&
-                         cPIp.Name.ToLower().Contains(FilterByPointCode.ToLower());
+                         family.Name.ToLower().Contains(FilterByPointCode.ToLower());
             }
             else if ((!string.IsNullOrEmpty(FilterByPointCode)) && (!string.IsNullOrEmpty(FilterByLangText)) && string.IsNullOrEmpty(FilterByRepresentationObject))
             {
                 // description & name
-                return cPIp.Description.ToLower().Contains(FilterByLangText.ToLower()) &&
-                      cPIp.Name.ToLower().Contains(FilterByPointCode.ToLower());
+                return family.Description.ToLower().Contains(FilterByLangText.ToLower()) &&
+                      family.Name.ToLower().Contains(FilterByPointCode.ToLower());
             }
             else
             {
                 // Reached only when all three filter texts are non-empty, because the branches
                 // above cover every other combination.
-                return cPIp.Name.ToLower().Contains(FilterByPointCode.ToLower()) &&         // everything
-                       cPIp.Description.ToLower().Contains(FilterByLangText.ToLower()) &&
-                       EnumExtensions.GetDescription(cPIp.Selectedvalue).ToString().ToLower().
+                return family.Name.ToLower().Contains(FilterByPointCode.ToLower()) &&         // everything
+                       family.Description.ToLower().Contains(FilterByLangText.ToLower()) &&
+                       EnumExtensions.GetDescription(family.Selectedvalue).ToLower().
                        Contains(FilterByRepresentationObject.ToLower());
             }
         }
@@ -857,7 +857,7 @@ namespace CPIXML.Model.Export
             // This predicate is public and not wired in this constructor. The code that builds
             // Families_Alignments_view has to assign it as the Filter. Name and Type use the same
             // case-insensitive substring rule as points.
-            var cPIp = (CpiFamily)o;
+            var family = (CpiFamily)o;
 
             if (string.IsNullOrEmpty(FilterByAlignmentName) && string.IsNullOrEmpty(FilterByAlignmentType))
             {
@@ -867,19 +867,19 @@ namespace CPIXML.Model.Export
             else if ((!string.IsNullOrEmpty(FilterByAlignmentName)) && string.IsNullOrEmpty(FilterByAlignmentType))
             {
                 // only name
-                return cPIp.Name.ToLower().Contains(FilterByAlignmentName.ToLower());
+                return family.Name.ToLower().Contains(FilterByAlignmentName.ToLower());
             }
             else if ((string.IsNullOrEmpty(FilterByAlignmentName)) && !string.IsNullOrEmpty(FilterByAlignmentType))
             {
                 // only type
-                return cPIp.Type.ToLower().Contains(FilterByAlignmentType.ToLower());
+                return family.Type.ToLower().Contains(FilterByAlignmentType.ToLower());
             }
             else
             {
                 // alignmentname & type
                 return
-                       cPIp.Name.ToLower().Contains(FilterByAlignmentName.ToLower()) &&
-                       cPIp.Type.ToLower().Contains(FilterByAlignmentType.ToLower());
+                       family.Name.ToLower().Contains(FilterByAlignmentName.ToLower()) &&
+                       family.Type.ToLower().Contains(FilterByAlignmentType.ToLower());
             }
         }
 
@@ -889,7 +889,7 @@ namespace CPIXML.Model.Export
 
         public bool FilterHatch(object o)
         {
-            var cPIp = (CpiFamily)o;
+            var family = (CpiFamily)o;
 
             if (string.IsNullOrEmpty(FilterByHatchLayer))
             {
@@ -899,7 +899,7 @@ namespace CPIXML.Model.Export
             else
             {
                 // The hatch family's Name is what the layer text is matched against.
-                return cPIp.Name.ToLower().Contains(FilterByHatchLayer.ToLower());        // layer
+                return family.Name.ToLower().Contains(FilterByHatchLayer.ToLower());        // layer
             }
 
         }
@@ -910,7 +910,7 @@ namespace CPIXML.Model.Export
 
         public bool FilterLine(object o)
         {
-            var cPIp = (CpiFamily)o;
+            var family = (CpiFamily)o;
 
             if (string.IsNullOrEmpty(FilterByLineLayer))
             {
@@ -919,7 +919,7 @@ namespace CPIXML.Model.Export
             }
             else
             {
-                return cPIp.Name.ToLower().Contains(FilterByLineLayer.ToLower());     // layer
+                return family.Name.ToLower().Contains(FilterByLineLayer.ToLower());     // layer
             }
 
         }
@@ -930,7 +930,7 @@ namespace CPIXML.Model.Export
 
         public bool FilterBlock(object o)
         {
-            var cPIp = (CpiFamily)o;
+            var family = (CpiFamily)o;
 
             if (string.IsNullOrEmpty(FilterByBlockName))
             {
@@ -939,7 +939,7 @@ namespace CPIXML.Model.Export
             }
             else
             {
-                return cPIp.Name.ToLower().Contains(FilterByBlockName.ToLower());    // blockreference name
+                return family.Name.ToLower().Contains(FilterByBlockName.ToLower());    // blockreference name
             }
 
         }
@@ -950,7 +950,7 @@ namespace CPIXML.Model.Export
 
         public bool FilterSolid(object o)
         {
-            var cPIp = (CpiFamily)o;
+            var family = (CpiFamily)o;
 
             if (string.IsNullOrEmpty(FilterBySolidLayer))
             {
@@ -959,7 +959,7 @@ namespace CPIXML.Model.Export
             }
             else
             {
-                return cPIp.Name.ToLower().Contains(FilterBySolidLayer.ToLower());      // layer
+                return family.Name.ToLower().Contains(FilterBySolidLayer.ToLower());      // layer
             }
 
         }
@@ -970,7 +970,7 @@ namespace CPIXML.Model.Export
 
         public bool FilterGIS(object o)
         {
-            var cPIp = (CpiFamily)o;
+            var family = (CpiFamily)o;
 
             if (string.IsNullOrEmpty(FilterByGISLayer))
             {
@@ -979,7 +979,7 @@ namespace CPIXML.Model.Export
             }
             else
             {
-                return cPIp.Name.ToLower().Contains(FilterByGISLayer.ToLower());    // layer
+                return family.Name.ToLower().Contains(FilterByGISLayer.ToLower());    // layer
             }
 
         }
@@ -990,7 +990,7 @@ namespace CPIXML.Model.Export
 
         public bool FilterSurface(object o)
         {
-            var cPIp = (CpiFamily)o;
+            var family = (CpiFamily)o;
 
             // filter by name, description or name+description
             if (string.IsNullOrEmpty(FilterBySurfaceName) && string.IsNullOrEmpty(FilterBySurfaceDescription))
@@ -1001,18 +1001,18 @@ namespace CPIXML.Model.Export
             else if ((!string.IsNullOrEmpty(FilterBySurfaceName)) && string.IsNullOrEmpty(FilterBySurfaceDescription))
             {
                 // only name
-                return cPIp.Name.ToLower().Contains(FilterBySurfaceName.ToLower());       // surfacename
+                return family.Name.ToLower().Contains(FilterBySurfaceName.ToLower());       // surfacename
             }
             else if ((string.IsNullOrEmpty(FilterBySurfaceName)) && !string.IsNullOrEmpty(FilterBySurfaceDescription))
             {
                 // only description
-                return cPIp.Description.ToLower().Contains(FilterBySurfaceDescription.ToLower());
+                return family.Description.ToLower().Contains(FilterBySurfaceDescription.ToLower());
             }
             else
             {
                 return
-                       cPIp.Name.ToLower().Contains(FilterBySurfaceName.ToLower()) &&
-                       cPIp.Description.ToLower().Contains(FilterBySurfaceDescription.ToLower()); // surface description
+                       family.Name.ToLower().Contains(FilterBySurfaceName.ToLower()) &&
+                       family.Description.ToLower().Contains(FilterBySurfaceDescription.ToLower()); // surface description
             }
         }
 
@@ -1023,7 +1023,7 @@ namespace CPIXML.Model.Export
 
         public bool FilterNetwork(object o)
         {
-            var cPIp = (CpiFamily)o;
+            var family = (CpiFamily)o;
 
             // filter by name, description or both
             if (string.IsNullOrEmpty(FilterByNetworkName) && string.IsNullOrEmpty(FilterByNetworkDescription))
@@ -1034,18 +1034,18 @@ namespace CPIXML.Model.Export
             else if ((!string.IsNullOrEmpty(FilterByNetworkName)) && string.IsNullOrEmpty(FilterByNetworkDescription))
             {
                 // only name
-                return cPIp.Name.ToLower().Contains(FilterByNetworkName.ToLower());
+                return family.Name.ToLower().Contains(FilterByNetworkName.ToLower());
             }
             else if ((string.IsNullOrEmpty(FilterByNetworkName)) && !string.IsNullOrEmpty(FilterByNetworkDescription))
             {
                 // only description
-                return cPIp.Description.ToLower().Contains(FilterByNetworkDescription.ToLower());
+                return family.Description.ToLower().Contains(FilterByNetworkDescription.ToLower());
             }
             else
             {
                 return
-                       cPIp.Name.ToLower().Contains(FilterByNetworkName.ToLower()) &&
-                       cPIp.Description.ToLower().Contains(FilterByNetworkDescription.ToLower());
+                       family.Name.ToLower().Contains(FilterByNetworkName.ToLower()) &&
+                       family.Description.ToLower().Contains(FilterByNetworkDescription.ToLower());
             }
         }
 
@@ -1055,7 +1055,7 @@ namespace CPIXML.Model.Export
 
         public bool FilterPressureNetwork(object o)
         {
-            var cPIp = (CpiFamily)o;
+            var family = (CpiFamily)o;
 
             // filter by name, description or both
             if (string.IsNullOrEmpty(FilterByPressureNetworkName) && string.IsNullOrEmpty(FilterByPressureNetworkDescription))
@@ -1066,18 +1066,18 @@ namespace CPIXML.Model.Export
             else if ((!string.IsNullOrEmpty(FilterByPressureNetworkName)) && string.IsNullOrEmpty(FilterByPressureNetworkDescription))
             {
                 // only name
-                return cPIp.Name.ToLower().Contains(FilterByPressureNetworkName.ToLower());
+                return family.Name.ToLower().Contains(FilterByPressureNetworkName.ToLower());
             }
             else if ((string.IsNullOrEmpty(FilterByPressureNetworkName)) && !string.IsNullOrEmpty(FilterByPressureNetworkDescription))
             {
                 // only description
-                return cPIp.Description.ToLower().Contains(FilterByPressureNetworkDescription.ToLower());
+                return family.Description.ToLower().Contains(FilterByPressureNetworkDescription.ToLower());
             }
             else
             {
                 return
-                       cPIp.Name.ToLower().Contains(FilterByPressureNetworkName.ToLower()) &&
-                       cPIp.Description.ToLower().Contains(FilterByPressureNetworkDescription.ToLower());
+                       family.Name.ToLower().Contains(FilterByPressureNetworkName.ToLower()) &&
+                       family.Description.ToLower().Contains(FilterByPressureNetworkDescription.ToLower());
             }
         }
 
@@ -1094,10 +1094,10 @@ namespace CPIXML.Model.Export
             // kept or dropped by site name only. A site whose parcels all fail the parcel-name
             // filter still appears, with an empty list. Members_view must be non-null for every
             // family in this view.
-            var cPIp = (CpiFamily)o;
+            var family = (CpiFamily)o;
 
             //  Members view for nested filtering
-            cPIp.Members_view.Filter = FilterParcelName;
+            family.Members_view.Filter = FilterParcelName;
 
             // filter by name
             if (string.IsNullOrEmpty(FilterByParcelSiteName))
@@ -1109,7 +1109,7 @@ namespace CPIXML.Model.Export
             {
                 // Only the site name decides whether a site row is shown. Parcel names are
                 // filtered inside the site's member view.
-                return cPIp.Name.ToLower().Contains(FilterByParcelSiteName.ToLower());
+                return family.Name.ToLower().Contains(FilterByParcelSiteName.ToLower());
             }
         }
 
@@ -1118,7 +1118,7 @@ namespace CPIXML.Model.Export
         public bool FilterParcelName(object o)
         {
             // called from site name filter to enable nested filtering
-            var cPIp = (CpiFamily)o;
+            var family = (CpiFamily)o;
 
             // Reached only through a site's member view. It reads the parcel-name text current at
             // refresh time, so the result changes only when the outer view is refreshed.
@@ -1128,7 +1128,7 @@ namespace CPIXML.Model.Export
             }
             else
             {
-                return cPIp.Name.ToLower().Contains(FilterByParcelName.ToLower());
+                return family.Name.ToLower().Contains(FilterByParcelName.ToLower());
             }
         }
 
@@ -1143,10 +1143,10 @@ namespace CPIXML.Model.Export
             // its member view, and that refreshes the view. So typing a region name refreshes
             // Families_Corridor_view, which in turn refilters each corridor's regions. Corridor
             // rows themselves are kept or dropped by corridor name only.
-            var cPIp = (CpiFamily)o;
+            var family = (CpiFamily)o;
 
             //  Members view for nested filtering
-            cPIp.Members_view.Filter = FilterRegionName;
+            family.Members_view.Filter = FilterRegionName;
 
             // filter by name
             if (string.IsNullOrEmpty(FilterByCorridorName))
@@ -1156,7 +1156,7 @@ namespace CPIXML.Model.Export
             }
             else
             {
-                return cPIp.Name.ToLower().Contains(FilterByCorridorName.ToLower());
+                return family.Name.ToLower().Contains(FilterByCorridorName.ToLower());
             }
         }
 
@@ -1165,7 +1165,7 @@ namespace CPIXML.Model.Export
         public bool FilterRegionName(object o)
         {
             // called from corridor name filter to enable nested filtering
-            var cPIp = (CpiFamily)o;
+            var family = (CpiFamily)o;
 
             // filter by region name
             if (string.IsNullOrEmpty(FilterByRegionName))
@@ -1175,7 +1175,7 @@ namespace CPIXML.Model.Export
             }
             else
             {
-                return cPIp.Name.ToLower().Contains(FilterByRegionName.ToLower());
+                return family.Name.ToLower().Contains(FilterByRegionName.ToLower());
             }
         }
 
