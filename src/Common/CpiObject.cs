@@ -206,8 +206,8 @@ namespace CPIXML.Model.Common
                     {
                         // Point3d equality is exact, and FirstOrDefault gives 0 for a point
                         // missing from Cpipoints, so a missing point silently maps to point 0.
-                        var ppp = Cpipoints.Where(s => s.Point == pnt).Select(a => a.PointNumber).FirstOrDefault();
-                        listpointnumbers.Add(ppp);
+                        var pointNumber = Cpipoints.Where(s => s.Point == pnt).Select(a => a.PointNumber).FirstOrDefault();
+                        listpointnumbers.Add(pointNumber);
                     }
 
                     pl.points = listpointnumbers.ToArray();
@@ -258,23 +258,23 @@ namespace CPIXML.Model.Common
 
                 foreach (var point3dCollection in VertixofEachFace)
                 {
-                    var tsq = new t();
+                    var triangle = new t();
                     var listpointnumbers = new List<int>();
                     foreach (Point3d pnt in point3dCollection)
                     {
-                        var ppp = Cpipoints.Where(s => s.Point == pnt).Select(a => a.PointNumber).FirstOrDefault();
-                        listpointnumbers.Add(ppp);
+                        var pointNumber = Cpipoints.Where(s => s.Point == pnt).Select(a => a.PointNumber).FirstOrDefault();
+                        listpointnumbers.Add(pointNumber);
                     }
 
                     // Only four-point (closed triangle) collections get indices. Any other count
                     // still adds a triangle, with p1, p2 and p3 left at their defaults.
                     if (listpointnumbers.Count == 4)
                     {
-                        tsq.p1 = listpointnumbers[0];
-                        tsq.p2 = listpointnumbers[1];
-                        tsq.p3 = listpointnumbers[2];
+                        triangle.p1 = listpointnumbers[0];
+                        triangle.p2 = listpointnumbers[1];
+                        triangle.p3 = listpointnumbers[2];
                     }
-                    ListofTs.Add(tsq);
+                    ListofTs.Add(triangle);
                 }
 
                 face.t = ListofTs.ToArray();
@@ -304,7 +304,7 @@ namespace CPIXML.Model.Common
             {
                 var face = new face();
 
-                var ListFaces = new List<t>();
+                var ListofTs = new List<t>();
 
                 foreach (var point3dCollection in VertixofEachFace)
                 {
@@ -312,8 +312,8 @@ namespace CPIXML.Model.Common
                     var listpointnumbers = new List<int>();
                     foreach (Point3d pnt in point3dCollection)
                     {
-                        var ppp = Cpipoints.Where(s => s.Point == pnt).Select(a => a.PointNumber).FirstOrDefault();
-                        listpointnumbers.Add(ppp);
+                        var pointNumber = Cpipoints.Where(s => s.Point == pnt).Select(a => a.PointNumber).FirstOrDefault();
+                        listpointnumbers.Add(pointNumber);
                     }
                     if (listpointnumbers.Count == 4)
                     {
@@ -321,9 +321,9 @@ namespace CPIXML.Model.Common
                         t.p2 = listpointnumbers[1];
                         t.p3 = listpointnumbers[2];
                     }
-                    ListFaces.Add(t);
+                    ListofTs.Add(t);
                 }
-                face.t = ListFaces.ToArray();
+                face.t = ListofTs.ToArray();
 
                 Array.Resize(ref ObjArray, 1);
                 ObjArray.SetValue(face, 0);
@@ -430,14 +430,14 @@ namespace CPIXML.Model.Common
 
             foreach (var cpipoint in Cpipoints)
             {
-                var pp = new p();
+                var point = new p();
 
-                pp.x = cpipoint.Point.X;
-                pp.y = cpipoint.Point.Y;
-                pp.z = cpipoint.Point.Z;
-                pp.nr = cpipoint.PointNumber;
+                point.x = cpipoint.Point.X;
+                point.y = cpipoint.Point.Y;
+                point.z = cpipoint.Point.Z;
+                point.nr = cpipoint.PointNumber;
 
-                listOfp.Add(pp);
+                listOfp.Add(point);
             }
 
             return listOfp.ToArray();
@@ -455,11 +455,11 @@ namespace CPIXML.Model.Common
             }
             try
             {
-                var DBIMDDKEY = CivilHelper.GetDBDBimKey(EntityID);
+                var DBDBIMKey = CivilHelper.GetDBDBimKey(EntityID);
 
-                if (!string.IsNullOrEmpty(DBIMDDKEY))
+                if (!string.IsNullOrEmpty(DBDBIMKey))
                 {
-                    cpiobject.Properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_DBDBIMKey", Value = DBIMDDKEY });
+                    cpiobject.Properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_DBDBIMKey", Value = DBDBIMKey });
                 }
             }
             catch (System.Exception ex)
@@ -498,36 +498,36 @@ namespace CPIXML.Model.Common
                 // Type precedence runs as follows: a non-empty string with a NaN double is text; a
                 // non-NaN double with ValueLong 0 is a double; any non-zero ValueLong is a long. A
                 // property matching none of these is dropped.
-                foreach (var insaideobject in obj.Properties)
+                foreach (var objectProperty in obj.Properties)
                 {
                     var prop = new property();
-                    if (insaideobject.Name != "")
-                        prop.name = insaideobject.Name;
-                    if (!string.IsNullOrEmpty(insaideobject.Value) && double.IsNaN(insaideobject.ValueDouble))
+                    if (objectProperty.Name != "")
+                        prop.name = objectProperty.Name;
+                    if (!string.IsNullOrEmpty(objectProperty.Value) && double.IsNaN(objectProperty.ValueDouble))
                     {
                         var values = new List<string>();
-                        values.Add(insaideobject.Value);
+                        values.Add(objectProperty.Value);
                         prop.datatype = xsType.String;
                         prop.Text = values.ToArray();
                         prop.refID = obj.CpiObjectID.ToString();
                         PropList.Add(prop);
                     }
-                    else if (!double.IsNaN(insaideobject.ValueDouble) && insaideobject.ValueLong == 0)
+                    else if (!double.IsNaN(objectProperty.ValueDouble) && objectProperty.ValueLong == 0)
                     {
                         var values = new List<string>();
                         // Invariant culture keeps the decimal separator as '.', whatever the
                         // machine locale.
-                        values.Add(insaideobject.ValueDouble.ToString(CultureInfo.InvariantCulture));
+                        values.Add(objectProperty.ValueDouble.ToString(CultureInfo.InvariantCulture));
                         prop.Text = values.ToArray();
-                        prop.unit = insaideobject.Unit;
+                        prop.unit = objectProperty.Unit;
                         prop.datatype = xsType.Decimal;
                         prop.refID = obj.CpiObjectID.ToString();
                         PropList.Add(prop);
                     }
-                    else if (insaideobject.ValueLong != 0)
+                    else if (objectProperty.ValueLong != 0)
                     {
                         var values = new List<string>();
-                        values.Add(insaideobject.ValueLong.ToString(CultureInfo.InvariantCulture));
+                        values.Add(objectProperty.ValueLong.ToString(CultureInfo.InvariantCulture));
                         prop.Text = values.ToArray();
                         prop.datatype = xsType.Integer;
                         prop.refID = obj.CpiObjectID.ToString();
