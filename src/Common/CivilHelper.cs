@@ -22,9 +22,9 @@ namespace CPIXML.Model.Common
         /// </summary>
         public static void SetExtendedDataProperties(DBObject Civil3dObject, List<C3DSolidProperties> Properties, Transaction ta)
         {
-            foreach (ObjectId SolidPSOId in PropertyDataServices.GetPropertySets(Civil3dObject))
+            foreach (ObjectId propertySetId in PropertyDataServices.GetPropertySets(Civil3dObject))
             {
-                PropertySet propertySet = ta.GetObject(SolidPSOId, OpenMode.ForRead, false, false) as PropertySet;
+                PropertySet propertySet = ta.GetObject(propertySetId, OpenMode.ForRead, false, false) as PropertySet;
                 PropertySetDefinition curPropSetDef = ta.GetObject(propertySet.PropertySetDefinition, OpenMode.ForRead) as PropertySetDefinition;
                 foreach (PropertyDefinition curPropDef in curPropSetDef.Definitions)
                 {

@@ -45,20 +45,20 @@ namespace CPIXML.Model.Common
         public void ToCpiXmlFile(FileInfo filePath, string Version, ExportModel Model)
         {
             
-            objects cpiobjects = new objects();
+            objects document = new objects();
             List<CpiObject> CpiObjects = new List<CpiObject>();
 
             // The root id comes from the shared CpiId counter and is mapped to the drawing name.
             RootID = CpiId.GetId();
             Filename = Model.DrawingName;
-            CreateObjectsAttributes(cpiobjects, Version);
-            CreateContent(cpiobjects);
-            CpiObjects = CreateIDMapping(cpiobjects);
-            CreateObjectSection(cpiobjects, CpiObjects, Model);
-            CreateObjectDataSection(cpiobjects, CpiObjects);
-            XmlSerializerNamespaces no = new System.Xml.Serialization.XmlSerializerNamespaces();
+            CreateObjectsAttributes(document, Version);
+            CreateContent(document);
+            CpiObjects = CreateIDMapping(document);
+            CreateObjectSection(document, CpiObjects, Model);
+            CreateObjectDataSection(document, CpiObjects);
+            XmlSerializerNamespaces namespaces = new System.Xml.Serialization.XmlSerializerNamespaces();
             // Only the xsi prefix is declared on the root element.
-            no.Add("xsi", "http://www.w3.org/2001/XMLSchema-instance");
+            namespaces.Add("xsi", "http://www.w3.org/2001/XMLSchema-instance");
             XmlSerializer ser = new XmlSerializer(typeof(objects));
 
             try
@@ -70,7 +70,7 @@ namespace CPIXML.Model.Common
                 settings.IndentChars = "\t";
                 using (XmlWriter writer = XmlWriter.Create(filename, settings))
                 {
-                    ser.Serialize(writer, cpiobjects, no);
+                    ser.Serialize(writer, document, namespaces);
                 }
             }
             catch (Exception)
@@ -80,7 +80,7 @@ namespace CPIXML.Model.Common
             }
         }
 
-        private void CreateObjectsAttributes(objects cpiobjects, string CpiVersionNumber)
+        private void CreateObjectsAttributes(objects document, string CpiVersionNumber)
         {
             Version version = Application.Version;
 
@@ -94,16 +94,16 @@ namespace CPIXML.Model.Common
                 AcadAppText = AcadAppText.Substring(0, pos - 1);
             }
 
-            cpiobjects.projectID = Filename;
-            cpiobjects.createdBy = "[CPIXML-Civil3D-PlugIn]" + "[" + CpiVersionNumber + ", CPI V1.6]"; ;
-            cpiobjects.sourceApp = "[" + AcadAppText + "]" + "[" + version.ToString() + "]";
-            cpiobjects.sourceAppKey = "c3d";
-            cpiobjects.sourceFormat = "dwg";
-            cpiobjects.created = System.DateTime.Now;
-            cpiobjects.cpiversion = "1.6";
-            cpiobjects.SchemaLocation = "CPI-Objects.xsd";
+            document.projectID = Filename;
+            document.createdBy = "[CPIXML-Civil3D-PlugIn]" + "[" + CpiVersionNumber + ", CPI V1.6]"; ;
+            document.sourceApp = "[" + AcadAppText + "]" + "[" + version.ToString() + "]";
+            document.sourceAppKey = "c3d";
+            document.sourceFormat = "dwg";
+            document.created = System.DateTime.Now;
+            document.cpiversion = "1.6";
+            document.SchemaLocation = "CPI-Objects.xsd";
         }
-        private void CreateContent(objects cpiobjects)
+        private void CreateContent(objects document)
         {
             content cpicontent = new content();
             section[] cpisections = null;
@@ -111,9 +111,9 @@ namespace CPIXML.Model.Common
             //Create 3rd component: content.
             cpisections = new List<section>() { new section() { name = sectionType.object3D, }, new section() { name = sectionType.property, } }.ToArray();
             cpicontent.section = cpisections;
-            cpiobjects.content = cpicontent;
+            document.content = cpicontent;
         }
-        private List<CpiObject> CreateIDMapping(objects cpiobjects)
+        private List<CpiObject> CreateIDMapping(objects document)
         {
             List<IDMappingID> IDlist = new List<IDMappingID>();
             IDlist.Add(new IDMappingID() { k = (ulong)RootID, v = Filename });
@@ -139,7 +139,7 @@ namespace CPIXML.Model.Common
             // Materials are derived here from the collected objects and kept for
             // CreateObjectSection.
             materials = CpiObject.GetMaterialSection(cpiobjectlist, IDlist);
-            cpiobjects.IDMapping = new IDMapping() { ID = IDlist.ToArray() };
+            document.IDMapping = new IDMapping() { ID = IDlist.ToArray() };
             return cpiobjectlist;
 
         }
@@ -173,7 +173,7 @@ namespace CPIXML.Model.Common
                 }
             }
         }
-        private void CreateObjectSection(objects cpiobjects, List<CpiObject> Cpiobjects, ExportModel Model)
+        private void CreateObjectSection(objects document, List<CpiObject> Cpiobjects, ExportModel Model)
         {
             objectSection cpiObjectSection = new objectSection();
             cpiObjectSection.unit = "m";
@@ -196,7 +196,7 @@ namespace CPIXML.Model.Common
             cpipropertySection.property = properties.ToArray();
 
             cpiObjectSection.propertySection = cpipropertySection;
-            cpiobjects.objectSection = cpiObjectSection;
+            document.objectSection = cpiObjectSection;
         }
 
         private void AddObjectsToContainer(container cpicontainer, List<CpiObject> Cpiobjects)
@@ -246,7 +246,7 @@ namespace CPIXML.Model.Common
             }
             return cpicontainerlist.ToArray();
         }
-        private void CreateObjectDataSection(objects cpiobjects, List<CpiObject> CpiObjects)
+        private void CreateObjectDataSection(objects document, List<CpiObject> CpiObjects)
         {
 
             CancellationTokenSource cancellationTokenSource = new CancellationTokenSource();
@@ -277,7 +277,7 @@ namespace CPIXML.Model.Common
             }
 
             cpiObjectDataSection.data3D = data3dlist.ToArray();
-            cpiobjects.objectDataSection = cpiObjectDataSection;
+            document.objectDataSection = cpiObjectDataSection;
         }
 
         /// <summary>
@@ -303,9 +303,9 @@ namespace CPIXML.Model.Common
             // own id.
             if (!String.IsNullOrEmpty(container.CivilId))
             {
-                List<string> s = new List<string>();
-                s.Add(container.CivilId);
-                properties.Add(new property { name = "cpiExtID", datatype = xsType.String, Text = s.ToArray(), refID = container.Id.ToString() });
+                List<string> values = new List<string>();
+                values.Add(container.CivilId);
+                properties.Add(new property { name = "cpiExtID", datatype = xsType.String, Text = values.ToArray(), refID = container.Id.ToString() });
             }
 
             foreach (var pr in container.Properties)
@@ -321,18 +321,18 @@ namespace CPIXML.Model.Common
                 // written.
                 if (!string.IsNullOrEmpty(pr.Value) && Double.IsNaN(pr.ValueDouble))
                 {
-                    List<string> s = new List<string>();
-                    s.Add(pr.Value);
+                    List<string> values = new List<string>();
+                    values.Add(pr.Value);
                     prop.datatype = xsType.String;
-                    prop.Text = s.ToArray();
+                    prop.Text = values.ToArray();
                     prop.refID = container.Id.ToString();
                     properties.Add(prop);
                 }
                 else if (!Double.IsNaN(pr.ValueDouble) && pr.ValueLong == 0)
                 {
-                    List<string> s = new List<string>();
-                    s.Add(pr.ValueDouble.ToString(CultureInfo.InvariantCulture));
-                    prop.Text = s.ToArray();
+                    List<string> values = new List<string>();
+                    values.Add(pr.ValueDouble.ToString(CultureInfo.InvariantCulture));
+                    prop.Text = values.ToArray();
                     prop.unit = pr.Unit;
                     prop.datatype = xsType.Decimal;
                     prop.refID = container.Id.ToString();
@@ -340,9 +340,9 @@ namespace CPIXML.Model.Common
                 }
                 else if (pr.ValueLong != 0)
                 {
-                    List<string> s = new List<string>();
-                    s.Add(pr.ValueLong.ToString(CultureInfo.InvariantCulture));
-                    prop.Text = s.ToArray();
+                    List<string> values = new List<string>();
+                    values.Add(pr.ValueLong.ToString(CultureInfo.InvariantCulture));
+                    prop.Text = values.ToArray();
                     prop.datatype = xsType.Integer;
                     prop.refID = container.Id.ToString();
                     properties.Add(prop);
