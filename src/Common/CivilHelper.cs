@@ -105,7 +105,7 @@ namespace CPIXML.Model.Common
         {
             Document doc = Application.DocumentManager.MdiActiveDocument;
             // Spaces become underscores, e.g. "North Road.dwg" gives "North_Road".
-            return Path.GetFileNameWithoutExtension(doc.Name).Replace(" ", "_"); ;
+            return Path.GetFileNameWithoutExtension(doc.Name).Replace(" ", "_");
         }
     }
 }

@@ -46,7 +46,7 @@ namespace CPIXML.Model.Common
         {
             
             objects document = new objects();
-            List<CpiObject> CpiObjects = new List<CpiObject>();
+            List<CpiObject> CpiObjects;
 
             // The root id comes from the shared CpiId counter and is mapped to the drawing name.
             RootID = CpiId.GetId();
@@ -63,12 +63,11 @@ namespace CPIXML.Model.Common
 
             try
             {
-                string filename = filePath.FullName;
                 XmlWriterSettings settings = new XmlWriterSettings();
                 settings.Indent = true;
                 settings.NewLineOnAttributes = false;
                 settings.IndentChars = "\t";
-                using (XmlWriter writer = XmlWriter.Create(filename, settings))
+                using (XmlWriter writer = XmlWriter.Create(filePath.FullName, settings))
                 {
                     ser.Serialize(writer, document, namespaces);
                 }
@@ -95,7 +94,7 @@ namespace CPIXML.Model.Common
             }
 
             document.projectID = Filename;
-            document.createdBy = "[CPIXML-Civil3D-PlugIn]" + "[" + CpiVersionNumber + ", CPI V1.6]"; ;
+            document.createdBy = "[CPIXML-Civil3D-PlugIn]" + "[" + CpiVersionNumber + ", CPI V1.6]";
             document.sourceApp = "[" + AcadAppText + "]" + "[" + version.ToString() + "]";
             document.sourceAppKey = "c3d";
             document.sourceFormat = "dwg";
@@ -106,11 +105,9 @@ namespace CPIXML.Model.Common
         private void CreateContent(objects document)
         {
             content cpicontent = new content();
-            section[] cpisections = null;
 
             //Create 3rd component: content.
-            cpisections = new List<section>() { new section() { name = sectionType.object3D, }, new section() { name = sectionType.property, } }.ToArray();
-            cpicontent.section = cpisections;
+            cpicontent.section = new List<section>() { new section() { name = sectionType.object3D, }, new section() { name = sectionType.property, } }.ToArray();
             document.content = cpicontent;
         }
         private List<CpiObject> CreateIDMapping(objects document)
@@ -189,9 +186,8 @@ namespace CPIXML.Model.Common
             cpiObjectSection.rootContainer = new rootContainer[] { rootcontainer };
 
             propertySection cpipropertySection = new propertySection();
-            List<property> properties = new List<property>();
             // Object properties come first, and container properties are appended after them.
-            properties = CpiObject.GetCpiProperties(Cpiobjects);
+            List<property> properties = CpiObject.GetCpiProperties(Cpiobjects);
             AddContainersProperties(properties);
             cpipropertySection.property = properties.ToArray();
 
@@ -252,7 +248,6 @@ namespace CPIXML.Model.Common
             CancellationTokenSource cancellationTokenSource = new CancellationTokenSource();
             objectDataSection cpiObjectDataSection = new objectDataSection();
             ConcurrentBag<objectDataSectionData3D> data3dlist = new ConcurrentBag<objectDataSectionData3D>();
-            var sw = Stopwatch.StartNew();
             try
             {
                 // Points are built on worker threads into a ConcurrentBag, so the order of data3D
@@ -261,9 +256,7 @@ namespace CPIXML.Model.Common
                 Parallel.ForEach(CpiObjects, (obj) =>
                 {
                     obj.GetPoints();
-                    p[] pPoints = obj.GetCpiPointsArray();
-                    object[] pItems = obj.GetItems();
-                    data3dlist.Add(new objectDataSectionData3D() { refID = obj.CpiObjectID.ToString(), p = pPoints, Items = pItems });
+                    data3dlist.Add(new objectDataSectionData3D() { refID = obj.CpiObjectID.ToString(), p = obj.GetCpiPointsArray(), Items = obj.GetItems() });
                 });
             }
             catch

@@ -813,7 +813,6 @@ namespace CPIXML.Model.Common
                 }
                 newpoints3dCollection.Add(newpoints);
             }
-            VertixofEachFace = new List<Point3dCollection>();
             VertixofEachFace = newpoints3dCollection;
         }
 
