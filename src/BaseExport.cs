@@ -110,7 +110,7 @@ namespace CPIXML.Model
         }
         public override List<C3DSolidProperties> GetProperties(int PointCount)
         {
-            var FLtoExport = (Line)LineToExport;
+            var line = (Line)LineToExport;
             return new List<C3DSolidProperties>
             {
                 new C3DSolidProperties{ Name = "cpiComponentType", Value = "line" },
@@ -118,7 +118,7 @@ namespace CPIXML.Model
                 new C3DSolidProperties{ Name = "cpixml_c3d_line_layer", Value = LineToExport.Layer },
                 new C3DSolidProperties{ Name = "cpiPointCount", ValueLong = PointCount },
                 new C3DSolidProperties{ Name = "cpixml_c3d_line_linetype", Value = LineToExport.Linetype },
-                new C3DSolidProperties{ Name = "cpixml_c3d_line_length_3D", ValueDouble = FLtoExport.Length, Unit = "m" },
+                new C3DSolidProperties{ Name = "cpixml_c3d_line_length_3D", ValueDouble = line.Length, Unit = "m" },
                 
             };
         }
@@ -174,16 +174,16 @@ namespace CPIXML.Model
         /// </summary>
         public override List<C3DSolidProperties> GetProperties(int PointCount)
         {
-            var FLtoExport = (Polyline3d)LineToExport;
+            var polyline3d = (Polyline3d)LineToExport;
             var properties = new List<C3DSolidProperties>();
             properties.Add(new C3DSolidProperties { Name = "cpiComponentType", Value = "line" });
             properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_ComponentType", Value = "pline3d" });
             properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_pline3d_pointcount", ValueLong = PointCount });
             properties.Add(new C3DSolidProperties { Name = @"cpixml_c3d_pline3d_layer", Value = LineToExport.Layer });
             properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_pline3d_linetype", Value = LineToExport.Linetype });
-            properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_pline3d_length_3D", ValueDouble = FLtoExport.Length, Unit = "m" });
+            properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_pline3d_length_3D", ValueDouble = polyline3d.Length, Unit = "m" });
             
-            if (FLtoExport.Closed)
+            if (polyline3d.Closed)
             {
                 properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_pline3d_closed", Value = "Ja" });
             }
@@ -272,7 +272,7 @@ namespace CPIXML.Model
         }
         public override List<C3DSolidProperties> GetProperties(int PointCount)
         {
-            var FLtoExport = (Polyline)LineToExport;
+            var polyline = (Polyline)LineToExport;
             var properties = new List<C3DSolidProperties>();
             properties.Add(new C3DSolidProperties { Name = "cpiComponentType", Value = "line" });
             properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_ComponentType", Value = "pline2d" });
@@ -280,17 +280,17 @@ namespace CPIXML.Model
             properties.Add(new C3DSolidProperties { Name = @"cpixml_c3d_pline2d_layer", Value = LineToExport.Layer });
             properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_pline2d_linetype", Value = LineToExport.Linetype });
             // Zero length, area and elevation are omitted rather than written as 0.
-            if (FLtoExport.Length != 0)
+            if (polyline.Length != 0)
             {
-                properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_pline2d_length_2D", ValueDouble = FLtoExport.Length, Unit = "m" });
+                properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_pline2d_length_2D", ValueDouble = polyline.Length, Unit = "m" });
             }
             
-            if (FLtoExport.Closed)
+            if (polyline.Closed)
             {
                 properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_pline2d_closed", Value = "Ja" });
-                if(FLtoExport.Area != 0)
+                if(polyline.Area != 0)
                 {
-                    properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_pline2d_area_2D", ValueDouble = FLtoExport.Area, Unit = "m2" });
+                    properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_pline2d_area_2D", ValueDouble = polyline.Area, Unit = "m2" });
                 }
                 
             }
@@ -298,9 +298,9 @@ namespace CPIXML.Model
             {
                 properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_pline2d_closed", Value = "Nein" });
             }
-            if (FLtoExport.Elevation != 0)
+            if (polyline.Elevation != 0)
             {
-                properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_pline2d_elevation", ValueDouble = FLtoExport.Elevation, Unit = "m" });
+                properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_pline2d_elevation", ValueDouble = polyline.Elevation, Unit = "m" });
             }
            
 
@@ -338,23 +338,23 @@ namespace CPIXML.Model
         /// </summary>
         public override List<C3DSolidProperties> GetProperties(int PointCount)
         {
-            var FLtoExport = (Polyline2d)LineToExport;
+            var polyline2d = (Polyline2d)LineToExport;
             var properties = new List<C3DSolidProperties>();
             properties.Add(new C3DSolidProperties { Name = "cpiComponentType", Value = "line" });
             properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_ComponentType", Value = "pline2d" });
             properties.Add(new C3DSolidProperties { Name = @"cpixml_c3d_pline2d_layer", Value = LineToExport.Layer });
             properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_pline2d_linetype", Value = LineToExport.Linetype });
-            if (FLtoExport.Length != 0)
+            if (polyline2d.Length != 0)
             {
-                properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_pline2d_length_2D", ValueDouble = FLtoExport.Length, Unit = "m" });
+                properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_pline2d_length_2D", ValueDouble = polyline2d.Length, Unit = "m" });
             }
 
-            if (FLtoExport.Closed)
+            if (polyline2d.Closed)
             {
                 properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_pline2d_closed", Value = "Ja" });
-                if (FLtoExport.Area != 0)
+                if (polyline2d.Area != 0)
                 {
-                    properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_pline2d_area_2D", ValueDouble = FLtoExport.Area, Unit = "m2" });
+                    properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_pline2d_area_2D", ValueDouble = polyline2d.Area, Unit = "m2" });
                 }
 
             }
@@ -362,9 +362,9 @@ namespace CPIXML.Model
             {
                 properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_pline2d_closed", Value = "Nein" });
             }
-            if (FLtoExport.Elevation != 0)
+            if (polyline2d.Elevation != 0)
             {
-                properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_pline2d_elevation", ValueDouble = FLtoExport.Elevation, Unit = "m" });
+                properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_pline2d_elevation", ValueDouble = polyline2d.Elevation, Unit = "m" });
             }
 
 

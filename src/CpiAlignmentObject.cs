@@ -16,38 +16,38 @@ namespace CPIXML.Model
 
         public override List<C3DSolidProperties> GetProperties(int PointCount)
         {
-            Alignment A = (Alignment)LineToExport;
+            Alignment alignment = (Alignment)LineToExport;
 
             List<C3DSolidProperties> properties = new List<C3DSolidProperties>() {
             new C3DSolidProperties() { Name = "cpiComponentType", Value = "line" },
             new C3DSolidProperties() { Name = "cpixml_c3d_ComponentType", Value = "alignment" },
             new C3DSolidProperties() { Name = "cpiPointCount", ValueLong = PointCount },
-            new C3DSolidProperties() { Name = "cpixml_c3d_alignment_name", Value = A.Name },
-            new C3DSolidProperties() { Name = "cpixml_c3d_alignment_description", Value = A.Description },
-            new C3DSolidProperties() { Name = "cpixml_c3d_alignment_layer", Value = A.Layer },
-            new C3DSolidProperties() { Name = "cpixml_c3d_alignment_linetype", Value = A.Linetype },
-            new C3DSolidProperties() { Name = "cpixml_c3d_alignment_length_3D", ValueDouble = A.Length, Unit = "m" }};
+            new C3DSolidProperties() { Name = "cpixml_c3d_alignment_name", Value = alignment.Name },
+            new C3DSolidProperties() { Name = "cpixml_c3d_alignment_description", Value = alignment.Description },
+            new C3DSolidProperties() { Name = "cpixml_c3d_alignment_layer", Value = alignment.Layer },
+            new C3DSolidProperties() { Name = "cpixml_c3d_alignment_linetype", Value = alignment.Linetype },
+            new C3DSolidProperties() { Name = "cpixml_c3d_alignment_length_3D", ValueDouble = alignment.Length, Unit = "m" }};
 
             return properties;
         }
 
         public override Point3dCollection GetVertices(Transaction trans, ExportModel model)
         {
-            Alignment A = (Alignment)LineToExport;
+            Alignment alignment = (Alignment)LineToExport;
 
             Point3dCollection pts = new Point3dCollection();
             // An alignment with no entities has no polyline to build, so it returns an empty
             // collection before GetPolyline is called.
-            if (A.Entities.Count == 0) return pts;
+            if (alignment.Entities.Count == 0) return pts;
 
-            ObjectId polyId = A.GetPolyline();
-            Polyline obj = trans.GetObject(polyId, OpenMode.ForRead) as Polyline;
+            ObjectId polyId = alignment.GetPolyline();
+            Polyline polyline = trans.GetObject(polyId, OpenMode.ForRead) as Polyline;
 
-            for (int i = 0; i < obj.NumberOfVertices; i++)
+            for (int i = 0; i < polyline.NumberOfVertices; i++)
             {
                 // Each vertex keeps its X and Y, and every point takes the polyline's single
                 // Elevation as Z, so the exported alignment is flat.
-                Point3d p3d = new Point3d(obj.GetPoint3dAt(i).X, obj.GetPoint3dAt(i).Y, obj.Elevation);
+                Point3d p3d = new Point3d(polyline.GetPoint3dAt(i).X, polyline.GetPoint3dAt(i).Y, polyline.Elevation);
                 pts.Add(p3d);
             }
             return pts;

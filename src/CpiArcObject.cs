@@ -20,20 +20,20 @@ namespace CPIXML.Model
         public override Point3dCollection GetVertices(Transaction trans, ExportModel model)
         {
             Point3dCollection vertices = new Point3dCollection();
-            Arc A = (Arc)LineToExport;
-            if (A == null) return vertices;
+            Arc arc = (Arc)LineToExport;
+            if (arc == null) return vertices;
             double interval = model.AlignmentArcInterval;
             try
             {
 
                 double XDist = model.AlignmentArcInterval;
 
-                Point3d StartPoint = A.StartPoint;
-                Point3d EndPoint = A.EndPoint;
+                Point3d StartPoint = arc.StartPoint;
+                Point3d EndPoint = arc.EndPoint;
 
                 // This first point only seeds the loop test. The loop recomputes the same point as
                 // its first sample.
-                Point3d NewPoint = A.GetPointAtDist(XDist);
+                Point3d NewPoint = arc.GetPointAtDist(XDist);
 
                 vertices.Add(StartPoint);
                 double Distance = NewPoint.DistanceTo(EndPoint);
@@ -44,7 +44,7 @@ namespace CPIXML.Model
                 // and 3 along the arc, then EndPoint follows.
                 while (Distance > interval)
                 {
-                    NewPoint = A.GetPointAtDist(XDist);
+                    NewPoint = arc.GetPointAtDist(XDist);
                     vertices.Add(NewPoint);
                     Distance = NewPoint.DistanceTo(EndPoint);
                     XDist = XDist + interval;
@@ -55,8 +55,8 @@ namespace CPIXML.Model
             catch
             {
 
-                vertices.Add(A.StartPoint);
-                vertices.Add(A.EndPoint);
+                vertices.Add(arc.StartPoint);
+                vertices.Add(arc.EndPoint);
 
             }
 
@@ -68,24 +68,24 @@ namespace CPIXML.Model
         public override List<C3DSolidProperties> GetProperties(int PointCount)
         {
             List<C3DSolidProperties> properties = new List<C3DSolidProperties>();
-            Arc A = (Arc)LineToExport;
+            Arc arc = (Arc)LineToExport;
             properties.Add(new C3DSolidProperties() { Name = "cpiComponentType", Value = "line" });
             properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_ComponentType", Value = "arc" });
             properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_arc_pointcount", ValueLong = PointCount });
             properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_arc_layer", Value = LineToExport.Layer });
             properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_arc_linetype", Value = LineToExport.Linetype });
-            properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_arc_length_3D", ValueDouble = A.Length, Unit = "m" });
-            properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_arc_radius", ValueDouble = A.Radius, Unit = "m" });
+            properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_arc_length_3D", ValueDouble = arc.Length, Unit = "m" });
+            properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_arc_radius", ValueDouble = arc.Radius, Unit = "m" });
             // Points are written as "(x,y,z)" with the invariant culture, so the decimal separator
             // stays a dot whatever the system locale.
             properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_arc_startpoint", 
-                Value = "(" + A.StartPoint.X.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + A.StartPoint.Y.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + A.StartPoint.Z.ToString(System.Globalization.CultureInfo.InvariantCulture) + ")" });
+                Value = "(" + arc.StartPoint.X.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + arc.StartPoint.Y.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + arc.StartPoint.Z.ToString(System.Globalization.CultureInfo.InvariantCulture) + ")" });
             properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_arc_endpoint",
-                Value = "(" + A.EndPoint.X.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + A.EndPoint.Y.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + A.EndPoint.Z.ToString(System.Globalization.CultureInfo.InvariantCulture) + ")" });
+                Value = "(" + arc.EndPoint.X.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + arc.EndPoint.Y.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + arc.EndPoint.Z.ToString(System.Globalization.CultureInfo.InvariantCulture) + ")" });
             properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_arc_centerpoint",
-                Value = "(" + A.Center.X.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + A.Center.Y.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + A.Center.Z.ToString(System.Globalization.CultureInfo.InvariantCulture) + ")" });
+                Value = "(" + arc.Center.X.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + arc.Center.Y.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + arc.Center.Z.ToString(System.Globalization.CultureInfo.InvariantCulture) + ")" });
 
-            if (A.Closed)
+            if (arc.Closed)
             {
                 properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_arc_closed", Value = "Ja" });
             }

@@ -19,8 +19,8 @@ namespace CPIXML.Model
         public override Point3dCollection GetVertices(Transaction trans, ExportModel model)
         {
             Point3dCollection vertices = new Point3dCollection();
-            Circle A = (Circle)LineToExport;
-            if (A == null) return vertices;
+            Circle circle = (Circle)LineToExport;
+            if (circle == null) return vertices;
 
             try
             {
@@ -30,10 +30,10 @@ namespace CPIXML.Model
 
                 // On a circle StartPoint and EndPoint coincide. The loop measures Distance along
                 // the circumference, as what is left of it after each sample.
-                Point3d StartPoint = A.StartPoint;
-                Point3d EndPoint = A.EndPoint;
+                Point3d StartPoint = circle.StartPoint;
+                Point3d EndPoint = circle.EndPoint;
 
-                Point3d NewPoint = A.GetPointAtDist(XDist);
+                Point3d NewPoint = circle.GetPointAtDist(XDist);
 
                 vertices.Add(StartPoint);
                 double Distance = NewPoint.DistanceTo(EndPoint);
@@ -43,11 +43,11 @@ namespace CPIXML.Model
                 // one sample.
                 do
                 {
-                    NewPoint = A.GetPointAtDist(XDist);
+                    NewPoint = circle.GetPointAtDist(XDist);
                     vertices.Add(NewPoint);
                     // The length left after this sample, not the chord back to the start, so a
                     // circle narrower than the interval still gets a sample every interval.
-                    Distance = A.Circumference - XDist;
+                    Distance = circle.Circumference - XDist;
                     XDist = XDist + interval;
 
                 } while (Distance >= interval);
@@ -56,7 +56,7 @@ namespace CPIXML.Model
             {
                 // A circle shorter than the interval has no first sample; it gets no vertices and
                 // is not exported, which the command line says.
-                CivilHelper.ReportFailure("circle on layer " + A.Layer + " not exported", ex);
+                CivilHelper.ReportFailure("circle on layer " + circle.Layer + " not exported", ex);
             }
 
             return vertices;
@@ -67,20 +67,20 @@ namespace CPIXML.Model
         {
 
             List<C3DSolidProperties> properties = new List<C3DSolidProperties>();
-            Circle A = (Circle)LineToExport;
+            Circle circle = (Circle)LineToExport;
             properties.Add(new C3DSolidProperties() { Name = "cpiComponentType", Value = "line" });
             properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_ComponentType", Value = "circle" });
             properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_circle_pointcount", ValueLong = PointCount });
             properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_circle_layer", Value = LineToExport.Layer });
             properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_circle_linetype", Value = LineToExport.Linetype });
-            properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_circle_radius", ValueDouble = A.Radius, Unit = "m" });
-            properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_circle_circumference", ValueDouble = A.Circumference, Unit = "m" });
+            properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_circle_radius", ValueDouble = circle.Radius, Unit = "m" });
+            properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_circle_circumference", ValueDouble = circle.Circumference, Unit = "m" });
             properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_circle_startpoint",
-                Value = "(" + A.StartPoint.X.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + A.StartPoint.Y.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + A.StartPoint.Z.ToString(System.Globalization.CultureInfo.InvariantCulture) + ")" });
+                Value = "(" + circle.StartPoint.X.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + circle.StartPoint.Y.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + circle.StartPoint.Z.ToString(System.Globalization.CultureInfo.InvariantCulture) + ")" });
             properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_circle_endpoint",
-                Value = "(" + A.EndPoint.X.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + A.EndPoint.Y.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + A.EndPoint.Z.ToString(System.Globalization.CultureInfo.InvariantCulture) + ")" });
+                Value = "(" + circle.EndPoint.X.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + circle.EndPoint.Y.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + circle.EndPoint.Z.ToString(System.Globalization.CultureInfo.InvariantCulture) + ")" });
             properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_circle_center",
-                Value = "(" + A.Center.X.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + A.Center.Y.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + A.Center.Z.ToString(System.Globalization.CultureInfo.InvariantCulture) + ")" });
+                Value = "(" + circle.Center.X.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + circle.Center.Y.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + circle.Center.Z.ToString(System.Globalization.CultureInfo.InvariantCulture) + ")" });
             return properties;
         }
 

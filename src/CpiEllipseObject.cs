@@ -21,8 +21,8 @@ namespace CPIXML.Model
         {
 
             Point3dCollection vertices = new Point3dCollection();
-            Ellipse A = (Ellipse)LineToExport;
-            if (A == null) return vertices;
+            Ellipse ellipse = (Ellipse)LineToExport;
+            if (ellipse == null) return vertices;
 
             try
             {
@@ -32,10 +32,10 @@ namespace CPIXML.Model
 
                 // For a full ellipse the start and end points coincide, so the loop stops when a
                 // sample comes back within one interval of the start.
-                Point3d StartPoint = A.StartPoint;
-                Point3d EndPoint = A.EndPoint;
+                Point3d StartPoint = ellipse.StartPoint;
+                Point3d EndPoint = ellipse.EndPoint;
 
-                Point3d NewPoint = A.GetPointAtDist(XDist);
+                Point3d NewPoint = ellipse.GetPointAtDist(XDist);
 
                 vertices.Add(StartPoint);
                 double Distance = NewPoint.DistanceTo(EndPoint);
@@ -46,7 +46,7 @@ namespace CPIXML.Model
                 // EndPoint; a full ellipse ends at its start, which a closed object repeats.
                 do
                 {
-                    NewPoint = A.GetPointAtDist(XDist);
+                    NewPoint = ellipse.GetPointAtDist(XDist);
                     vertices.Add(NewPoint);
                     // Rounding to one decimal makes the stop test coarse. Example: with an
                     // interval of 0.5, a remaining gap of 0.46 rounds to 0.5 and one more point is
@@ -60,9 +60,9 @@ namespace CPIXML.Model
             {
 
             }
-            if (!A.Closed && vertices.Count > 0)
+            if (!ellipse.Closed && vertices.Count > 0)
             {
-                vertices.Add(A.EndPoint);
+                vertices.Add(ellipse.EndPoint);
             }
 
 
@@ -74,20 +74,20 @@ namespace CPIXML.Model
         public override List<C3DSolidProperties> GetProperties(int PointCount)
         {
             List<C3DSolidProperties> properties = new List<C3DSolidProperties>();
-            Ellipse A = (Ellipse)LineToExport;
+            Ellipse ellipse = (Ellipse)LineToExport;
             properties.Add(new C3DSolidProperties() { Name = "cpiComponentType", Value = "line" });
             properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_ComponentType", Value = "ellipse" });
             properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_ellipse_pointcount", ValueLong = PointCount });
             properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_ellipse_layer", Value = LineToExport.Layer });
             properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_ellipse_linetype", Value = LineToExport.Linetype });
             // Only the major radius is exported, with no minor radius or ratio.
-            properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_ellipse_majorradius", ValueDouble = A.MajorRadius, Unit = "m" });
+            properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_ellipse_majorradius", ValueDouble = ellipse.MajorRadius, Unit = "m" });
             properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_ellipse_startpoint",
-                Value = "(" + A.StartPoint.X.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + A.StartPoint.Y.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + A.StartPoint.Z.ToString(System.Globalization.CultureInfo.InvariantCulture) + ")" });
+                Value = "(" + ellipse.StartPoint.X.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + ellipse.StartPoint.Y.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + ellipse.StartPoint.Z.ToString(System.Globalization.CultureInfo.InvariantCulture) + ")" });
             properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_ellipse_endpoint",
-                Value = "(" + A.EndPoint.X.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + A.EndPoint.Y.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + A.EndPoint.Z.ToString(System.Globalization.CultureInfo.InvariantCulture) + ")" });
+                Value = "(" + ellipse.EndPoint.X.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + ellipse.EndPoint.Y.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + ellipse.EndPoint.Z.ToString(System.Globalization.CultureInfo.InvariantCulture) + ")" });
             properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_ellipse_center",
-                Value = "(" + A.Center.X.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + A.Center.Y.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + A.Center.Z.ToString(System.Globalization.CultureInfo.InvariantCulture) + ")" });
+                Value = "(" + ellipse.Center.X.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + ellipse.Center.Y.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + ellipse.Center.Z.ToString(System.Globalization.CultureInfo.InvariantCulture) + ")" });
 
             return properties;
         }

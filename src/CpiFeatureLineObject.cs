@@ -22,8 +22,8 @@ namespace CPIXML.Model
         /// </summary>
         public override Point3dCollection GetVertices(Transaction trans, ExportModel model)
         {
-            FeatureLine f = (FeatureLine)LineToExport;
-            ObjectId baseLine = f.BaseCurve;
+            FeatureLine featureLine = (FeatureLine)LineToExport;
+            ObjectId baseLine = featureLine.BaseCurve;
             CpiBaseLineObject obj = GetLineExporter(trans.GetObject(baseLine, OpenMode.ForRead));
             return obj.GetVertices(trans, model);
         }
@@ -34,26 +34,26 @@ namespace CPIXML.Model
         /// </summary>
         public override List<C3DSolidProperties> GetProperties(int PointCount)
         {
-            FeatureLine f = (FeatureLine)LineToExport;
+            FeatureLine featureLine = (FeatureLine)LineToExport;
             List<C3DSolidProperties> properties = new List<C3DSolidProperties>();
             properties.Add(new C3DSolidProperties() { Name = "cpiComponentType", Value = "line" });
             properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_ComponentType", Value = "featureline" });
             properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_featureline_pointcount", ValueLong = PointCount });
-            properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_featureline_name", Value = f.Name });
-            properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_featureline_style", Value = f.StyleName });
-            properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_featureline_description", Value = f.Description });
-            properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_featureline_layer", Value = f.Layer });
-            properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_featureline_linetype", Value = f.Linetype });
-            properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_featureline_length_3D", ValueDouble = f.Length3D, Unit = "m" });
+            properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_featureline_name", Value = featureLine.Name });
+            properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_featureline_style", Value = featureLine.StyleName });
+            properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_featureline_description", Value = featureLine.Description });
+            properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_featureline_layer", Value = featureLine.Layer });
+            properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_featureline_linetype", Value = featureLine.Linetype });
+            properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_featureline_length_3D", ValueDouble = featureLine.Length3D, Unit = "m" });
 
             // The area is added only for closed lines, so an open feature line has no area entry
             // at all, not an entry of zero.
-            if (f.Closed)
+            if (featureLine.Closed)
             {
                 // The closed flag is written as the text "Ja" or "Nein", not as a boolean, so
                 // consumers must compare these exact strings.
                 properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_featureline_closed", Value = "Ja" });
-                properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_featureline_area_3D", ValueDouble = f.Area, Unit = "m2" });
+                properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_featureline_area_3D", ValueDouble = featureLine.Area, Unit = "m2" });
             }
             else
             {

@@ -78,15 +78,15 @@ namespace CPIXML.Model
         public override C3DSolidProperties GetCpiProperty(CogoPoint PointToExport)
         {
             var result = new C3DSolidProperties();
-            UDPInteger newProperty = (UDPInteger)UserDefinedProperty;
+            UDPInteger integerProperty = (UDPInteger)UserDefinedProperty;
 
-            result.Name = newProperty.Name;
+            result.Name = integerProperty.Name;
 
             try
             {
                 // Reading fails when the point has no value for this property; the property is
                 // then exported with an empty string in place of a number.
-                var valLong = PointToExport.GetUDPValue(newProperty);
+                var valLong = PointToExport.GetUDPValue(integerProperty);
                 result.ValueLong = valLong;
             }
             catch 
@@ -107,15 +107,15 @@ namespace CPIXML.Model
         public override C3DSolidProperties GetCpiProperty(CogoPoint PointToExport)
         {
             var result = new C3DSolidProperties();
-            UDPString newProperty = (UDPString)UserDefinedProperty;
+            UDPString stringProperty = (UDPString)UserDefinedProperty;
 
-            result.Name = newProperty.Name;
+            result.Name = stringProperty.Name;
 
             try
             {
                 // A failed read leaves the name in place with an empty value, so the property
                 // still appears for every point.
-                var value = PointToExport.GetUDPValue(newProperty);
+                var value = PointToExport.GetUDPValue(stringProperty);
                 result.Value = value;
             }
             catch
@@ -135,14 +135,14 @@ namespace CPIXML.Model
         public override C3DSolidProperties GetCpiProperty(CogoPoint PointToExport)
         {
             var result = new C3DSolidProperties();
-            UDPDouble newProperty = (UDPDouble)UserDefinedProperty;
+            UDPDouble doubleProperty = (UDPDouble)UserDefinedProperty;
 
-            result.Name = newProperty.Name;
+            result.Name = doubleProperty.Name;
 
             try
             {
                 // On failure ValueDouble stays unset and an empty string is exported instead.
-                var value = PointToExport.GetUDPValue(newProperty);
+                var value = PointToExport.GetUDPValue(doubleProperty);
                 result.ValueDouble = value;
             }
             catch
@@ -163,15 +163,15 @@ namespace CPIXML.Model
         public override C3DSolidProperties GetCpiProperty(CogoPoint PointToExport)
         {
             var result = new C3DSolidProperties();
-            UDPBoolean newProperty = (UDPBoolean)UserDefinedProperty;
+            UDPBoolean booleanProperty = (UDPBoolean)UserDefinedProperty;
 
-            result.Name = newProperty.Name;
+            result.Name = booleanProperty.Name;
 
             try
             {
                 // The bool is exported as text from ToString, that is "True" or "False", because
                 // there is no typed boolean value.
-                var value = PointToExport.GetUDPValue(newProperty);
+                var value = PointToExport.GetUDPValue(booleanProperty);
                 result.Value = value.ToString();
             }
             catch
