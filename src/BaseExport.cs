@@ -179,7 +179,7 @@ namespace CPIXML.Model
             properties.Add(new C3DSolidProperties { Name = "cpiComponentType", Value = "line" });
             properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_ComponentType", Value = "pline3d" });
             properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_pline3d_pointcount", ValueLong = PointCount });
-            properties.Add(new C3DSolidProperties { Name = @"cpixml_c3d_pline3d_layer", Value = LineToExport.Layer });
+            properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_pline3d_layer", Value = LineToExport.Layer });
             properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_pline3d_linetype", Value = LineToExport.Linetype });
             properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_pline3d_length_3D", ValueDouble = polyline3d.Length, Unit = "m" });
             
@@ -260,8 +260,7 @@ namespace CPIXML.Model
                 else
                 {
                     // Only X and Y come from the vertex; Z is the polyline elevation.
-                    var p = new Point3d(pLine.GetPoint3dAt(i).X,pLine.GetPoint3dAt(i).Y ,pLine.Elevation);
-                    Points.Add(p);
+                    Points.Add(new Point3d(pLine.GetPoint3dAt(i).X,pLine.GetPoint3dAt(i).Y ,pLine.Elevation));
                 }
 
 
@@ -277,7 +276,7 @@ namespace CPIXML.Model
             properties.Add(new C3DSolidProperties { Name = "cpiComponentType", Value = "line" });
             properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_ComponentType", Value = "pline2d" });
             properties.Add(new C3DSolidProperties { Name = "cpiPointCount", ValueLong = PointCount });
-            properties.Add(new C3DSolidProperties { Name = @"cpixml_c3d_pline2d_layer", Value = LineToExport.Layer });
+            properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_pline2d_layer", Value = LineToExport.Layer });
             properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_pline2d_linetype", Value = LineToExport.Linetype });
             // Zero length, area and elevation are omitted rather than written as 0.
             if (polyline.Length != 0)
@@ -326,9 +325,7 @@ namespace CPIXML.Model
             {
                
                 Vertex2d vtx = (Vertex2d)trans.GetObject(vid, OpenMode.ForRead);
-                var point = new Point3d(vtx.Position.X, vtx.Position.Y, polyline.Elevation);
-
-                Points.Add(point);
+                Points.Add(new Point3d(vtx.Position.X, vtx.Position.Y, polyline.Elevation));
             }
             return Points;
         }
@@ -342,7 +339,7 @@ namespace CPIXML.Model
             var properties = new List<C3DSolidProperties>();
             properties.Add(new C3DSolidProperties { Name = "cpiComponentType", Value = "line" });
             properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_ComponentType", Value = "pline2d" });
-            properties.Add(new C3DSolidProperties { Name = @"cpixml_c3d_pline2d_layer", Value = LineToExport.Layer });
+            properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_pline2d_layer", Value = LineToExport.Layer });
             properties.Add(new C3DSolidProperties { Name = "cpixml_c3d_pline2d_linetype", Value = LineToExport.Linetype });
             if (polyline2d.Length != 0)
             {

@@ -18,7 +18,7 @@ namespace CPIXML.Model
         {
             Alignment alignment = (Alignment)LineToExport;
 
-            List<C3DSolidProperties> properties = new List<C3DSolidProperties>() {
+            return new List<C3DSolidProperties>() {
             new C3DSolidProperties() { Name = "cpiComponentType", Value = "line" },
             new C3DSolidProperties() { Name = "cpixml_c3d_ComponentType", Value = "alignment" },
             new C3DSolidProperties() { Name = "cpiPointCount", ValueLong = PointCount },
@@ -27,8 +27,6 @@ namespace CPIXML.Model
             new C3DSolidProperties() { Name = "cpixml_c3d_alignment_layer", Value = alignment.Layer },
             new C3DSolidProperties() { Name = "cpixml_c3d_alignment_linetype", Value = alignment.Linetype },
             new C3DSolidProperties() { Name = "cpixml_c3d_alignment_length_3D", ValueDouble = alignment.Length, Unit = "m" }};
-
-            return properties;
         }
 
         public override Point3dCollection GetVertices(Transaction trans, ExportModel model)
@@ -47,8 +45,7 @@ namespace CPIXML.Model
             {
                 // Each vertex keeps its X and Y, and every point takes the polyline's single
                 // Elevation as Z, so the exported alignment is flat.
-                Point3d p3d = new Point3d(polyline.GetPoint3dAt(i).X, polyline.GetPoint3dAt(i).Y, polyline.Elevation);
-                pts.Add(p3d);
+                pts.Add(new Point3d(polyline.GetPoint3dAt(i).X, polyline.GetPoint3dAt(i).Y, polyline.Elevation));
             }
             return pts;
         }

@@ -18,8 +18,7 @@ namespace CPIXML.Model
 
         public override List<C3DSolidProperties> GetProperties(int PointCount)
         {
-            List<C3DSolidProperties> properties = new List<C3DSolidProperties>();
-            return properties;
+            return new List<C3DSolidProperties>();
         }
 
         public override Point3dCollection GetVertices(Transaction trans, ExportModel model)

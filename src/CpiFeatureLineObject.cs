@@ -23,9 +23,7 @@ namespace CPIXML.Model
         public override Point3dCollection GetVertices(Transaction trans, ExportModel model)
         {
             FeatureLine featureLine = (FeatureLine)LineToExport;
-            ObjectId baseLine = featureLine.BaseCurve;
-            CpiBaseLineObject obj = GetLineExporter(trans.GetObject(baseLine, OpenMode.ForRead));
-            return obj.GetVertices(trans, model);
+            return GetLineExporter(trans.GetObject(featureLine.BaseCurve, OpenMode.ForRead)).GetVertices(trans, model);
         }
 
         /// <summary>

@@ -72,8 +72,7 @@ namespace CPIXML.Model
             {
                 // Z is forced to 0 so the outline lies flat, matching the 2D area and perimeter
                 // properties.
-                Point3d point = new Point3d(polyline.GetPoint2dAt(i).X, polyline.GetPoint2dAt(i).Y, 0.0);
-                vertices.Add(point);
+                vertices.Add(new Point3d(polyline.GetPoint2dAt(i).X, polyline.GetPoint2dAt(i).Y, 0.0));
             }
             return vertices;
         }
@@ -98,8 +97,7 @@ namespace CPIXML.Model
             {
                 PolylineVertex3d vertex = (PolylineVertex3d)vertexId.GetObject(OpenMode.ForRead);
                 // Vertex elevations are dropped and each point is flattened onto Z = 0.
-                Point3d point = new Point3d(vertex.Position.X, vertex.Position.Y, 0.0);
-                vertices.Add(point);
+                vertices.Add(new Point3d(vertex.Position.X, vertex.Position.Y, 0.0));
             }
             return vertices;
         }
@@ -118,8 +116,7 @@ namespace CPIXML.Model
             foreach (ObjectId vertexId in polyline3d)
             {
                 PolylineVertex3d vertex = (PolylineVertex3d)vertexId.GetObject(OpenMode.ForRead);
-                Point2d point = new Point2d(vertex.Position.X, vertex.Position.Y);
-                polyline.AddVertexAt(i, point, 0, 0, 0);//in die Polyline einfügen
+                polyline.AddVertexAt(i, new Point2d(vertex.Position.X, vertex.Position.Y), 0, 0, 0);//in die Polyline einfügen
                 i++;
             }
             // The polyline is closed so the last-to-first segment counts; for a unit square this

@@ -60,7 +60,7 @@ namespace CPIXML.Model
             // The sphere export does not write this name property, so consumers cannot rely on it
             // being present for every representation type.
             cpiobject.Properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_point_name", Value = PointToExport.PointName });
-            cpiobject.Properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_point_number", ValueLong = (long)PointToExport.PointNumber });
+            cpiobject.Properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_point_number", ValueLong = PointToExport.PointNumber });
             cpiobject.Properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_point_code", Value = PointToExport.RawDescription });
             cpiobject.Properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_point_codedescription", Value = PointToExport.FullDescription });
             // If the style cannot be read, only the style property is skipped and the rest of the

@@ -57,7 +57,7 @@ namespace CPIXML.Model
             cpiobject.Properties.Add(new C3DSolidProperties() { Name = "cpiComponentType", Value = "default" });
             cpiobject.Properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_ComponentType", Value = "point" });
 
-            cpiobject.Properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_point_number", ValueLong = (long)PointToExport.PointNumber });
+            cpiobject.Properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_point_number", ValueLong = PointToExport.PointNumber });
             cpiobject.Properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_point_code", Value = PointToExport.RawDescription });
             cpiobject.Properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_point_codedescription", Value = PointToExport.FullDescription });
             // The style lookup is best effort: if the style cannot be opened or cast to

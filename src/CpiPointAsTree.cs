@@ -37,8 +37,7 @@ namespace CPIXML.Model
 
             // The result is returned unwrapped because it already holds one face list for each
             // part of the tree.
-            var resultList = SolidHelper.GetTreeFaces(ExportablePoint.Size, basePosition);
-            return resultList;
+            return SolidHelper.GetTreeFaces(ExportablePoint.Size, basePosition);
         }
 
 
@@ -49,7 +48,7 @@ namespace CPIXML.Model
             cpiobject.Properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_ComponentType", Value = "point" });
 
             cpiobject.Properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_point_name", Value = PointToExport.PointName });
-            cpiobject.Properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_point_number", ValueLong = (long)PointToExport.PointNumber });
+            cpiobject.Properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_point_number", ValueLong = PointToExport.PointNumber });
             cpiobject.Properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_point_code", Value = PointToExport.RawDescription });
             cpiobject.Properties.Add(new C3DSolidProperties() { Name = "cpixml_c3d_point_codedescription", Value = PointToExport.FullDescription });
             // A style that cannot be read drops only the style property; the export of the point

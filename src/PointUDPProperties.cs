@@ -86,8 +86,7 @@ namespace CPIXML.Model
             {
                 // Reading fails when the point has no value for this property; the property is
                 // then exported with an empty string in place of a number.
-                var valLong = PointToExport.GetUDPValue(integerProperty);
-                result.ValueLong = valLong;
+                result.ValueLong = PointToExport.GetUDPValue(integerProperty);
             }
             catch 
             {
@@ -115,8 +114,7 @@ namespace CPIXML.Model
             {
                 // A failed read leaves the name in place with an empty value, so the property
                 // still appears for every point.
-                var value = PointToExport.GetUDPValue(stringProperty);
-                result.Value = value;
+                result.Value = PointToExport.GetUDPValue(stringProperty);
             }
             catch
             {
@@ -142,8 +140,7 @@ namespace CPIXML.Model
             try
             {
                 // On failure ValueDouble stays unset and an empty string is exported instead.
-                var value = PointToExport.GetUDPValue(doubleProperty);
-                result.ValueDouble = value;
+                result.ValueDouble = PointToExport.GetUDPValue(doubleProperty);
             }
             catch
             {
@@ -171,8 +168,7 @@ namespace CPIXML.Model
             {
                 // The bool is exported as text from ToString, that is "True" or "False", because
                 // there is no typed boolean value.
-                var value = PointToExport.GetUDPValue(booleanProperty);
-                result.Value = value.ToString();
+                result.Value = PointToExport.GetUDPValue(booleanProperty).ToString();
             }
             catch
             {
@@ -194,9 +190,7 @@ namespace CPIXML.Model
 
         public override C3DSolidProperties GetCpiProperty(CogoPoint PointToExport)
         {
-            var result = new C3DSolidProperties();
-
-            return result;
+            return new C3DSolidProperties();
         }
     }
 }
