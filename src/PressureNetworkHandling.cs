@@ -29,20 +29,20 @@ namespace CPIXML.Model
                 var ids = civilDoc.GetPressurePipeNetworkIds();
                 foreach (ObjectId objectId in ids)
                 {
-                    var m = (PressurePipeNetwork)ta.GetObject(objectId, OpenMode.ForRead);
+                    var network = (PressurePipeNetwork)ta.GetObject(objectId, OpenMode.ForRead);
 
-                    var n = new ExportablePressureNetwork((ObjectId<PressurePipeNetwork>)objectId);
-                    n.NetworkName = m.Name;
-                    n.NetworkDescription = m.Description;
+                    var exportableNetwork = new ExportablePressureNetwork((ObjectId<PressurePipeNetwork>)objectId);
+                    exportableNetwork.NetworkName = network.Name;
+                    exportableNetwork.NetworkDescription = network.Description;
                     // Avoiding Empty Network
-                    if (m.GetAppurtenanceIds().Count > 0 || m.GetFittingIds().Count > 0 || m.GetPipeIds().Count > 0)
+                    if (network.GetAppurtenanceIds().Count > 0 || network.GetFittingIds().Count > 0 || network.GetPipeIds().Count > 0)
                     {
-                        ListofNetwork.Add(n);
+                        ListofNetwork.Add(exportableNetwork);
                     }
 
                 }
             });
-            return (ListofNetwork);
+            return ListofNetwork;
         }
 
         /// <summary>
@@ -65,17 +65,17 @@ namespace CPIXML.Model
                     // is the drawing name plus "::PressurePipeNetwork".
                     CpiContainer pipecontainer = new CpiContainer(CpiId.GetId(), model.DrawingName + "::" + CpiObjectType.PressurePipeNetwork.ToString());
                     pipecontainer.Name = CpiObjectType.PressurePipeNetwork.ToString();
-                    foreach (ExportablePressureNetwork ein in ListOfPipeNetworkIds)
+                    foreach (ExportablePressureNetwork exportableNetwork in ListOfPipeNetworkIds)
                     {
-                        PressurePipeNetwork pipenetwork = (PressurePipeNetwork)ta.GetObject(ein.ObjectId.OId, OpenMode.ForRead);
+                        PressurePipeNetwork pipenetwork = (PressurePipeNetwork)ta.GetObject(exportableNetwork.ObjectId.OId, OpenMode.ForRead);
                         // First() throws if no family entry has this network's name, and that
                         // exception ends the whole export transaction; every exported network
                         // therefore needs a matching entry in Families_PressureNetwork, and when
                         // two networks share a name the first entry's Export flag decides for
                         // both.
-                        var pipe = model.Families_PressureNetwork.Where(f => f.Name == pipenetwork.Name).First().Export;
+                        var exportNetwork = model.Families_PressureNetwork.Where(f => f.Name == pipenetwork.Name).First().Export;
 
-                        if (pipe != false)
+                        if (exportNetwork != false)
                         {
                             #region make new container
                             // The handle value makes the container id unique even when two
@@ -118,14 +118,14 @@ namespace CPIXML.Model
                                     // transaction.
                                     try
                                     {
-                                        PressureAppurtenance PAser = (PressureAppurtenance)ta.GetObject(objectId, OpenMode.ForRead);
+                                        PressureAppurtenance appurtenance = (PressureAppurtenance)ta.GetObject(objectId, OpenMode.ForRead);
 
                                         //Creating Solid
-                                        var sol = PAser.Get3dBody();
+                                        var sol = appurtenance.Get3dBody();
 
-                                        string AppurtenanceID = model.DrawingName + "::" + pipenetwork.Name + "_" + PAser.Name + "_" + PAser.ObjectId.Handle.Value;
+                                        string AppurtenanceID = model.DrawingName + "::" + pipenetwork.Name + "_" + appurtenance.Name + "_" + appurtenance.ObjectId.Handle.Value;
 
-                                        var AppurtenanceCPIObject = GetCpiObject(AppurtenanceID, CpiObjectType.Appurtenance, sol, model, PAser.Name);
+                                        var AppurtenanceCPIObject = GetCpiObject(AppurtenanceID, CpiObjectType.Appurtenance, sol, model, appurtenance.Name);
 
                                         // A part whose solid yields no faces is skipped entirely:
                                         // it is neither drawn, added to the container, nor given
@@ -136,7 +136,7 @@ namespace CPIXML.Model
                                             #region To Create Solids in Drawing
                                             if (model.AddPNetworkSolids == true)
                                             {
-                                                PressureNetworkSolids.AddAppurtenanceSolidsInDrawing(PAser, pipenetwork, sol, ta);
+                                                PressureNetworkSolids.AddAppurtenanceSolidsInDrawing(appurtenance, pipenetwork, sol, ta);
                                             }
                                             #endregion
 
@@ -147,19 +147,19 @@ namespace CPIXML.Model
                                             // it empty in the output.
                                             pipefamilycontainer.Objects.Add(AppurtenanceCPIObject);
 
-                                            SetCPIProperties(AppurtenanceCPIObject, CpiObjectType.Appurtenance, PAser);
+                                            SetCPIProperties(AppurtenanceCPIObject, CpiObjectType.Appurtenance, appurtenance);
                                             // Catalogue property failures are swallowed here so
                                             // the extended data, key and layer steps below still
                                             // run for this part.
                                             try
                                             {
-                                                SetPressurePartProperties(AppurtenanceCPIObject, CpiObjectType.Appurtenance, PAser);
+                                                SetPressurePartProperties(AppurtenanceCPIObject, CpiObjectType.Appurtenance, appurtenance);
                                             }
                                             catch { }
-                                            CivilHelper.SetExtendedDataProperties(PAser, AppurtenanceCPIObject.Properties, ta);
+                                            CivilHelper.SetExtendedDataProperties(appurtenance, AppurtenanceCPIObject.Properties, ta);
 
-                                            AppurtenanceCPIObject.SetDBDBIMKeyProperty(PAser.ObjectId, AppurtenanceCPIObject);
-                                            AppurtenanceCPIObject.SetLayerInfo(PAser.LayerId, PAser.BlockId, ta, PAser.Color);
+                                            AppurtenanceCPIObject.SetDBDBIMKeyProperty(appurtenance.ObjectId, AppurtenanceCPIObject);
+                                            AppurtenanceCPIObject.SetLayerInfo(appurtenance.LayerId, appurtenance.BlockId, ta, appurtenance.Color);
                                         }
                                         sol.Dispose();
                                     }
@@ -299,15 +299,15 @@ namespace CPIXML.Model
         {
             // Each call draws a fresh id from CpiId, while externalID is the caller's stable
             // drawing-based key.
-            CpiObject pipeCPIObject = new CpiObject(CpiId.GetId(), externalID)
+            CpiObject cpiObject = new CpiObject(CpiId.GetId(), externalID)
             {
                 objectType = type,
                 VertixofEachFace = SolidHelper.GetFacesWithVertices(sol)
             };
 
-            pipeCPIObject.CpiObjectTransformation(model);
-            pipeCPIObject.CpiObjectName = objectName;
-            return pipeCPIObject;
+            cpiObject.CpiObjectTransformation(model);
+            cpiObject.CpiObjectName = objectName;
+            return cpiObject;
         }
 
         /// <summary>
@@ -396,23 +396,23 @@ namespace CPIXML.Model
                 // The cast relies on the caller passing the type that matches the part; a mismatch
                 // throws InvalidCastException out of this method.
                 PressureAppurtenance PA = (PressureAppurtenance)part;
-                Point3d Pnt1 = PA.Location;
+                Point3d location = PA.Location;
                 cpiobject.Properties.Add(new C3DSolidProperties()
                 {
                     Name = "cpixml_c3d_" + PressurePartTypename + "_easting",
-                    ValueDouble = Pnt1.X
+                    ValueDouble = location.X
                 });
 
                 cpiobject.Properties.Add(new C3DSolidProperties()
                 {
                     Name = "cpixml_c3d_" + PressurePartTypename + "_northing",
-                    ValueDouble = Pnt1.Y
+                    ValueDouble = location.Y
                 });
 
                 cpiobject.Properties.Add(new C3DSolidProperties()
                 {
                     Name = "cpixml_c3d_" + PressurePartTypename + "_elevation",
-                    ValueDouble = Pnt1.Z
+                    ValueDouble = location.Z
                 });
 
                 try
@@ -438,23 +438,23 @@ namespace CPIXML.Model
             else if (type == CpiObjectType.PressureFitting)
             {
                 PressureFitting PF = (PressureFitting)part;
-                Point3d Pnt1 = PF.Location;
+                Point3d location = PF.Location;
                 cpiobject.Properties.Add(new C3DSolidProperties()
                 {
                     Name = "cpixml_c3d_" + PressurePartTypename + "_easting",
-                    ValueDouble = Pnt1.X
+                    ValueDouble = location.X
                 });
 
                 cpiobject.Properties.Add(new C3DSolidProperties()
                 {
                     Name = "cpixml_c3d_" + PressurePartTypename + "_northing",
-                    ValueDouble = Pnt1.Y
+                    ValueDouble = location.Y
                 });
 
                 cpiobject.Properties.Add(new C3DSolidProperties()
                 {
                     Name = "cpixml_c3d_" + PressurePartTypename + "_elevation",
-                    ValueDouble = Pnt1.Z
+                    ValueDouble = location.Z
                 });
                 try
                 {
@@ -663,11 +663,11 @@ namespace CPIXML.Model
                 var partTypeName = type.ToString();
 
                 var partData = part.PartData;
-                var uintArray = partData.GetAllPropertyIds();
+                var propertyIds = partData.GetAllPropertyIds();
 
-                foreach (var Iduint in uintArray)
+                foreach (var propertyId in propertyIds)
                 {
-                    var PartProperty = partData.GetProperty(Iduint);
+                    var PartProperty = partData.GetProperty(propertyId);
                     // Only properties with a value are written; the names come from the part
                     // catalogue, so the set of keys varies per part and can differ between parts
                     // of the same type.

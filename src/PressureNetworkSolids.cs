@@ -32,7 +32,7 @@ namespace CPIXML.Model
         /// Text. The names must match the switch cases in AddPropertiesToPipesolid; an entry
         /// without a case is created but stays empty.
         /// </summary>
-        private static Tuple<string, string>[] PressurePipProperties()
+        private static Tuple<string, string>[] PressurePipeProperties()
         {
             return new Tuple<string, string>[]
                 {
@@ -71,7 +71,7 @@ namespace CPIXML.Model
         /// <summary>
         /// Creates the pipe property set definition in the active document only if it is missing,
         /// so calling it again is harmless. An existing definition is never updated, which means
-        /// changes to PressurePipProperties do not reach drawings that already have it. The
+        /// changes to PressurePipeProperties do not reach drawings that already have it. The
         /// caller's transaction must be writable and must be committed for the definition to
         /// persist.
         /// </summary>
@@ -96,7 +96,7 @@ namespace CPIXML.Model
 
             // Properties are added in list order, which also becomes their order in the
             // definition.
-            foreach (Tuple<string, string> property in PressurePipProperties())
+            foreach (Tuple<string, string> property in PressurePipeProperties())
             {
                 Addproperty(PressurepipeProp, property.Item1, database, property.Item2);
             }
@@ -129,7 +129,7 @@ namespace CPIXML.Model
                 if (definition.Name == PressurePipePropertyName)
                 {
                     // The loop runs over the definitions stored in the drawing, not over
-                    // PressurePipProperties. A property added to that list after the definition
+                    // PressurePipeProperties. A property added to that list after the definition
                     // was first created will therefore never be filled in existing drawings,
                     // because the definition is not rebuilt.
                     foreach (PropertyDefinition propdef in definition.Definitions)
@@ -287,28 +287,28 @@ namespace CPIXML.Model
                 return;
             }
 
-            PropertySetDefinition PressurepipeProp = new PropertySetDefinition();
-            PressurepipeProp.SetToStandard(database);
-            PressurepipeProp.SubSetDatabaseDefaults(database);
-            PressurepipeProp.Description = "Property Set For Pressure Pipe Fittings";
+            PropertySetDefinition fittingDefinition = new PropertySetDefinition();
+            fittingDefinition.SetToStandard(database);
+            fittingDefinition.SubSetDatabaseDefaults(database);
+            fittingDefinition.Description = "Property Set For Pressure Pipe Fittings";
 
             foreach (Tuple<string, string> property in PressureFittingProperties())
             {
-                Addproperty(PressurepipeProp, property.Item1, database, property.Item2);
+                Addproperty(fittingDefinition, property.Item1, database, property.Item2);
             }
 
-            DefDictionary.AddNewRecord(FittingPropertyName, PressurepipeProp);
-            ta.AddNewlyCreatedDBObject(PressurepipeProp, true);
+            DefDictionary.AddNewRecord(FittingPropertyName, fittingDefinition);
+            ta.AddNewlyCreatedDBObject(fittingDefinition, true);
         }
 
         /// <summary>
         /// Fittings use their single Location for all three insertion coordinates, Z included,
         /// where pipes take elevation from separate properties.
         /// </summary>
-        public static void AddPropertiesTofittingsolid(PressureFitting fitting, PressurePipeNetwork network, Solid3d PipeSolidBody, Transaction ta)
+        public static void AddPropertiesTofittingsolid(PressureFitting fitting, PressurePipeNetwork network, Solid3d solidBody, Transaction ta)
         {
-            ObjectIdCollection ids = PropertyDataServices.GetPropertySets(PipeSolidBody);
-            Point3d Start = fitting.Location;
+            ObjectIdCollection ids = PropertyDataServices.GetPropertySets(solidBody);
+            Point3d location = fitting.Location;
 
             foreach (ObjectId id in ids)
             {
@@ -349,13 +349,13 @@ namespace CPIXML.Model
                                 try { PropertySolid.SetAt(FieldID, fitting.ReferenceSurfaceName); } catch { }
                                 break;
                             case "InsertionEasting":
-                                try { PropertySolid.SetAt(FieldID, Start.X); } catch { }
+                                try { PropertySolid.SetAt(FieldID, location.X); } catch { }
                                 break;
                             case "InsertionNorthing":
-                                try { PropertySolid.SetAt(FieldID, Start.Y); } catch { }
+                                try { PropertySolid.SetAt(FieldID, location.Y); } catch { }
                                 break;
                             case "InsertionElevation":
-                                try { PropertySolid.SetAt(FieldID, Start.Z); } catch { }
+                                try { PropertySolid.SetAt(FieldID, location.Z); } catch { }
                                 break;
                             case "InsertionPointStation":
                                 try { PropertySolid.SetAt(FieldID, fitting.InsertionPointStation); } catch { }
@@ -453,10 +453,10 @@ namespace CPIXML.Model
         /// <summary>
         /// Same filling logic as fittings without Angle. The network parameter is not read.
         /// </summary>
-        public static void AddPropertiesToAppurtenancesolid(PressureAppurtenance Appurtenance, PressurePipeNetwork network, Solid3d PipeSolidBody, Transaction ta)
+        public static void AddPropertiesToAppurtenancesolid(PressureAppurtenance Appurtenance, PressurePipeNetwork network, Solid3d solidBody, Transaction ta)
         {
-            ObjectIdCollection ids = PropertyDataServices.GetPropertySets(PipeSolidBody);
-            Point3d Start = Appurtenance.Location;
+            ObjectIdCollection ids = PropertyDataServices.GetPropertySets(solidBody);
+            Point3d location = Appurtenance.Location;
 
             foreach (ObjectId id in ids)
             {
@@ -495,13 +495,13 @@ namespace CPIXML.Model
                                 try { PropertySolid.SetAt(FieldID, Appurtenance.ReferenceSurfaceName); } catch { }
                                 break;
                             case "InsertionEasting":
-                                try { PropertySolid.SetAt(FieldID, Start.X); } catch { }
+                                try { PropertySolid.SetAt(FieldID, location.X); } catch { }
                                 break;
                             case "InsertionNorthing":
-                                try { PropertySolid.SetAt(FieldID, Start.Y); } catch { }
+                                try { PropertySolid.SetAt(FieldID, location.Y); } catch { }
                                 break;
                             case "InsertionElevation":
-                                try { PropertySolid.SetAt(FieldID, Start.Z); } catch { }
+                                try { PropertySolid.SetAt(FieldID, location.Z); } catch { }
                                 break;
                             case "InsertionPointStation":
                                 try { PropertySolid.SetAt(FieldID, Appurtenance.InsertionPointStation); } catch { }
@@ -613,8 +613,8 @@ namespace CPIXML.Model
                
                 try
                 {
-                    var PSD_Dictionary = ta.GetObject(id, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead) as PropertySetDefinition;
-                    if (PSD_Dictionary.Name == name)
+                    var definition = ta.GetObject(id, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead) as PropertySetDefinition;
+                    if (definition.Name == name)
                     {
                         ID = id;
                         // Stops at the first match, so if two records share a name, the earlier
@@ -644,14 +644,14 @@ namespace CPIXML.Model
                 // Only the first entry named ID_MATERIAL is used. If several entries share that
                 // key, the later ones are ignored. The value is stored as returned, without
                 // conversion, which matches the Text type of Material.
-                var P = part.PartData.Where(p => (p.Name == "ID_MATERIAL")).FirstOrDefault().Value;
-                pset.SetAt(propertyId, P);
+                var value = part.PartData.Where(p => (p.Name == "ID_MATERIAL")).FirstOrDefault().Value;
+                pset.SetAt(propertyId, value);
 
             }
             else if (PropertyName == "PartFamilyName")
             {
-                var P = part.PartData.Where(p => (p.Name == "PART_FAMILY_NAME")).FirstOrDefault().Value;
-                pset.SetAt(propertyId, P);
+                var value = part.PartData.Where(p => (p.Name == "PART_FAMILY_NAME")).FirstOrDefault().Value;
+                pset.SetAt(propertyId, value);
 
             }
             else if (PropertyName == "DiameterNominal")
@@ -659,32 +659,32 @@ namespace CPIXML.Model
                 // DiameterNominal stays in its catalog form because its property is declared Text,
                 // not Real. The numeric NominalDiameter property on pipes is filled from the pipe
                 // itself, not from here.
-                var P = part.PartData.Where(p => (p.Name == "DIAMETER_NOMINAL")).FirstOrDefault().Value;
-                pset.SetAt(propertyId, P);
+                var value = part.PartData.Where(p => (p.Name == "DIAMETER_NOMINAL")).FirstOrDefault().Value;
+                pset.SetAt(propertyId, value);
 
             }
             else if (PropertyName == "ConnectionPointCount")
             {
-                var P = part.PartData.Where(p => (p.Name == "CONNECTION_POINT_COUNT")).FirstOrDefault().Value;
+                var value = part.PartData.Where(p => (p.Name == "CONNECTION_POINT_COUNT")).FirstOrDefault().Value;
                 // The definition declares ConnectionPointCount as Real, so the catalog value is
                 // converted to double before it is stored. For example, a value of "2" is stored
                 // as 2.0.
-                pset.SetAt(propertyId, Convert.ToDouble(P));
+                pset.SetAt(propertyId, Convert.ToDouble(value));
 
             }
             else if (PropertyName == "Angle")
             {
-                var P = part.PartData.Where(p => (p.Name == "ANGLE")).FirstOrDefault().Value;
+                var value = part.PartData.Where(p => (p.Name == "ANGLE")).FirstOrDefault().Value;
                 // Angle is declared Real as well and is converted the same way. This case is
                 // reached only from fittings, because only the fitting definition contains an
                 // Angle property.
-                pset.SetAt(propertyId, Convert.ToDouble(P));
+                pset.SetAt(propertyId, Convert.ToDouble(value));
 
             }
             else if (PropertyName == "ModelName")
             {
-                var P = part.PartData.Where(p => (p.Name == "MODEL_NAME")).FirstOrDefault().Value;
-                pset.SetAt(propertyId, P);
+                var value = part.PartData.Where(p => (p.Name == "MODEL_NAME")).FirstOrDefault().Value;
+                pset.SetAt(propertyId, value);
 
             }
         }
