@@ -57,8 +57,8 @@ namespace CPIXML.Model
         /// <param name="ta"></param>
         public static void AddPropertiesToPipesolid(Pipe pipe, Network network, Solid3d PipeSolidBody, Transaction ta)
         {
-            ObjectIdCollection TestIdcol = PropertyDataServices.GetPropertySets(PipeSolidBody);
-            foreach (ObjectId item in TestIdcol)
+            ObjectIdCollection propertySetIds = PropertyDataServices.GetPropertySets(PipeSolidBody);
+            foreach (ObjectId item in propertySetIds)
             {
                 var propertySet = ta.GetObject(item, OpenMode.ForWrite, false, false) as PropertySet;
                 var propertyDefs = ta.GetObject(propertySet.PropertySetDefinition, OpenMode.ForRead) as PropertySetDefinition;
@@ -181,14 +181,14 @@ namespace CPIXML.Model
         /// <summary>
         /// Mehtod To Add Structure Custom Properties To Structure Solids
         /// </summary>
-        /// <param name="strucuture"></param>
+        /// <param name="structure"></param>
         /// <param name="network"></param>
         /// <param name="StructureSolidBody"></param>
         /// <param name="ta"></param>
-        private static void AddPropertiesToStructuresolid(Structure strucuture,Network network, Solid3d StructureSolidBody, Transaction ta)
+        private static void AddPropertiesToStructuresolid(Structure structure,Network network, Solid3d StructureSolidBody, Transaction ta)
         {
-            ObjectIdCollection TestIdcol = PropertyDataServices.GetPropertySets(StructureSolidBody);
-            foreach (ObjectId item in TestIdcol)
+            ObjectIdCollection propertySetIds = PropertyDataServices.GetPropertySets(StructureSolidBody);
+            foreach (ObjectId item in propertySetIds)
             {
                 var propertySet = ta.GetObject(item, OpenMode.ForWrite, false, false) as PropertySet;
                 var propertyDefs = ta.GetObject(propertySet.PropertySetDefinition, OpenMode.ForRead) as PropertySetDefinition;
@@ -205,14 +205,14 @@ namespace CPIXML.Model
                     switch (property.Name)
                     {
                         case "Name":
-                            propertySet.SetAt(propertyIndex, strucuture.Name);
+                            propertySet.SetAt(propertyIndex, structure.Name);
                             break;
                         case "Description":
                             // Description, DiameterOrWidth and InnerLength can throw for some
                             // structures. The field is then left at its current value.
                             try
                             {
-                                propertySet.SetAt(propertyIndex, strucuture.Description);
+                                propertySet.SetAt(propertyIndex, structure.Description);
                             }
                             catch
                             {
@@ -220,24 +220,24 @@ namespace CPIXML.Model
                             }
                             break;
                         case "StyleName":
-                            propertySet.SetAt(propertyIndex, strucuture.StyleName);
+                            propertySet.SetAt(propertyIndex, structure.StyleName);
                             break;
                         case "NetworkName":
                             propertySet.SetAt(propertyIndex, network.Name);
                             break;
                         case "Material":
-                            propertySet.SetAt(propertyIndex, strucuture.Material);
+                            propertySet.SetAt(propertyIndex, structure.Material);
                             break;
                         case "Height":
-                            propertySet.SetAt(propertyIndex, strucuture.Height);
+                            propertySet.SetAt(propertyIndex, structure.Height);
                             break;
                         case "BoundingShape":
-                            propertySet.SetAt(propertyIndex, strucuture.BoundingShape.ToString());
+                            propertySet.SetAt(propertyIndex, structure.BoundingShape.ToString());
                             break;
                         case "DiameterOrWidth":
                             try
                             {
-                                propertySet.SetAt(propertyIndex, strucuture.DiameterOrWidth);
+                                propertySet.SetAt(propertyIndex, structure.DiameterOrWidth);
                             }
                             catch
                             {
@@ -247,7 +247,7 @@ namespace CPIXML.Model
                         case "InnerLength":
                             try
                             {
-                                propertySet.SetAt(propertyIndex, strucuture.InnerLength);
+                                propertySet.SetAt(propertyIndex, structure.InnerLength);
                             }
                             catch
                             {
@@ -255,7 +255,7 @@ namespace CPIXML.Model
                             }
                             break;
                         case "WallThickness":
-                            propertySet.SetAt(propertyIndex, strucuture.WallThickness);
+                            propertySet.SetAt(propertyIndex, structure.WallThickness);
                             break;
                         default:
                             break;
@@ -336,11 +336,11 @@ namespace CPIXML.Model
         /// Mehtod To Apply Pipe Property Set Defination .
         /// </summary>
         /// <param name="ta"></param>
-        public static void ApplyPropertySetDefination(Solid3d PipeSolidBody, string PropertyName, Transaction ta)
+        public static void ApplyPropertySetDefination(Solid3d solidBody, string PropertyName, Transaction ta)
         {
             // If no definition has this name, the default ObjectId is passed on to AddPropertySet.
-            var propertysetdefinationids = GetPropertySetDefinationID(PropertyName, ta);
-            PropertyDataServices.AddPropertySet(PipeSolidBody, propertysetdefinationids);
+            var propertySetDefinitionId = GetPropertySetDefinationID(PropertyName, ta);
+            PropertyDataServices.AddPropertySet(solidBody, propertySetDefinitionId);
         }
 
         /// <summary>

@@ -8,7 +8,6 @@ using CPIXML.Model.Common;
 using CPIXML.Model.Export;
 using System.Collections.Generic;
 using System.Linq;
-using GeometryNetworkService = System.Tuple<Autodesk.Civil.DatabaseServices.Network, System.Collections.Generic.List<Autodesk.Civil.DatabaseServices.Structure>, System.Collections.Generic.List<Autodesk.Civil.DatabaseServices.Pipe>>;
 namespace CPIXML.Model
 {
     public class NetworksHandling
@@ -76,8 +75,8 @@ namespace CPIXML.Model
                         // The object handle is appended to the name so that two networks with the
                         // same name still get distinct container keys, e.g. "Plan::Storm_1A2" and
                         // "Plan::Storm_1A3".
-                        CpiContainer cpiContainer2 = new CpiContainer(CpiId.GetId(), model.DrawingName + "::" + network.Name + "_" + network.ObjectId.Handle.Value);
-                        cpiContainer2.Name = network.Name;
+                        CpiContainer networkContainer = new CpiContainer(CpiId.GetId(), model.DrawingName + "::" + network.Name + "_" + network.ObjectId.Handle.Value);
+                        networkContainer.Name = network.Name;
                          
                         // Both property set definitions must exist before any solid is added
                         // below, because adding a solid applies them. The two calls return early
@@ -95,8 +94,8 @@ namespace CPIXML.Model
                             // The "_Structure" and "_Pipe" suffixes keep the two child containers
                             // of one network apart, because both names start with the same network
                             // prefix.
-                            CpiContainer cpiContainer3 = new CpiContainer(CpiId.GetId(), model.DrawingName + "::" + network.Name + "_" + network.ObjectId.Handle.Value + "_Structure");
-                            cpiContainer3.Name = CpiObjectType.Structures.ToString();
+                            CpiContainer structureContainer = new CpiContainer(CpiId.GetId(), model.DrawingName + "::" + network.Name + "_" + network.ObjectId.Handle.Value + "_Structure");
+                            structureContainer.Name = CpiObjectType.Structures.ToString();
 
                             foreach (ObjectId structureId in network.GetStructureIds())
                             {
@@ -113,7 +112,7 @@ namespace CPIXML.Model
                                 // The key joins drawing, network, structure name and handle, so it
                                 // stays unique even when structure names repeat across networks.
                                 CpiObject structureObject = PressureNetworkHandling.GetCpiObject(model.DrawingName + "::" + network.Name + "_" + structure.Name + "_" + structure.ObjectId.Handle.Value, CpiObjectType.Structures, structureSolidBody, model, structure.Name);
-                                cpiContainer3.Objects.Add(structureObject);
+                                structureContainer.Objects.Add(structureObject);
                                 // Properties are added in a fixed order: the type-specific ones
                                 // first, then extended data, then the key and layer. Keep this
                                 // order if the output depends on property order.
@@ -124,20 +123,20 @@ namespace CPIXML.Model
                                 structureObject.SetLayerInfo(structure.LayerId, structure.BlockId, ta, structure.Color);
                                 structureSolidBody.Dispose();
                             }
-                            cpiContainer2.SubContainers.Add(cpiContainer3);
+                            networkContainer.SubContainers.Add(structureContainer);
                         }
 
                         // Pipe
                         if (network.GetPipeIds().Count > 0)
                         {
-                            CpiContainer cpiContainer3 = new CpiContainer(CpiId.GetId(), model.DrawingName + "::" + network.Name + "_" + network.ObjectId.Handle.Value + "_Pipe");
-                            cpiContainer3.Name = CpiObjectType.Pipes.ToString();
+                            CpiContainer pipeContainer = new CpiContainer(CpiId.GetId(), model.DrawingName + "::" + network.Name + "_" + network.ObjectId.Handle.Value + "_Pipe");
+                            pipeContainer.Name = CpiObjectType.Pipes.ToString();
 
-                            foreach (ObjectId pipeIds in network.GetPipeIds())
+                            foreach (ObjectId pipeId in network.GetPipeIds())
                             {
                                 // Pipes are opened ForWrite, but structures only ForRead. This
                                 // fails on a pipe on a locked layer.
-                                Pipe pipe = ta.GetObject(pipeIds, OpenMode.ForWrite) as Pipe;
+                                Pipe pipe = ta.GetObject(pipeId, OpenMode.ForWrite) as Pipe;
                                 Autodesk.AutoCAD.DatabaseServices.Solid3d pipeSolidBody = pipe.Solid3dBody;
                                 if (model.AddNetworkSolids)
                                 {
@@ -145,7 +144,7 @@ namespace CPIXML.Model
                                 }
 
                                 CpiObject pipeObject = PressureNetworkHandling.GetCpiObject(model.DrawingName + "::" + network.Name + "_" + pipe.Name + "_" + pipe.ObjectId.Handle.Value, CpiObjectType.Pipes, pipeSolidBody, model, pipe.Name);
-                                cpiContainer3.Objects.Add(pipeObject);
+                                pipeContainer.Objects.Add(pipeObject);
                                 SetPropertiespipe(pipeObject, network, pipe);
 
                                 CivilHelper.SetExtendedDataProperties(pipe, pipeObject.Properties, ta);
@@ -153,9 +152,9 @@ namespace CPIXML.Model
                                 pipeObject.SetLayerInfo(pipe.LayerId, pipe.BlockId, ta, pipe.Color);
                                 pipeSolidBody.Dispose();
                             }
-                            cpiContainer2.SubContainers.Add(cpiContainer3);
+                            networkContainer.SubContainers.Add(pipeContainer);
                         }
-                        cpiContainer.SubContainers.Add(cpiContainer2);
+                        cpiContainer.SubContainers.Add(networkContainer);
                     }
                     }
                     // The outer container is added only when at least one network was exported, so
