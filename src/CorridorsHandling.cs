@@ -62,43 +62,43 @@ namespace CPIXML.Model
                             {
                                 PropertySet ps = ta.GetObject(psid, OpenMode.ForRead, false, false) as PropertySet;
                                 PropertySetDefinition pd = ta.GetObject(ps.PropertySetDefinition, OpenMode.ForRead) as PropertySetDefinition;
-                                foreach (PropertyDefinition psd in pd.Definitions)
+                                foreach (PropertyDefinition propertyDefinition in pd.Definitions)
                                 {
                                     // An empty catch means a value that the set no longer holds
                                     // or that fails to convert leaves its field unset, and
                                     // reading carries on with the next property.
                                     try
                                     {
-                                        int propId = ps.PropertyNameToId(psd.Name);
+                                        int propId = ps.PropertyNameToId(propertyDefinition.Name);
                                         var propValue = ps.GetAt(propId);
-                                        if (psd.Name == "CorridorName" || psd.Name == "3DProfilkörpername")
+                                        if (propertyDefinition.Name == "CorridorName" || propertyDefinition.Name == "3DProfilkörpername")
                                         {
                                             corridor.CorridorName = propValue.ToString();
                                         }
-                                        else if (psd.Name == "RegionName" || psd.Name == "Bereichsname")
+                                        else if (propertyDefinition.Name == "RegionName" || propertyDefinition.Name == "Bereichsname")
                                         {
                                             corridor.RegionName = propValue.ToString();
                                         }
-                                        else if (psd.Name == "CodeName" || psd.Name == "Codename")
+                                        else if (propertyDefinition.Name == "CodeName" || propertyDefinition.Name == "Codename")
                                         {
                                             corridor.CodeName = propValue.ToString();
                                         }
-                                        else if (psd.Name == "cpiStartStation")
+                                        else if (propertyDefinition.Name == "cpiStartStation")
                                         {
                                             // Station values are kept as text. They are later
                                             // joined as "start-end" to name the segment container,
                                             // for example "0+100-0+200".
                                             corridor.SegmentStartStation = propValue.ToString();
                                         }
-                                        else if (psd.Name == "cpiEndStation")
+                                        else if (propertyDefinition.Name == "cpiEndStation")
                                         {
                                             corridor.SegmentEndStation = propValue.ToString();
                                         }
-                                        else if (psd.Name == "CorridorDesc" || psd.Name == "3DProfilkörperbeschr")
+                                        else if (propertyDefinition.Name == "CorridorDesc" || propertyDefinition.Name == "3DProfilkörperbeschr")
                                         {
                                             corridor.Description = propValue.ToString();
                                         }
-                                        else if (psd.Name == "Seite" || psd.Name == "Side")
+                                        else if (propertyDefinition.Name == "Seite" || propertyDefinition.Name == "Side")
                                         {
                                             corridor.Side = propValue.ToString();
                                         }
@@ -138,16 +138,16 @@ namespace CPIXML.Model
                     {
                         ta.GetObject(HostApplicationServices.WorkingDatabase.BlockTableId, OpenMode.ForRead);
 
-                        foreach (ExportableCorridor Solid in model.Corridors)
+                        foreach (ExportableCorridor exportableCorridor in model.Corridors)
                         {
-                            string cpiId = model.DrawingName + "::" + Solid.CorridorName;
-                            Solid3d solid = (Solid3d)ta.GetObject(Solid.ObjectId.OId, OpenMode.ForRead);
+                            string cpiId = model.DrawingName + "::" + exportableCorridor.CorridorName;
+                            Solid3d solid = (Solid3d)ta.GetObject(exportableCorridor.ObjectId.OId, OpenMode.ForRead);
 
                             // Solids whose family member, matched by corridor name and region, is
                             // set not to export are skipped.
-                            if (model.Families_Corridor.Where(f => f.Name == Solid.CorridorName)
+                            if (model.Families_Corridor.Where(f => f.Name == exportableCorridor.CorridorName)
                                 .First()
-                                .Members.Where(f => f.ToolTip == Solid.CorridorName && f.Name == Solid.RegionName)
+                                .Members.Where(f => f.ToolTip == exportableCorridor.CorridorName && f.Name == exportableCorridor.RegionName)
                                 .First()
                                 .Export == false)
                             {
@@ -155,19 +155,19 @@ namespace CPIXML.Model
                             }
 
                             // Create cpiobject
-                            string cpiobjectId = cpiId + "_" + Solid.ObjectId.OId.Handle.Value.ToString();
+                            string cpiobjectId = cpiId + "_" + exportableCorridor.ObjectId.OId.Handle.Value.ToString();
                             CpiObject cpiobject = new CpiObject(CpiId.GetId(), cpiobjectId);
-                            cpiobject.CpiObjectName = Solid.CodeName + " " + Solid.Side;
-                            Solid.Area = solid.Area;
+                            cpiobject.CpiObjectName = exportableCorridor.CodeName + " " + exportableCorridor.Side;
+                            exportableCorridor.Area = solid.Area;
                             cpiobject.objectType = CpiObjectType.Corridors;
                             SetProperties(cpiobject);
-                            cpiobject.SetDBDBIMKeyProperty(Solid.ObjectId, cpiobject);
+                            cpiobject.SetDBDBIMKeyProperty(exportableCorridor.ObjectId, cpiobject);
                             // The property data of the matching Civil 3D corridor is copied onto
                             // the object. The loop stops at the first corridor with that name.
                             foreach (ObjectId cId in CivilApplication.ActiveDocument.CorridorCollection)
                             {
                                 Autodesk.Civil.DatabaseServices.Corridor corridor = ta.GetObject(cId, OpenMode.ForWrite) as Autodesk.Civil.DatabaseServices.Corridor;
-                                if (corridor.Name == Solid.CorridorName)
+                                if (corridor.Name == exportableCorridor.CorridorName)
                                 {
                                     CivilHelper.SetExtendedDataProperties(corridor, cpiobject.Properties, ta);
                                     break;
@@ -175,52 +175,50 @@ namespace CPIXML.Model
                             }
 
                             // The code name is passed along with the layer, colour and block.
-                            cpiobject.SetLayerInfo(solid.LayerId, solid.BlockId, ta, solid.Color, Solid.CodeName);
+                            cpiobject.SetLayerInfo(solid.LayerId, solid.BlockId, ta, solid.Color, exportableCorridor.CodeName);
 
                             // Create subcontainer for each corridor
-                            if (!CorridorContainer.Where(n => n.Name == Solid.CorridorName).Any())
+                            if (!CorridorContainer.Where(n => n.Name == exportableCorridor.CorridorName).Any())
                             {
-                                CpiContainer cccc = new CpiContainer(CpiId.GetId(), cpiId);
-                                cccc.Name = Solid.CorridorName;
-                                CorridorContainer.Add(cccc);
+                                CpiContainer newCorridorContainer = new CpiContainer(CpiId.GetId(), cpiId);
+                                newCorridorContainer.Name = exportableCorridor.CorridorName;
+                                CorridorContainer.Add(newCorridorContainer);
                             }
 
                             // A solid with neither station belongs to its region, any other to
                             // its station range.
-                            bool regionSolid = string.IsNullOrEmpty(Solid.SegmentStartStation) && string.IsNullOrEmpty(Solid.SegmentEndStation);
+                            bool regionSolid = string.IsNullOrEmpty(exportableCorridor.SegmentStartStation) && string.IsNullOrEmpty(exportableCorridor.SegmentEndStation);
 
                             // Create subcontainer for region web feature
-                            if (!CorridorContainer.Where(n => n.Name == Solid.CorridorName).FirstOrDefault().SubContainers.Where(s => s.Name == Solid.RegionName).Any() && regionSolid)
+                            if (!CorridorContainer.Where(n => n.Name == exportableCorridor.CorridorName).FirstOrDefault().SubContainers.Where(s => s.Name == exportableCorridor.RegionName).Any() && regionSolid)
                             {
-                                CpiContainer cccc = new CpiContainer(CpiId.GetId(), cpiId + "_" + Solid.RegionName);
-                                cccc.Name = Solid.RegionName;
-                                CorridorContainer.Where(n => n.Name == Solid.CorridorName).FirstOrDefault().SubContainers.Add(cccc);
+                                CpiContainer regionContainer = new CpiContainer(CpiId.GetId(), cpiId + "_" + exportableCorridor.RegionName);
+                                regionContainer.Name = exportableCorridor.RegionName;
+                                CorridorContainer.Where(n => n.Name == exportableCorridor.CorridorName).FirstOrDefault().SubContainers.Add(regionContainer);
                             }
-                            else if (!regionSolid && !CorridorContainer.Where(n => n.Name == Solid.CorridorName).FirstOrDefault().SubContainers.Where(s => s.Name == Solid.SegmentStartStation + "-" + Solid.SegmentEndStation).Any())
+                            else if (!regionSolid && !CorridorContainer.Where(n => n.Name == exportableCorridor.CorridorName).FirstOrDefault().SubContainers.Where(s => s.Name == exportableCorridor.SegmentStartStation + "-" + exportableCorridor.SegmentEndStation).Any())
                             {
-                                CpiContainer cccc = new CpiContainer(CpiId.GetId(), cpiId + "_" + Solid.SegmentStartStation + "-" + Solid.SegmentEndStation);
-                                cccc.Name = Solid.SegmentStartStation + "-" + Solid.SegmentEndStation;
-                                CorridorContainer.Where(n => n.Name == Solid.CorridorName).FirstOrDefault().SubContainers.Add(cccc);
+                                CpiContainer segmentContainer = new CpiContainer(CpiId.GetId(), cpiId + "_" + exportableCorridor.SegmentStartStation + "-" + exportableCorridor.SegmentEndStation);
+                                segmentContainer.Name = exportableCorridor.SegmentStartStation + "-" + exportableCorridor.SegmentEndStation;
+                                CorridorContainer.Where(n => n.Name == exportableCorridor.CorridorName).FirstOrDefault().SubContainers.Add(segmentContainer);
                             }
 
                             // The solid's own property data is added after the corridor's, so both
                             // sets end up in the object's property list.
                             CivilHelper.SetExtendedDataProperties(solid, cpiobject.Properties, ta);
 
-                            List<Autodesk.AutoCAD.Geometry.Point3dCollection> list = new List<Autodesk.AutoCAD.Geometry.Point3dCollection>();
                             // Face vertices are taken from the solid, and then moved by the
                             // model's transformation.
-                            list = SolidHelper.GetFacesWithVertices(solid);
-                            cpiobject.VertixofEachFace = list;
+                            cpiobject.VertixofEachFace = SolidHelper.GetFacesWithVertices(solid);
                             cpiobject.CpiObjectTransformation(model);
                             // Add CpiObject
                             if (regionSolid)
                             {
-                                CorridorContainer.Where(c => c.Name == Solid.CorridorName).FirstOrDefault().SubContainers.Where(s => s.Name == Solid.RegionName).FirstOrDefault().Objects.Add(cpiobject);
+                                CorridorContainer.Where(c => c.Name == exportableCorridor.CorridorName).FirstOrDefault().SubContainers.Where(s => s.Name == exportableCorridor.RegionName).FirstOrDefault().Objects.Add(cpiobject);
                             }
                             else
                             {
-                                CorridorContainer.Where(c => c.Name == Solid.CorridorName).FirstOrDefault().SubContainers.Where(s => s.Name == Solid.SegmentStartStation + "-" + Solid.SegmentEndStation).FirstOrDefault().Objects.Add(cpiobject);
+                                CorridorContainer.Where(c => c.Name == exportableCorridor.CorridorName).FirstOrDefault().SubContainers.Where(s => s.Name == exportableCorridor.SegmentStartStation + "-" + exportableCorridor.SegmentEndStation).FirstOrDefault().Objects.Add(cpiobject);
                             }
                         }
                     }, false, false, false);

@@ -37,19 +37,19 @@ namespace CPIXML.Model
 
                         if (!CorridorsHandling.IsCorridorSolid(solid, ta))
                         {
-                            ExportableSolid S3D = new ExportableSolid(oid);
-                            S3D.LayerName = solid.Layer;
-                            S3D.Area = solid.Area;
+                            ExportableSolid exportableSolid = new ExportableSolid(oid);
+                            exportableSolid.LayerName = solid.Layer;
+                            exportableSolid.Area = solid.Area;
 
                             try
                             {
                                 // MassProperties can throw on some solids. In that case Volume
                                 // keeps its default, and the solid is still listed.
-                                S3D.Volume = solid != null ? solid.MassProperties.Volume : 0;
+                                exportableSolid.Volume = solid != null ? solid.MassProperties.Volume : 0;
                             }
                             catch { }
 
-                            ListofSolids.Add(S3D);
+                            ListofSolids.Add(exportableSolid);
                         }
                     }
                     catch { }
@@ -78,25 +78,25 @@ namespace CPIXML.Model
                 TransactionHelper.Wrap((Transaction ta) =>
                 {
                     ta.GetObject(HostApplicationServices.WorkingDatabase.BlockTableId, OpenMode.ForRead);
-                    foreach (ExportableSolid Solid in model.Solids)
+                    foreach (ExportableSolid exportableSolid in model.Solids)
                     {
                         // First() throws when no family matches the layer name, which means every
                         // solid's layer must appear in Families_Solids. A family whose Export is
                         // null is still exported, because only an explicit false skips it.
-                        if (model.Families_Solids.Where(f => f.Name == Solid.LayerName).First().Export != false)
+                        if (model.Families_Solids.Where(f => f.Name == exportableSolid.LayerName).First().Export != false)
                         {
                             try
                             {
                                 // A failure here skips only this solid. The surrounding loop goes
                                 // on to the next one.
-                                Solid3d solid = (Solid3d)ta.GetObject(Solid.ObjectId.OId, OpenMode.ForRead);
+                                Solid3d solid = (Solid3d)ta.GetObject(exportableSolid.ObjectId.OId, OpenMode.ForRead);
 
                                 // first we need to determine if container for this layer exists in LayerContainers (the CPIXML container for object in the same layer)
-                                if (!LayerContainers.Where(n => n.Name == Solid.LayerName).Any())
+                                if (!LayerContainers.Where(n => n.Name == exportableSolid.LayerName).Any())
                                 {
                                     // if the layercontainer doesnt exist we have to create it
                                     CpiContainer layercontainer = new CpiContainer(CpiId.GetId(), "");
-                                    layercontainer.Name = Solid.LayerName;
+                                    layercontainer.Name = exportableSolid.LayerName;
                                     LayerContainers.Add(layercontainer);
                                 }
                                 try
@@ -104,25 +104,25 @@ namespace CPIXML.Model
                                     // The handle value makes the name unique per solid, for
                                     // example "Drawing::Solid_Walls_1234".
                                     string SolidName = model.DrawingName + "::" + "Solid_" + solid.Layer + "_" + solid.ObjectId.Handle.Value.ToString();
-                                    CpiObject c = new CpiObject(CpiId.GetId(), SolidName);
-                                    c.objectType = CpiObjectType.Solids;
-                                    SetProperties(Solid, c);
+                                    CpiObject cpiObject = new CpiObject(CpiId.GetId(), SolidName);
+                                    cpiObject.objectType = CpiObjectType.Solids;
+                                    SetProperties(exportableSolid, cpiObject);
                                     
-                                    c.SetLayerInfo(solid.LayerId, solid.BlockId, ta, solid.Color);
-                                    CivilHelper.SetExtendedDataProperties(solid, c.Properties, ta);
-                                    c.SetDBDBIMKeyProperty(solid.ObjectId, c);
-                                    c.VertixofEachFace = Common.SolidHelper.GetFacesWithVertices(solid);
+                                    cpiObject.SetLayerInfo(solid.LayerId, solid.BlockId, ta, solid.Color);
+                                    CivilHelper.SetExtendedDataProperties(solid, cpiObject.Properties, ta);
+                                    cpiObject.SetDBDBIMKeyProperty(solid.ObjectId, cpiObject);
+                                    cpiObject.VertixofEachFace = Common.SolidHelper.GetFacesWithVertices(solid);
                                     // Runs after the faces are set, so the transformation has
                                     // geometry to work on.
-                                    c.CpiObjectTransformation(model);
+                                    cpiObject.CpiObjectTransformation(model);
 
                                     // Solids with no faces are dropped. Their layer container has
                                     // already been created, though, so it can stay empty and still
                                     // count toward SubContainers.Count.
-                                    if (c.VertixofEachFace.Count > 0)
+                                    if (cpiObject.VertixofEachFace.Count > 0)
                                     {
                                         // add it to the layer container
-                                        LayerContainers.Where(c => c.Name == Solid.LayerName).FirstOrDefault().Objects.Add(c);
+                                        LayerContainers.Where(c => c.Name == exportableSolid.LayerName).FirstOrDefault().Objects.Add(cpiObject);
                                     }
                                 }
                                 catch
