@@ -94,7 +94,7 @@ namespace CPIXML.Model
                 Point3dCollection ptlist = new Point3dCollection();
                 // Passing false to GetTriangles asks for the surface's triangles without the
                 // hidden ones.
-                TinSurfaceTriangleCollection triangles = (SurfaceToExport as TinSurface).GetTriangles(false);
+                TinSurfaceTriangleCollection triangles = surface.GetTriangles(false);
                 if (triangles.Count == 0)
                 {
                     return innerlist;
@@ -170,7 +170,7 @@ namespace CPIXML.Model
 
         public override List<ObjectId> CreateSurfaceSolids(Transaction ta, double Depth)
         {
-            List<ObjectId> TempSolidsOnLayer0 = new List<ObjectId>();
+            List<ObjectId> solidIds = new List<ObjectId>();
             TinSurface surface = SurfaceToExport as TinSurface;
             try
             {
@@ -178,12 +178,12 @@ namespace CPIXML.Model
                 // none at all.
                 foreach (ObjectId id in surface.CreateSolidsAtDepth(Depth, surface.Layer, 10))
                 {
-                    TempSolidsOnLayer0.Add(id);
-                };
+                    solidIds.Add(id);
+                }
             }
             catch { }
 
-            return TempSolidsOnLayer0;
+            return solidIds;
         }
         #endregion
     }

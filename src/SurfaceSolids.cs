@@ -121,18 +121,18 @@ namespace CPIXML.Model
         public static ObjectId GetPropertySetDefinationID(string name, Transaction ta)
         {
             Autodesk.Aec.PropertyData.DatabaseServices.DictionaryPropertySetDefinitions setDefDictionary = new Autodesk.Aec.PropertyData.DatabaseServices.DictionaryPropertySetDefinitions(Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Database);
-            ObjectId ObjectId = new ObjectId();
+            ObjectId definitionId = new ObjectId();
             // Records that cannot be opened as a definition are swallowed by the catch, and the
             // search moves on.
             foreach (ObjectId propertyid in setDefDictionary.Records)
             {
                 try
                 {
-                    Autodesk.Aec.PropertyData.DatabaseServices.PropertySetDefinition p
+                    Autodesk.Aec.PropertyData.DatabaseServices.PropertySetDefinition definition
                                     = ta.GetObject(propertyid, OpenMode.ForRead) as Autodesk.Aec.PropertyData.DatabaseServices.PropertySetDefinition;
-                    if (p.Name == name)
+                    if (definition.Name == name)
                     {
-                        ObjectId = propertyid;
+                        definitionId = propertyid;
                         break;
                     }
                 }
@@ -140,7 +140,7 @@ namespace CPIXML.Model
                 {
                 }
             }
-            return ObjectId;
+            return definitionId;
         }
         /// <summary>
         /// Any datatype other than "Real" becomes Text.

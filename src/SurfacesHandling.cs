@@ -18,14 +18,14 @@ namespace CPIXML.Model
                 {
                     // Every surface id is cast to a TIN surface reference. The exporter below
                     // works from the plain id, so any type-specific handling is left to it.
-                    Export.ExportableSurface ex = new Export.ExportableSurface((AutoCAD.Extensions.DatabaseServices.ObjectId<Autodesk.Civil.DatabaseServices.TinSurface>)id);
+                    Export.ExportableSurface exportableSurface = new Export.ExportableSurface((AutoCAD.Extensions.DatabaseServices.ObjectId<Autodesk.Civil.DatabaseServices.TinSurface>)id);
 
-                    ex.SurfaceName = CPIXML.Model.SurfaceInformation.GetSurfaceExporter(id).GetName();
-                    ex.SurfaceDescription = CPIXML.Model.SurfaceInformation.GetSurfaceExporter(id).GetDescription();
+                    exportableSurface.SurfaceName = CPIXML.Model.SurfaceInformation.GetSurfaceExporter(id).GetName();
+                    exportableSurface.SurfaceDescription = CPIXML.Model.SurfaceInformation.GetSurfaceExporter(id).GetDescription();
                     // A surface with an empty name is dropped here. It therefore never reaches the
                     // export model or the name lookup in ExportSurfaces.
-                    if (ex.SurfaceName != "")
-                        ListOFSurface.Add(ex);
+                    if (exportableSurface.SurfaceName != "")
+                        ListOFSurface.Add(exportableSurface);
                 }
             });
             return ListOFSurface;
@@ -55,12 +55,12 @@ namespace CPIXML.Model
                             // First() throws if no family has this surface's name. The surrounding
                             // catch then ends the whole container pass and reports it, so every
                             // surface in the model needs a matching family entry.
-                            if ((model.Families_Surface.Where(f => f.Name == oSurface.SurfaceName).First().Export != false))
+                            if (model.Families_Surface.Where(f => f.Name == oSurface.SurfaceName).First().Export != false)
                             {
-                                List<Autodesk.AutoCAD.Geometry.Point3dCollection> pnts = SurfaceInformation.GetSurfaceExporter(oSurface.ObjectId.OId).GetFacesWithVertices();
+                                List<Autodesk.AutoCAD.Geometry.Point3dCollection> faces = SurfaceInformation.GetSurfaceExporter(oSurface.ObjectId.OId).GetFacesWithVertices();
                                 // A surface with no faces gets neither a sub-container nor an
                                 // object.
-                                if (pnts.Count > 0)
+                                if (faces.Count > 0)
                                 {
                                     string strname = SurfaceInformation.GetSurfaceExporter(oSurface.ObjectId.OId).GetName();
                                     Common.CpiContainer container = new Common.CpiContainer(
@@ -74,7 +74,7 @@ namespace CPIXML.Model
                                                                                   cpiObjName);
                                     cpiObj.objectType = CPIXML.Model.Common.CpiObjectType.Surfaces;
                                     cpiObj.CpiObjectName = SurfaceInformation.GetSurfaceExporter(oSurface.ObjectId.OId).GetName();
-                                    cpiObj.VertixofEachFace = pnts;
+                                    cpiObj.VertixofEachFace = faces;
 
                                     // The transformation is applied before the property and layer
                                     // setters run, and they receive the object in its transformed
