@@ -46,7 +46,7 @@ namespace CPIXML.Model
                     string resourcesID = layerbase.GetFeatureSourceId();
                     string featureClassName = layerbase.GetFeatureClassName();
                     MgClassDefinition featureClassDef = layerbase.GetClassDefinition();
-                    string geometryName = layer.GetName();
+                    string layerName = layer.GetName();
 
                     MgFeatureService service = AcMapServiceFactory.GetService(MgServiceType.FeatureService) as MgFeatureService;
                     MgFeatureQueryOptions fo = new MgFeatureQueryOptions();
@@ -74,8 +74,8 @@ namespace CPIXML.Model
                         try
                         {
                             // Get the area value
-                            var va = reader.GetString("AREA");
-                            var fs = reader.GetString("FID");
+                            var area = reader.GetString("AREA");
+                            var fid = reader.GetString("FID");
                         }
                         catch
                         {
@@ -145,19 +145,19 @@ namespace CPIXML.Model
                         var geometry = agfReaderWriter.Read(reader.GetGeometry(layer.GetFeatureGeometryName()));
                         // Single geometry codes take their type from the matching GISInformation
                         // subclass; the break stops reading after the first usable feature.
-                        if (geometry.GeometryType == 1 || geometry.GeometryType == 2 || geometry.GeometryType == 3 || geometry.GeometryType == 10 || geometry.GeometryType == 11)
+                        if (geometry.GeometryType == MgGeometryType.Point || geometry.GeometryType == MgGeometryType.LineString || geometry.GeometryType == MgGeometryType.Polygon || geometry.GeometryType == MgGeometryType.CurveString || geometry.GeometryType == MgGeometryType.CurvePolygon)
                         {
-                            ExportableGISData tmp = new ExportableGISData(layer.GetName());
-                            tmp.type = GISInformation.GetGeometryInformation(geometry).GetTypeOfObject();
-                            GisData.Add(tmp);
+                            ExportableGISData layerData = new ExportableGISData(layer.GetName());
+                            layerData.type = GISInformation.GetGeometryInformation(geometry).GetTypeOfObject();
+                            GisData.Add(layerData);
                             break;
                         }
-                        else if (geometry.GeometryType == 13 || geometry.GeometryType == 6)
+                        else if (geometry.GeometryType == MgGeometryType.MultiCurvePolygon || geometry.GeometryType == MgGeometryType.MultiPolygon)
                         {
 
-                            ExportableGISData tmp = new ExportableGISData(layer.GetName());
-                            tmp.type = GisType.Polygon;
-                            GisData.Add(tmp);
+                            ExportableGISData layerData = new ExportableGISData(layer.GetName());
+                            layerData.type = GisType.Polygon;
+                            GisData.Add(layerData);
                             break;
                         }
                     }
@@ -213,8 +213,7 @@ namespace CPIXML.Model
                         var currentMap = AcMapMap.GetCurrentMap();
                         var layer = currentMap.GetLayers().GetItem(data.LayerName);
                         var color = new GISCOLOR(layer);
-                        List<string> PropertyNames = new List<string>();
-                        PropertyNames = GetNamesOfProperties(layer);
+                        List<string> PropertyNames = GetNamesOfProperties(layer);
 
                         MgAgfReaderWriter agfReaderWriter = new MgAgfReaderWriter();
 
@@ -247,7 +246,7 @@ namespace CPIXML.Model
                                     
                                     // These codes are written as open lines and coloured with the
                                     // layer's line colour.
-                                    if (geometry.GeometryType == 10 || geometry.GeometryType == 10 || geometry.GeometryType == 2)
+                                    if (geometry.GeometryType == MgGeometryType.CurveString || geometry.GeometryType == MgGeometryType.LineString)
                                     {
                                         // The second name is the absolute hash of "layer.id".
                                         // string.GetHashCode is randomized per process in .NET, so
@@ -271,7 +270,7 @@ namespace CPIXML.Model
                                         subCpicontainers.Where(c => c.Name == data.LayerName).First().Objects.Add(cpiObject);
                                         id++;
                                     }
-                                    else if (geometry.GeometryType == 3 || geometry.GeometryType == 11)
+                                    else if (geometry.GeometryType == MgGeometryType.Polygon || geometry.GeometryType == MgGeometryType.CurvePolygon)
                                     {
                                         CpiObject cpiObject = new CpiObject(CpiId.GetId(), Math.Abs($"{data.LayerName}.{id}".GetHashCode()).ToString());
                                         List<Point3dCollection> CpiVertices = GISInformation.GetGeometryInformation(geometry).GetVertices(cpiObject, model, Family).First();
@@ -288,14 +287,14 @@ namespace CPIXML.Model
                                         subCpicontainers.Where(c => c.Name == data.LayerName).First().Objects.Add(cpiObject);
                                         id++;
                                     }
-                                    else if (geometry.GeometryType == 13)
+                                    else if (geometry.GeometryType == MgGeometryType.MultiCurvePolygon)
                                     {
                                         // Each member of the multi-geometry becomes its own
                                         // object, and each one advances id.
                                         var multipolygon = (MgMultiCurvePolygon)geometry;
                                         for (var i = 0; i < multipolygon.GetCount(); i++)
                                         {
-                                            MgGeometry subGeometry = multipolygon.GetCurvePolygon((int)i);
+                                            MgGeometry subGeometry = multipolygon.GetCurvePolygon(i);
 
                                             // The member index i is added to the hash input, so
                                             // members of one feature get distinct names.
@@ -318,12 +317,12 @@ namespace CPIXML.Model
 
                                         }
                                     }
-                                    else if (geometry.GeometryType == 6)
+                                    else if (geometry.GeometryType == MgGeometryType.MultiPolygon)
                                     {
                                         var multipolygon = (MgMultiPolygon)geometry;
                                         for (var i = 0; i < multipolygon.GetCount(); i++)
                                         {
-                                            MgGeometry subGeometry = multipolygon.GetPolygon((int)i);
+                                            MgGeometry subGeometry = multipolygon.GetPolygon(i);
 
                                             CpiObject cpiObject = new CpiObject(CpiId.GetId(), Math.Abs($"{data.LayerName}.{id}.{i}".GetHashCode()).ToString());
                                             GISInformation.GetGeometryInformation(subGeometry).SetCpiProperties(cpiObject, PropertyNames, reader, model);
@@ -340,7 +339,7 @@ namespace CPIXML.Model
                                             id++;
                                         }
                                     }
-                                    else if (geometry.GeometryType == 1)
+                                    else if (geometry.GeometryType == MgGeometryType.Point)
                                     {
                                         CpiObject cpiObject = new CpiObject(CpiId.GetId(), Math.Abs($"{data.LayerName}.{id}".GetHashCode()).ToString());
                                         // A point's vertex groups decide its shape: exactly one
@@ -432,7 +431,7 @@ namespace CPIXML.Model
             foreach (MgPropertyDefinition propertyDefinition in classDefinition.GetProperties())
             {
                 // Check if the property is a data property
-                if (propertyDefinition.GetPropertyType() == (int)MgFeaturePropertyType.DataProperty)
+                if (propertyDefinition.GetPropertyType() == MgFeaturePropertyType.DataProperty)
                 {
                     MgDataPropertyDefinition dataPropertyDefinition = (MgDataPropertyDefinition)propertyDefinition;
                     // Check if the property data type is supported
@@ -452,12 +451,12 @@ namespace CPIXML.Model
             bool ret = true;
             switch (type)
             { 
-                case 0:
-                case 2:
-                case 10:
-                case 11:
-                case 12:
-                case 13:
+                case MgPropertyType.Null:
+                case MgPropertyType.Byte:
+                case MgPropertyType.Blob:
+                case MgPropertyType.Clob:
+                case MgPropertyType.Feature:
+                case MgPropertyType.Geometry:
                     ret = false;
                     break;
                 default:
@@ -509,15 +508,15 @@ namespace CPIXML.Model
                 else if (i == 1)
                 {
                     //base
-                    CpiObject cpiObject2 = new CpiObject(CpiId.GetId(), Math.Abs($"{data.LayerName}.{ExtID}".GetHashCode()).ToString());
-                    cpiObject2.CpiObjectName = "base";
-                    cpiObject2.objectType = CpiObjectType.Solids;
-                    cpiObject2.VertixofEachFace = tree;
-                    cpiObject2.CpiObjectTransformation(model);
-                    cpiObject2.C3DLayerInfo = new C3DLayerInfo("treebase", "127", "95", "0");
-                    cpiObject2.SetTreeBaseProperties(family.TextBoxValueGIS);
+                    CpiObject treeBase = new CpiObject(CpiId.GetId(), Math.Abs($"{data.LayerName}.{ExtID}".GetHashCode()).ToString());
+                    treeBase.CpiObjectName = "base";
+                    treeBase.objectType = CpiObjectType.Solids;
+                    treeBase.VertixofEachFace = tree;
+                    treeBase.CpiObjectTransformation(model);
+                    treeBase.C3DLayerInfo = new C3DLayerInfo("treebase", "127", "95", "0");
+                    treeBase.SetTreeBaseProperties(family.TextBoxValueGIS);
                     ExtID++;
-                    container.Objects.Add(cpiObject2);
+                    container.Objects.Add(treeBase);
 
                 }
             }

@@ -30,16 +30,16 @@ namespace CPIXML.Model
         {
             switch (geometryToExport.GeometryType)
             {
-                case (int)MgGeometryType.Point:
+                case MgGeometryType.Point:
                     return new CpiGisPoint(geometryToExport);
-                case (int)MgGeometryType.LineString:
+                case MgGeometryType.LineString:
                     return new CpiGisLineString(geometryToExport);
-                case (int)MgGeometryType.Polygon:
+                case MgGeometryType.Polygon:
                     return new CpiGisPolygon(geometryToExport);
                 // Curve strings reuse the line-string exporter.
-                case (int)MgGeometryType.CurveString:
+                case MgGeometryType.CurveString:
                     return new CpiGisLineString(geometryToExport);
-                case (int)MgGeometryType.CurvePolygon:
+                case MgGeometryType.CurvePolygon:
                     return new CpiCurvePolygon(geometryToExport);
                 default:
                     return  null;

@@ -22,6 +22,7 @@ namespace OSGeo.MapGuide
     /// <summary>The value types of feature properties.</summary>
     public static class MgPropertyType
     {
+        public const int Null = 0;
         public const int Boolean = 1;
         public const int Byte = 2;
         public const int DateTime = 3;
@@ -31,6 +32,9 @@ namespace OSGeo.MapGuide
         public const int Int32 = 7;
         public const int Int64 = 8;
         public const int String = 9;
+        public const int Blob = 10;
+        public const int Clob = 11;
+        public const int Feature = 12;
         public const int Geometry = 13;
     }
 
