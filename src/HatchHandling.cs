@@ -34,19 +34,19 @@ namespace CPIXML.Model
                 foreach (var hatchid in AutoCAD.Extensions.DatabaseServices.DatabaseExtensions
              .GetAllObjectIdsOfType<Hatch>(HostApplicationServices.WorkingDatabase))
                 {
-                    Hatch hat = ta.GetObject(hatchid.OId, OpenMode.ForRead) as Hatch;
-                    if (hat.Associative == true)
+                    Hatch hatch = ta.GetObject(hatchid.OId, OpenMode.ForRead) as Hatch;
+                    if (hatch.Associative == true)
                     {
-                        var exportableHatch = new ExportableHatch(hat.ObjectId);
-                        exportableHatch.Layer = hat.Layer;
-                        exportableHatch.PatternName = hat.PatternName;
-                        exportableHatch.LayerId = hat.LayerId;
-                        exportableHatch.Elevation = hat.Elevation;
+                        var exportableHatch = new ExportableHatch(hatch.ObjectId);
+                        exportableHatch.Layer = hatch.Layer;
+                        exportableHatch.PatternName = hatch.PatternName;
+                        exportableHatch.LayerId = hatch.LayerId;
+                        exportableHatch.Elevation = hatch.Elevation;
                         // Reading Area can throw for some hatch boundaries; such a hatch is still
                         // listed, with an area of 0, instead of aborting the whole scan.
                         try
                         {
-                            exportableHatch.Area = hat.Area;
+                            exportableHatch.Area = hatch.Area;
                         }
                         catch (Exception)
                         {
@@ -90,7 +90,7 @@ namespace CPIXML.Model
                         var CPIRelationContainer = new CpiContainer(CpiId.GetId(), cpiContainer.Name + "_" + hatchlayergroup.LayerName);
                         CPIRelationContainer.Name = hatchlayergroup.LayerName; 
                         subcontainerslist.Add(CPIRelationContainer);
-                        var containerarrayandaswork = new List<CpiContainer>();
+                        var hatchContainers = new List<CpiContainer>();
 
                         foreach (var hatch in hatchlayergroup.Hatches)
                         {
@@ -98,13 +98,13 @@ namespace CPIXML.Model
                             // The entity handle makes the id unique per drawing, e.g.
                             // "Plan::hatch_4711" for handle value 4711.
                             string hatchID = model.DrawingName + "::hatch_" + hatch.ObjectId.OId.Handle.Value.ToString();
-                            var cpicontainer = new CpiContainer(CpiId.GetId(), hatchID);
-                            cpicontainer.Name = (string)("hatch." + hatch.ObjectId.OId.Handle.Value.ToString());
-                            SetProperties(cpicontainer, hatch);
-                            SetExtendedDataProperties(hatentity, cpicontainer, ta);
+                            var hatchContainer = new CpiContainer(CpiId.GetId(), hatchID);
+                            hatchContainer.Name = "hatch." + hatch.ObjectId.OId.Handle.Value.ToString();
+                            SetProperties(hatchContainer, hatch);
+                            SetExtendedDataProperties(hatentity, hatchContainer, ta);
                             // Counts only boundary objects that were exported; skipped or failed
                             // ones do not consume a number, so ids stay consecutive.
-                            var layercounter = 1;
+                            var boundaryCounter = 1;
                             // Each associated boundary object becomes its own CpiObject; a failure
                             // on one is swallowed and the rest still export.
                             foreach (var startId in hatentity.GetAssociatedObjectIds())
@@ -122,7 +122,7 @@ namespace CPIXML.Model
                                     var points = GetVerticesWithElevation(pointsconvert, hatch.Elevation);
                                     // Example: "Plan::hatch_4711_Entity_2_512" for the second
                                     // exported boundary with handle value 512.
-                                    var hatchEntityId = hatchID + "_Entity_" + layercounter.ToString() + "_"+ startId.Handle.Value.ToString();
+                                    var hatchEntityId = hatchID + "_Entity_" + boundaryCounter.ToString() + "_"+ startId.Handle.Value.ToString();
                                     var cpiObject = new CpiObject(CpiId.GetId(), hatchEntityId);
                                     cpiObject.IsClosed = CpiBaseLineObject.GetLineExporter(ent)
                                         .GetIsClosed();
@@ -135,16 +135,16 @@ namespace CPIXML.Model
                                     cpiObject.CpiObjectTransformation(model);
                                     cpiObject.SetLayerInfo(hatch.LayerId, hatentity.BlockId,ta, hatentity.Color);
                                     SetProperties(cpiObject, hatch);
-                                    cpicontainer.Objects.Add(cpiObject);
-                                    layercounter++;
+                                    hatchContainer.Objects.Add(cpiObject);
+                                    boundaryCounter++;
                                 }
                                 catch (Exception e)
                                 {
 
                                 }
                             }
-                            containerarrayandaswork.Add(cpicontainer);
-                            CPIRelationContainer.SubContainers.Add(cpicontainer);
+                            hatchContainers.Add(hatchContainer);
+                            CPIRelationContainer.SubContainers.Add(hatchContainer);
                         }
                         if (subcontainerslist.Count() > 0)
                         {
@@ -161,9 +161,9 @@ namespace CPIXML.Model
                 }
                 	
                 }
-                catch (Exception k)
+                catch (Exception ex)
                 {
-                    CivilHelper.ReportFailure("hatches not exported", k);
+                    CivilHelper.ReportFailure("hatches not exported", ex);
                 }
 
             });
@@ -220,19 +220,19 @@ namespace CPIXML.Model
         /// </summary>
         public static void SetExtendedDataProperties(Hatch entHatch, CpiContainer container, Transaction trans)
         {
-            foreach (var dicobjid in PropertyDataServices.GetPropertySets(entHatch))
+            foreach (var propertySetId in PropertyDataServices.GetPropertySets(entHatch))
             {
                 
-                var pc = trans.GetObject(dicobjid, OpenMode.ForRead, false, false) as PropertySet;
-                var psd = trans.GetObject(pc.PropertySetDefinition, OpenMode.ForRead) as PropertySetDefinition;
+                var propertySet = trans.GetObject(propertySetId, OpenMode.ForRead, false, false) as PropertySet;
+                var psd = trans.GetObject(propertySet.PropertySetDefinition, OpenMode.ForRead) as PropertySetDefinition;
 
                 foreach (PropertyDefinition pd in psd.Definitions)
                 {
-                    int nPropId = pc.PropertyNameToId(pd.Name);
-                    object obj = pc.GetAt(nPropId);
+                    int nPropId = propertySet.PropertyNameToId(pd.Name);
+                    object value = propertySet.GetAt(nPropId);
                     // Null property values are stored as empty strings so each definition still
                     // yields an entry.
-                    container.Properties.Add(new C3DSolidProperties { Name = ((DictionaryRecord)psd).Name + "_" + pd.Name, Value = obj?.ToString() ?? "" });
+                    container.Properties.Add(new C3DSolidProperties { Name = psd.Name + "_" + pd.Name, Value = value?.ToString() ?? "" });
                 }
 
             }
