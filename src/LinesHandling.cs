@@ -25,21 +25,21 @@ namespace CPIXML.Model
             // copied values, never open entities.
             TransactionHelper.Wrap(ta =>
             {
-                Database _doc = HostApplicationServices.WorkingDatabase;
+                Database database = HostApplicationServices.WorkingDatabase;
 
                 //Lines
-                List<ObjectId<Line>> Lineobjectlist = _doc.GetAllObjectIdsOfType<Line>();
+                List<ObjectId<Line>> Lineobjectlist = database.GetAllObjectIdsOfType<Line>();
                 foreach (var item in Lineobjectlist)
                 {
                     ExportableLine part = new ExportableLine(item.OId);
                     // Passing false for openErased means an erased object is not opened, so the
                     // cast would not run on it.
-                    var a = (Line)ta.GetObject(item.OId, OpenMode.ForRead, false);
-                    part.LayerName = a.Layer;
-                    part.LayerId = a.LayerId;
-                    part.BlockId = a.BlockId;
+                    var entity = (Line)ta.GetObject(item.OId, OpenMode.ForRead, false);
+                    part.LayerName = entity.Layer;
+                    part.LayerId = entity.LayerId;
+                    part.BlockId = entity.BlockId;
                     part.Type = LineType.Line;
-                    part.Color = a.Color;
+                    part.Color = entity.Color;
                     part.Name = "Line";
                     ListofExportableLines.Add(part);
 
@@ -47,108 +47,108 @@ namespace CPIXML.Model
 
 
                 //Polyline3D
-                List<ObjectId<Polyline3d>> Polyline3dobjectlist = _doc.GetAllObjectIdsOfType<Polyline3d>();
+                List<ObjectId<Polyline3d>> Polyline3dobjectlist = database.GetAllObjectIdsOfType<Polyline3d>();
                 foreach (var item in Polyline3dobjectlist)
                 {
                     ExportableLine part = new ExportableLine(item.OId);
-                    var a = (Polyline3d)ta.GetObject(item.OId, OpenMode.ForRead, false);
-                    part.LayerName = a.Layer;
-                    part.LayerId = a.LayerId;
-                    part.BlockId = a.BlockId;
+                    var entity = (Polyline3d)ta.GetObject(item.OId, OpenMode.ForRead, false);
+                    part.LayerName = entity.Layer;
+                    part.LayerId = entity.LayerId;
+                    part.BlockId = entity.BlockId;
                     part.Type = LineType.Polyline3d;
-                    part.Color = a.Color;
+                    part.Color = entity.Color;
                     part.Name = "Polyline3d";
                     ListofExportableLines.Add(part);
                 }
 
                 //Polyline2D
-                List<ObjectId<Polyline2d>> Polylone2dobjectlist = _doc.GetAllObjectIdsOfType<Polyline2d>();
-                foreach (var item in Polylone2dobjectlist)
+                List<ObjectId<Polyline2d>> Polyline2dobjectlist = database.GetAllObjectIdsOfType<Polyline2d>();
+                foreach (var item in Polyline2dobjectlist)
                 {
                     ExportableLine part = new ExportableLine(item.OId);
-                    var a = (Polyline2d)ta.GetObject(item.OId, OpenMode.ForRead, false);
-                    part.LayerName = a.Layer;
-                    part.LayerId = a.LayerId;
-                    part.BlockId = a.BlockId;
+                    var entity = (Polyline2d)ta.GetObject(item.OId, OpenMode.ForRead, false);
+                    part.LayerName = entity.Layer;
+                    part.LayerId = entity.LayerId;
+                    part.BlockId = entity.BlockId;
                     part.Type = LineType.Polyline2d;
-                    part.Color = a.Color;
+                    part.Color = entity.Color;
                     part.Name = "Polyline2d";
                     ListofExportableLines.Add(part);
 
                 }
 
                 //Polyline
-                List<ObjectId<Polyline>> Polylineobjectlist = _doc.GetAllObjectIdsOfType<Polyline>();
+                List<ObjectId<Polyline>> Polylineobjectlist = database.GetAllObjectIdsOfType<Polyline>();
                 foreach (var item in Polylineobjectlist)
                 {
                     ExportableLine part = new ExportableLine(item.OId);
-                    var a = (Polyline)ta.GetObject(item.OId, OpenMode.ForRead, false);
-                    part.LayerName = a.Layer;
-                    part.LayerId = a.LayerId;
-                    part.BlockId = a.BlockId;
+                    var entity = (Polyline)ta.GetObject(item.OId, OpenMode.ForRead, false);
+                    part.LayerName = entity.Layer;
+                    part.LayerId = entity.LayerId;
+                    part.BlockId = entity.BlockId;
                     part.Type = LineType.Polyline;
-                    part.Color = a.Color;
+                    part.Color = entity.Color;
                     part.Name = "Polyline";
                     ListofExportableLines.Add(part);
                 }
 
                 //Arc
-                List<ObjectId<Arc>> Arcobjectlist = _doc.GetAllObjectIdsOfType<Arc>();
+                List<ObjectId<Arc>> Arcobjectlist = database.GetAllObjectIdsOfType<Arc>();
                 foreach (var item in Arcobjectlist)
                 {
                     ExportableLine part = new ExportableLine(item.OId);
-                    var a = (Arc)ta.GetObject(item.OId, OpenMode.ForRead, false);
-                    part.LayerName = a.Layer;
-                    part.LayerId = a.LayerId;
-                    part.BlockId = a.BlockId;
+                    var entity = (Arc)ta.GetObject(item.OId, OpenMode.ForRead, false);
+                    part.LayerName = entity.Layer;
+                    part.LayerId = entity.LayerId;
+                    part.BlockId = entity.BlockId;
                     part.Type = LineType.Arc;
-                    part.Color = a.Color;
+                    part.Color = entity.Color;
                     part.Name = "Arc";
                     ListofExportableLines.Add(part);
                 }
 
                 //Circle
-                List<ObjectId<Circle>> Circleobjectlist = _doc.GetAllObjectIdsOfType<Circle>();
+                List<ObjectId<Circle>> Circleobjectlist = database.GetAllObjectIdsOfType<Circle>();
                 foreach (var item in Circleobjectlist)
                 {
                     ExportableLine part = new ExportableLine(item.OId);
-                    var a = (Circle)ta.GetObject(item.OId, OpenMode.ForRead, false);
-                    part.LayerName = a.Layer;
-                    part.LayerId = a.LayerId;
-                    part.BlockId = a.BlockId;
+                    var entity = (Circle)ta.GetObject(item.OId, OpenMode.ForRead, false);
+                    part.LayerName = entity.Layer;
+                    part.LayerId = entity.LayerId;
+                    part.BlockId = entity.BlockId;
                     part.Type = LineType.Circle;
-                    part.Color = a.Color;
+                    part.Color = entity.Color;
                     part.Name = "Circle";
                     ListofExportableLines.Add(part);
                 }
 
                 // Features line
-                List<ObjectId<FeatureLine>> FeatureLineobjectlist = _doc.GetAllObjectIdsOfType<FeatureLine>();
+                List<ObjectId<FeatureLine>> FeatureLineobjectlist = database.GetAllObjectIdsOfType<FeatureLine>();
                 foreach (var item in FeatureLineobjectlist)
                 {
                     ExportableLine part = new ExportableLine(item.OId);
-                    var a = (FeatureLine)ta.GetObject(item.OId, OpenMode.ForRead, false);
-                    part.LayerName = a.Layer;
-                    part.LayerId = a.LayerId;
-                    part.BlockId = a.BlockId;
+                    var entity = (FeatureLine)ta.GetObject(item.OId, OpenMode.ForRead, false);
+                    part.LayerName = entity.Layer;
+                    part.LayerId = entity.LayerId;
+                    part.BlockId = entity.BlockId;
                     part.Type = LineType.FeatureLine;
-                    part.Color = a.Color;
+                    part.Color = entity.Color;
                     // Feature lines carry their own Name. Every other type gets a fixed type name
                     // instead.
-                    part.Name = a.Name;
+                    part.Name = entity.Name;
                     ListofExportableLines.Add(part);
                 }
                 // Ellipse
-                List<ObjectId<Ellipse>> Ellipseobjectlist = _doc.GetAllObjectIdsOfType<Ellipse>();
+                List<ObjectId<Ellipse>> Ellipseobjectlist = database.GetAllObjectIdsOfType<Ellipse>();
                 foreach (var item in Ellipseobjectlist)
                 {
                     ExportableLine part = new ExportableLine(item.OId);
-                    var a = (Ellipse)ta.GetObject(item.OId, OpenMode.ForRead, false);
-                    part.LayerName = a.Layer;
-                    part.LayerId = a.LayerId;
-                    part.BlockId = a.BlockId;
+                    var entity = (Ellipse)ta.GetObject(item.OId, OpenMode.ForRead, false);
+                    part.LayerName = entity.Layer;
+                    part.LayerId = entity.LayerId;
+                    part.BlockId = entity.BlockId;
                     part.Type = LineType.Ellipse;
-                    part.Color = a.Color;
+                    part.Color = entity.Color;
                     part.Name = "Ellipse";
                     ListofExportableLines.Add(part);
                 }
@@ -173,7 +173,7 @@ namespace CPIXML.Model
                     CpiContainer root = new CpiContainer(CpiId.GetId(), model.DrawingName + "::" + CpiObjectType.Lines.ToString());
                     root.Name = CpiObjectType.Lines.ToString();
 
-                    List<CpiContainer> statioRangeExportContainer = new List<CpiContainer>();
+                    List<CpiContainer> layerContainers = new List<CpiContainer>();
                     // Groups are keyed on the exact layer name string, so names that differ only
                     // in case form separate groups.
                     var lineGroups = (from l in model.Lines
@@ -203,7 +203,7 @@ namespace CPIXML.Model
 
                             // The container is added before its lines are read. A layer whose
                             // lines all yield no vertices still produces an empty subcontainer.
-                            statioRangeExportContainer.Add(container);
+                            layerContainers.Add(container);
                             //now go through all lines
                             foreach (var lineinfo in lineGroup.line)
                             {
@@ -228,29 +228,29 @@ namespace CPIXML.Model
                                         // value, which keeps it distinct within one drawing. For
                                         // example, drawing "Site" and handle value 673 give
                                         // "Site::_Line_673".
-                                        var tmpName = model.DrawingName + "::_Line_" + line.ObjectId.Handle.Value.ToString();
-                                        CpiObject tmpLineObject = new CpiObject(CpiId.GetId(), tmpName);
-                                        tmpLineObject.IsClosed = CpiBaseLineObject.GetLineExporter(line).GetIsClosed();
-                                        tmpLineObject.CpiObjectName = lineinfo.Name;
-                                        tmpLineObject.objectType = CpiObjectType.Lines;
+                                        var externalId = model.DrawingName + "::_Line_" + line.ObjectId.Handle.Value.ToString();
+                                        CpiObject lineObject = new CpiObject(CpiId.GetId(), externalId);
+                                        lineObject.IsClosed = CpiBaseLineObject.GetLineExporter(line).GetIsClosed();
+                                        lineObject.CpiObjectName = lineinfo.Name;
+                                        lineObject.objectType = CpiObjectType.Lines;
                                         //alist is kind of silly because it is only one pointcollection
-                                        tmpLineObject.VertixofEachFace.Add(vertices);
+                                        lineObject.VertixofEachFace.Add(vertices);
                                         // Every object passes through the model's transformation
                                         // before its layer info and properties are set.
-                                        tmpLineObject.CpiObjectTransformation(model);
-                                        tmpLineObject.SetLayerInfo(lineinfo.LayerId, lineinfo.BlockId, ta, lineinfo.Color);
+                                        lineObject.CpiObjectTransformation(model);
+                                        lineObject.SetLayerInfo(lineinfo.LayerId, lineinfo.BlockId, ta, lineinfo.Color);
                                         // This assignment replaces Properties, so it must run
                                         // before the extended data is added on the next line.
                                         // Otherwise that data would be lost.
-                                        tmpLineObject.Properties = CpiBaseLineObject.GetLineExporter(line).GetProperties(vertices.Count);
+                                        lineObject.Properties = CpiBaseLineObject.GetLineExporter(line).GetProperties(vertices.Count);
                                         // Extended data is added into the same Properties
                                         // collection that was just built from the vertex count.
-                                        Common.CivilHelper.SetExtendedDataProperties(ta.GetObject(lineinfo.ObjectId.OId, OpenMode.ForRead, false), tmpLineObject.Properties, ta);
-                                        tmpLineObject.SetDBDBIMKeyProperty(lineinfo.ObjectId, tmpLineObject);
+                                        Common.CivilHelper.SetExtendedDataProperties(ta.GetObject(lineinfo.ObjectId.OId, OpenMode.ForRead, false), lineObject.Properties, ta);
+                                        lineObject.SetDBDBIMKeyProperty(lineinfo.ObjectId, lineObject);
                                         // An object is added only after every step above succeeds.
                                         // If any step throws, the catch drops that object alone
                                         // and the loop moves on.
-                                        container.Objects.Add(tmpLineObject);
+                                        container.Objects.Add(lineObject);
 
                                     }
 
@@ -264,9 +264,9 @@ namespace CPIXML.Model
 
 
                     // SubContainers is assigned only when at least one layer produced a container.
-                    if (statioRangeExportContainer.Count() > 0)
+                    if (layerContainers.Count() > 0)
                     {
-                        root.SubContainers = statioRangeExportContainer;
+                        root.SubContainers = layerContainers;
                     }
 
                     // The root reaches the file only when it has at least one subcontainer. A
