@@ -93,11 +93,11 @@ namespace CPIXML.Model
                             ta.GetObject(alignment.ObjectId.OId, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Alignment;
                         // The alignment handle is appended so that two alignments with the same
                         // name still get distinct container keys, e.g. "Road.dwg::A1_12345".
-                        var autodeskSolidName =
+                        var externalId =
                             model.DrawingName + "::" + al.Name + "_" + al.ObjectId.Handle.Value.ToString();
 
                         var AlignmentNameContainer =
-                            new CpiContainer(CpiId.GetId(),autodeskSolidName);
+                            new CpiContainer(CpiId.GetId(),externalId);
                         AlignmentNameContainer.Name =
                             alignment.Name;
 
@@ -126,7 +126,7 @@ namespace CPIXML.Model
                         {
                             // The object name extends the container key, e.g.
                             // "Road.dwg::A1_12345_entity_1".
-                            string name = autodeskSolidName + "_entity_1";
+                            string name = externalId + "_entity_1";
                             var cpiObj = new CpiObject(CpiId.GetId(), name);
                             cpiObj.objectType = CpiObjectType.Alignments;
                             cpiObj.IsClosed = false;

@@ -58,7 +58,7 @@ namespace CPIXML.Model
                     // Any non-line entity is sampled by distance along the whole alignment rather
                     // than by its own geometry.
                     var curve =
-                        item as AlignmentCurve;
+                        item;
 
                     var startdis =
                         alignment.GetDistAtPoint(curve.StartPoint.To3d());
@@ -74,10 +74,7 @@ namespace CPIXML.Model
                     // loop never ends.
                     while (dis < enddis)
                     {
-                        Autodesk.AutoCAD.Geometry.Point3d midPoint =
-                            alignment.GetPointAtDist(dis);
-
-                        Vertices.Add(midPoint);
+                        Vertices.Add(alignment.GetPointAtDist(dis));
 
                         dis = dis + segmentLength;
                     }
@@ -104,7 +101,7 @@ namespace CPIXML.Model
             try
             {
                 result =
-                    result.OrderBy(AlignmentCurve => AlignmentCurve.StartStation).ToList();
+                    result.OrderBy(curve => curve.StartStation).ToList();
 
             }
             catch 

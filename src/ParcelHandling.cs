@@ -42,18 +42,18 @@ namespace CPIXML.Model
                         // curve for the boundary geometry.
                         if (parcel.BaseCurve != null)
                         {
-                            ExportableParcel parcel_tmp = new ExportableParcel(parcel.ObjectId);
-                            parcel_tmp.Name = parcel.Name;
-                            parcel_tmp.Style = parcel.StyleName;
-                            parcel_tmp.Description = parcel.Description;
-                            parcel_tmp.Area = parcel.Area;
-                            parcel_tmp.LayerName = parcel.Layer;
+                            ExportableParcel exportableParcel = new ExportableParcel(parcel.ObjectId);
+                            exportableParcel.Name = parcel.Name;
+                            exportableParcel.Style = parcel.StyleName;
+                            exportableParcel.Description = parcel.Description;
+                            exportableParcel.Area = parcel.Area;
+                            exportableParcel.LayerName = parcel.Layer;
                             // Site name and description are read inside the same transaction as
                             // the parcel.
-                            parcel_tmp.SiteName = GetSiteName(parcel, ta);
-                            parcel_tmp.SiteDescription = GetSiteDescription(parcel, ta);
+                            exportableParcel.SiteName = GetSiteName(parcel, ta);
+                            exportableParcel.SiteDescription = GetSiteDescription(parcel, ta);
 
-                            Parcels.Add(parcel_tmp);
+                            Parcels.Add(exportableParcel);
                         }
                     }
                 }
@@ -111,24 +111,24 @@ namespace CPIXML.Model
                     // boundary type not listed in GetBoundaryType yields null and the parcel is
                     // skipped.
                     Parcel civilParcel = (Parcel)ta.GetObject(parcel.ObjectId.OId, OpenMode.ForRead);
-                    CpiParcelObject CpiParcelObject = CpiParcelObject.GetBoundaryType(civilParcel.BaseCurve, parcel);
+                    CpiParcelObject boundary = CpiParcelObject.GetBoundaryType(civilParcel.BaseCurve, parcel);
 
-                    if (CpiParcelObject == null)
+                    if (boundary == null)
                     {
                         continue;
                     }
 
-                    Point3dCollection VertexCollection = CpiParcelObject.GetVertices();
+                    Point3dCollection VertexCollection = boundary.GetVertices();
                     List<Point3dCollection> PolylineCollection = new List<Point3dCollection>();
                     // A parcel is exported as a single face holding its whole boundary outline.
                     PolylineCollection.Add(VertexCollection);
-                    c3dobject.VertixofEachFace = new List<Point3dCollection>(PolylineCollection);
+                    c3dobject.VertixofEachFace = PolylineCollection;
                     c3dobject.IsClosed = civilParcel.BaseCurve.Closed;
                     c3dobject.CpiObjectTransformation(model);
-                    parcel.Length = CpiParcelObject.GetLength();
+                    parcel.Length = boundary.GetLength();
                     // The point count passed here is the number of exported vertices, not the
                     // number of boundary segments.
-                    c3dobject.Properties = CpiParcelObject.GetProperties(VertexCollection.Count);
+                    c3dobject.Properties = boundary.GetProperties(VertexCollection.Count);
                     c3dobject.SetLayerInfo(civilParcel.LayerId, civilParcel.BlockId, ta, civilParcel.Color);
                     c3dobject.SetDBDBIMKeyProperty(parcel.ObjectId.OId, c3dobject);
                     subcontainer.Objects.Add(c3dobject);
