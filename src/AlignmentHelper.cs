@@ -57,14 +57,11 @@ namespace CPIXML.Model
 
                     // Any non-line entity is sampled by distance along the whole alignment rather
                     // than by its own geometry.
-                    var curve =
-                        item;
-
                     var startdis =
-                        alignment.GetDistAtPoint(curve.StartPoint.To3d());
+                        alignment.GetDistAtPoint(item.StartPoint.To3d());
 
                     var enddis =
-                        alignment.GetDistAtPoint(curve.EndPoint.To3d());
+                        alignment.GetDistAtPoint(item.EndPoint.To3d());
 
                     double dis = startdis;
 
